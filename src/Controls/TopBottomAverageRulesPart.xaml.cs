@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Spreadsheet.Controls
+{
+    /// <summary>
+    /// Interaction logic for TopBottomAverageRulesPart.xaml
+    /// </summary>
+    public partial class TopBottomAverageRulesPart : UserControl
+    {
+        /// <summary>
+        /// An empty placeholder panel with no behaviour beyond loading its XAML.
+        /// </summary>
+        public TopBottomAverageRulesPart()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Windows;
+
+namespace Spreadsheet.Dialogs
+{
+    // Used internally to preserve the invoking dialog state 
+    internal class CommonBrowseForRefsState
+    {
+        // Saved rectangle of the invoking dialog
+        internal Rect WindowRect;
+
+        // Invoking dialog may store some info
+        internal Dictionary<string, object> PrivateData = new Dictionary<string, object>();
+
+        // Saved title of the dialog and text of the browse field
+        internal string Title, FieldText;
+
+        // Saved data context of the invoking dialog
+        internal object DataContext;
+    }
+}

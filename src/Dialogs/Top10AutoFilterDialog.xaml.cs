@@ -1,0 +1,24 @@
+using System.Windows;
+
+namespace Spreadsheet.Dialogs
+{
+    //
+    // Summary:
+    //     Interaction logic for Top10AutoFilterDialog.xaml
+    public partial class Top10AutoFilterDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    {
+        public Top10AutoFilterDialog()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Setting DialogResult to true closes the dialog and reports acceptance to the caller of
+        /// ShowDialog.
+        /// </summary>
+        private void okButton_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            base.DialogResult = true;
+        }
+    }
+}

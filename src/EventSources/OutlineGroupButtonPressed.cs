@@ -1,0 +1,7 @@
+namespace Spreadsheet.EventSources
+{
+	/// <summary>
+	/// Shares OutlineSelectionEventArgs with OutlineHeaderSelected.
+	/// </summary>
+	internal delegate void OutlineGroupButtonPressed(object sender, OutlineSelectionEventArgs e);
+}

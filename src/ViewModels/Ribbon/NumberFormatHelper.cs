@@ -1,0 +1,9 @@
+namespace Spreadsheet.ViewModels.Ribbon
+{
+    class NumberFormatHelper
+    {
+        public NumberFormatHelper()
+        {
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using Microsoft.Win32;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using ExcelLibInterop;
+using MobiSystems.Wpf;
+using OfficeSuite.Localization.Core;
+using Spreadsheet.EventSources;
+using Spreadsheet.ViewModels;
+using AppLocalStorage = MobiSystems.LocalStorage.LocalStorage;
+
+namespace Spreadsheet.Views
+{
+    /// <summary>
+    /// Interaction logic for MultipleSelectionControl.xaml
+    /// </summary>
+    public partial class MultipleSelectionControl : UserControl
+    {
+        public MultipleSelectionControl()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Mouse enter, leave and button handlers on the selection border change no state and do
+        /// not mark the event handled, so routing carries on to parent elements.
+        /// </summary>
+        private void OnEnter(object sender, MouseEventArgs e)
+        {
+        }
+
+        private void Leave(object sender, MouseEventArgs e)
+        {
+        }
+
+        private void SelectionBorder_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+        }
+
+        private void SelectionBorder_MouseUp(object sender, MouseButtonEventArgs e)
+        {
+        }
+    }
+}
