@@ -1,7 +1,7 @@
 namespace Spreadsheet
 {
     using ExcelApp;
-    using QuareFen.Misc.DocHelpers;
+    using MobiSystems.Misc.DocHelpers;
     using DocumentManagement;
     using ExcelLibInterop;
     using global::Spreadsheet.ViewModels;
@@ -9,7 +9,7 @@ namespace Spreadsheet
     using global::Spreadsheet.ViewModels.SideBars;
     using global::Spreadsheet.Views;
     using MSAppNS;
-    using QuareFen.MnSpreadsheet;
+    using MobiSystems.MnSpreadsheet;
     using MSAppNS.Commands;
     using MSAppNS.ResourceManagement;
     using System;

@@ -1,4 +1,4 @@
-using OfficeSuite.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection;
 using Spreadsheet.Services;
 
 namespace Spreadsheet

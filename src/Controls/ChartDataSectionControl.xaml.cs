@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using MSAppNS;
 using ExcelLibInterop;
-using QuareFen;
+using MobiSystems;
 using Spreadsheet.ViewModels;
 using Spreadsheet.EventSources;
 using System.Windows.Input;

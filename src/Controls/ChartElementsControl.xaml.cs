@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using ExcelLibInterop;
-using QuareFen;
+using MobiSystems;
 using Spreadsheet.ViewModels;
 using Spreadsheet.Controls.DynamicGrid;
 using Spreadsheet.Pages;

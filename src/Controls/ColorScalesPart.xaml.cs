@@ -1,7 +1,7 @@
 using System.Windows.Controls;
 using System.Windows;
 using Spreadsheet.ViewModels;
-using QuareFen;
+using MobiSystems;
 using ExcelLibInterop;
 
 namespace Spreadsheet.Controls

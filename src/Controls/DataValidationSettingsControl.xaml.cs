@@ -4,7 +4,7 @@ using System.Windows;
 using Spreadsheet.ViewModels;
 using Spreadsheet.Controls.DynamicGrid;
 using Spreadsheet.Pages;
-using QuareFen;
+using MobiSystems;
 
 namespace Spreadsheet.Controls
 {

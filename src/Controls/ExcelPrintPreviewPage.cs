@@ -1,4 +1,4 @@
-using MiraLor;
+using MSAppNS;
 using Spreadsheet.ViewModels;
 using System.Windows;
 using System.Windows.Media;

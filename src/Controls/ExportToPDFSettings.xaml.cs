@@ -1,4 +1,4 @@
-using MiraLor;
+using MSAppNS;
 
 namespace Spreadsheet.Controls
 {

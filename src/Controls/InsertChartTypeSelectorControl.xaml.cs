@@ -79,7 +79,7 @@ namespace Spreadsheet.Controls
 
         protected override AutomationPeer OnCreateAutomationPeer()
         {
-            if (MSAppNS.AppConfiguration.AutomationMode == QuareFen.Wpf.Enums.AutomationMode.MsOffice)
+            if (MSAppNS.AppConfiguration.AutomationMode == MobiSystems.Wpf.Enums.AutomationMode.MsOffice)
                 return new ScrollViewerConainerAutomationPeer(this);
 
             return base.OnCreateAutomationPeer();

@@ -1,4 +1,4 @@
-using QuareFen.Wpf.Dialogs;
+using MobiSystems.Wpf.Dialogs;
 using System.Windows;
 
 namespace Spreadsheet.Dialogs

@@ -1,4 +1,4 @@
-using QuareFen.Wpf.Dialogs;
+using MobiSystems.Wpf.Dialogs;
 using Spreadsheet.Services;
 using Spreadsheet.ViewModels.Dialogs;
 using System.Windows;

@@ -1,5 +1,5 @@
 using ExcelLibInterop;
-using QuareFen.Wpf.Dialogs;
+using MobiSystems.Wpf.Dialogs;
 using Spreadsheet.Controls;
 using Spreadsheet.Services;
 using Spreadsheet.ViewModels.Dialogs;

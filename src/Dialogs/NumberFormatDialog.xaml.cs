@@ -1,6 +1,6 @@
 using ExcelLibInterop;
-using QuareFen.Wpf;
-using QuareFen.Wpf.Dialogs;
+using MobiSystems.Wpf;
+using MobiSystems.Wpf.Dialogs;
 using Spreadsheet.ViewModels;
 using Spreadsheet.ViewModels.Bindables;
 using System.Windows;

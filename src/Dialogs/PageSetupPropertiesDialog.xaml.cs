@@ -1,5 +1,5 @@
 using MSAppNS.ResourceManagement;
-using QuareFen.Wpf.Dialogs;
+using MobiSystems.Wpf.Dialogs;
 using Spreadsheet.Services;
 using Spreadsheet.ViewModels;
 using System.Windows;

@@ -1,5 +1,5 @@
 using ExcelLibInterop;
-using QuareFen.Wpf.Dialogs;
+using MobiSystems.Wpf.Dialogs;
 using Spreadsheet.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

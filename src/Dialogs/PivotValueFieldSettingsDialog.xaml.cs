@@ -1,4 +1,4 @@
-using QuareFen.Wpf.Dialogs;
+using MobiSystems.Wpf.Dialogs;
 using System;
 using System.Windows;
 using System.Windows.Controls;

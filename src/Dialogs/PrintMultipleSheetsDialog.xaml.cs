@@ -3,7 +3,7 @@ namespace Spreadsheet.Dialogs
     //
     // Summary:
     //     Interaction logic for PrintMultipleSheetsDialog.xaml
-    public partial class PrintMultipleSheetsDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class PrintMultipleSheetsDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         /// <summary>
         /// OK closes this dialog with a true result; the caller then prints the chosen sheets.

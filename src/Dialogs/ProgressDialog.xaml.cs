@@ -5,7 +5,7 @@ namespace Spreadsheet.Dialogs
     //
     // Summary:
     //     Interaction logic for ProgressDialog.xaml
-    public partial class ProgressDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class ProgressDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         private bool closeCalled;
 

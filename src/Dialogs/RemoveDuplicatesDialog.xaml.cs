@@ -3,7 +3,7 @@ namespace Spreadsheet.Dialogs
     //
     // Summary:
     //     Interaction logic for RemoveDuplicatesDialog.xaml
-    public partial class RemoveDuplicatesDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class RemoveDuplicatesDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         public RemoveDuplicatesDialog()
         {

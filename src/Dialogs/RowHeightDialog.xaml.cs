@@ -5,7 +5,7 @@ namespace Spreadsheet.Dialogs
     /// <summary>
     /// Interaction logic for RowHeightDialog.xaml
     /// </summary>
-    public partial class RowHeightDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class RowHeightDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         public RowHeightDialog()
         {

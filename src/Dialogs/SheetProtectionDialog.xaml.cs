@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 namespace Spreadsheet.Dialogs
 {
-    public partial class SheetProtectionDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class SheetProtectionDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         internal string UserPassword { get; set; }
 

@@ -3,7 +3,7 @@ namespace Spreadsheet.Dialogs
     //
     // Summary:
     //     Interaction logic for StandaloneFontFormatDialog.xaml
-    public partial class StandaloneFontFormatDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class StandaloneFontFormatDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         public StandaloneFontFormatDialog()
         {

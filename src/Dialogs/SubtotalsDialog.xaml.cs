@@ -6,7 +6,7 @@ namespace Spreadsheet.Dialogs
     //
     // Summary:
     //     Interaction logic for SubtotalsDialog.xaml
-    public partial class SubtotalsDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class SubtotalsDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         public SubtotalsDialog()
         {

@@ -5,7 +5,7 @@ namespace Spreadsheet.Dialogs
     //
     // Summary:
     //     Interaction logic for Top10AutoFilterDialog.xaml
-    public partial class Top10AutoFilterDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class Top10AutoFilterDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         public Top10AutoFilterDialog()
         {

@@ -3,7 +3,7 @@ namespace Spreadsheet.Dialogs
     //
     // Summary:
     //     Interaction logic for TopBottomAverageRulesDialog.xaml
-    public partial class TopBottomAverageRulesDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class TopBottomAverageRulesDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         public TopBottomAverageRulesDialog()
         {

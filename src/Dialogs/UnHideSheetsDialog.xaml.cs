@@ -3,7 +3,7 @@ namespace Spreadsheet.Dialogs
     //
     // Summary:
     //     Interaction logic for UnHideSheetsDialog.xaml
-    public partial class UnHideSheetsDialog : QuareFen.Wpf.Dialogs.DialogWindow
+    public partial class UnHideSheetsDialog : MobiSystems.Wpf.Dialogs.DialogWindow
     {
         public UnHideSheetsDialog()
         {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using QuareFen.Wpf.Dialogs;
+using MobiSystems.Wpf.Dialogs;
 using System.Windows;
 using System;
 
@@ -9,7 +9,7 @@ namespace Spreadsheet.Dialogs
     //
     // Summary:
     //     Interaction logic for ZoomDialog.xaml
-    public partial class ZoomDialog : QuareFen.Wpf.Dialogs.DialogWindow, INotifyPropertyChanged
+    public partial class ZoomDialog : MobiSystems.Wpf.Dialogs.DialogWindow, INotifyPropertyChanged
     {
         /// <summary>
         /// Preset zoom factors keyed by percent text. Each key must match an "Is&lt;key&gt;Zoom"

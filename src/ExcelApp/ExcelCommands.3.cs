@@ -1,7 +1,7 @@
 #region Using Directives
 
 using System.Windows.Input;
-using MiraLor.ResourceManagement;
+using MSAppNS.ResourceManagement;
 
 #endregion Using Directives
 

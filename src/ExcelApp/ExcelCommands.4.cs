@@ -1,6 +1,6 @@
 namespace ExcelApp
 {
-    using MiraLor.ResourceManagement;
+    using MSAppNS.ResourceManagement;
     using System.Windows.Input;
 
     /// <summary>

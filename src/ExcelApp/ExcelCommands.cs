@@ -20,7 +20,7 @@ namespace ExcelApp
     /// Represents the resource manager that manages editing commands and
     /// it is responsible for state and command implementation.
     /// </summary>
-    public class ExcelCommands : OfficeCommandsBase
+    public partial class ExcelCommands : OfficeCommandsBase
     {
         #region Command Binding Management
 

@@ -1,9 +1,9 @@
 using System.Text.Json;
-using QuareFen.Serialization;
+using MobiSystems.Serialization;
 using ExcelLibInterop;
 using OfficeSuite.Settings;
 using Spreadsheet.Utils;
-using QuareFen.Configuration.LocalStorageSettings;
+using MobiSystems.Configuration.LocalStorageSettings;
 using Spreadsheet.Settings;
 
 namespace Spreadsheet.Services

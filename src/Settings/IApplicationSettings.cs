@@ -1,4 +1,4 @@
-using QuareFen.Configuration.LocalStorageSettings;
+using MobiSystems.Configuration.LocalStorageSettings;
 
 
 namespace Spreadsheet.Settings

@@ -12,9 +12,9 @@ using Spreadsheet.ViewModels;
 using System.ComponentModel;
 using OfficeSuite.Views;
 using Spreadsheet.ContextMenus;
-using QuareFen;
-using quarefen.UI.Helpers;
-using quarefen.UI.Interfaces;
+using MobiSystems;
+using MobiSystems.UI.Helpers;
+using MobiSystems.UI.Interfaces;
 
 namespace Spreadsheet.SideBars
 {

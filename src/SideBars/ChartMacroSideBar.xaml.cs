@@ -10,9 +10,9 @@ using Spreadsheet.ViewModels;
 using Spreadsheet.ViewSource;
 using OfficeSuite.Views;
 using Spreadsheet.ContextMenus;
-using QuareFen;
-using quarefen.UI.Helpers;
-using quarefen.UI.Interfaces;
+using MobiSystems;
+using MobiSystems.UI.Helpers;
+using MobiSystems.UI.Interfaces;
 
 namespace Spreadsheet.SideBars
 {

@@ -1,6 +1,6 @@
 using DocumentLibrary;
-using quarefen.UI.Helpers;
-using quarefen.UI.Interfaces;
+using MobiSystems.UI.Helpers;
+using MobiSystems.UI.Interfaces;
 using OfficeSuite.Controls;
 using OfficeSuite.Views.Controller.SidebarSlides;
 using Spreadsheet.ViewModels;

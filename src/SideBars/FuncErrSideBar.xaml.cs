@@ -1,12 +1,12 @@
 using Spreadsheet.ViewModels;
-using MiraLor;
+using MSAppNS;
 using System.Windows;
 using System.Windows.Controls;
-using MiraLor.Banderols.UI;
+using MSAppNS.Banderols.UI;
 using System.Linq;
 using ExcelLibInterop;
 using System.Windows.Input;
-using MiraLor.Banderols.UI.FormulaErrorsBanderol;
+using MSAppNS.Banderols.UI.FormulaErrorsBanderol;
 
 namespace Spreadsheet.SideBars
 {

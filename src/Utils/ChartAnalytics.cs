@@ -1,6 +1,6 @@
 using ExcelLibInterop;
 using DocumentLibrary;
-using MiraLor.Utils.Analytics;
+using MSAppNS.Utils.Analytics;
 using System.Collections.Generic;
 using System;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows.Media;
-using QuareFen.Wpf.Controls;
+using MobiSystems.Wpf.Controls;
 using TextEditing;
 using ExcelLibInterop;
 using System.Windows;

@@ -1,5 +1,5 @@
 using ExcelLibInterop;
-using MiraLor;
+using MSAppNS;
 using Spreadsheet.EventSources;
 using System;
 using System.ComponentModel;

@@ -1,5 +1,5 @@
 using ExcelLibInterop;
-using MiraLor.Settings;
+using MSAppNS.Settings;
 using OfficeSuite.Localization;
 using Spreadsheet;
 using Spreadsheet.EventSources;
@@ -876,7 +876,7 @@ namespace Spreadsheet.ViewModels
             }
             catch (Exception ex)
             {
-                QuareFen.Logging.Log.WriteRelease("ISheetsSettings", $"Failed saving to Sheets json settings: {ex}");
+                MobiSystems.Logging.Log.WriteRelease("ISheetsSettings", $"Failed saving to Sheets json settings: {ex}");
             }
         }
 

@@ -1,5 +1,5 @@
 using DocumentLibrary;
-using QuareFen;
+using MobiSystems;
 using MSAppNS;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using QuareFen.Wpf.Editors.Controls.ViewModels;
+using MobiSystems.Wpf.Editors.Controls.ViewModels;
 using Fluent;
 
 namespace Spreadsheet.ViewModels

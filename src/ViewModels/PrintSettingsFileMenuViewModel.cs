@@ -4,7 +4,7 @@ using OfficeSuite.Localization;
 using Spreadsheet.ProgressTrackers;
 using ExcelLibInterop;
 using Spreadsheet.LibAsyncs;
-using QuareFen.Logging;
+using MobiSystems.Logging;
 
 namespace Spreadsheet.ViewModels
 {

@@ -2,7 +2,7 @@ using ExcelLibInterop;
 using MSAppNS;
 using MSAppNS.MSConnect;
 using MSAppNS.Utils;
-using quarefen.MeasureTypes;
+using MobiSystems.MeasureTypes;
 using Spreadsheet.EventSources;
 using Spreadsheet.Utils;
 using System;
@@ -373,7 +373,7 @@ namespace Spreadsheet.ViewModels
                     context.Add("PageWidth", (this.PageSize?.Width.Value == null ? "null" : this.PageSize?.Width.Value.ToString()));
                     context.Add("PageHeight", (this.PageSize?.Height.Value == null ? "null" : this.PageSize?.Height.Value.ToString()));
                     context.Add("PaperKind", ((PaperKind)this.opt.PageSetup.PaperSize).ToString());
-                    QuareFen.Telemetry.MsTelemetry.Instance.SendEvent("quarefen.Windows.Sheets.Printing.MissingPaperSize", context, null, QuareFen.Telemetry.SeverityLevel.Warning);
+                    MobiSystems.Telemetry.MsTelemetry.Instance.SendEvent("quarefen.Windows.Sheets.Printing.MissingPaperSize", context, null, MobiSystems.Telemetry.SeverityLevel.Warning);
                     eventMissingPaperSizeReported = true;
                 }
                 this.PageSize = null;

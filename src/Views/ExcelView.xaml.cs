@@ -2,10 +2,10 @@
 
 using ExcelApp;
 using ExcelLibInterop;
-using QuareFen.Logging;
-using QuareFen.Telemetry;
-using QuareFen.Wpf;
-using QuareFen.Wpf.Enums;
+using MobiSystems.Logging;
+using MobiSystems.Telemetry;
+using MobiSystems.Wpf;
+using MobiSystems.Wpf.Enums;
 using MSAppNS;
 using MSAppNS.ResourceManagement;
 using MSAppNS.Utils;

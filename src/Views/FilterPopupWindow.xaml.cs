@@ -1,7 +1,7 @@
 using ExcelApp;
 using ExcelLibInterop;
-using QuareFen.Wpf.Controls.MenuItems;
-using MiraLor.Controls;
+using MobiSystems.Wpf.Controls.MenuItems;
+using MSAppNS.Controls;
 using Spreadsheet.Dialogs;
 using Spreadsheet.Services;
 using Spreadsheet.ViewModels;

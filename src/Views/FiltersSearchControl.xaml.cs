@@ -1,5 +1,5 @@
 using ExcelLibInterop;
-using MiraLor.Controls;
+using MSAppNS.Controls;
 using Spreadsheet.ViewModels.Dialogs;
 using System.Collections.ObjectModel;
 using System.Windows;

@@ -1,8 +1,8 @@
 using ExcelApp;
 using ExcelLibInterop;
-using QuareFen.Wpf.Controls.Behaviors;
-using MiraLor;
-using MiraLor.ResourceManagement.ControlWrappers;
+using MobiSystems.Wpf.Controls.Behaviors;
+using MSAppNS;
+using MSAppNS.ResourceManagement.ControlWrappers;
 using OfficeSuite.Localization;
 using Spreadsheet.Controls;
 using Spreadsheet.ViewModels;
@@ -68,7 +68,7 @@ namespace Spreadsheet.Views
             // inserting would change a cell.
             if (ExcelLib.CanUnProtectSheet())
             {
-                MiraLor.MSMessageBox.Show(LocalizersRegistry.Localize("ProtectionPreventsCellChange"));
+                MSAppNS.MSMessageBox.Show(LocalizersRegistry.Localize("ProtectionPreventsCellChange"));
                 InsertFunctionDropDownButton.IsDropDownOpen = false;
             }
         }

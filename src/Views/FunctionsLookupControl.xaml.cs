@@ -4,16 +4,16 @@ namespace Spreadsheet.Views
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using QuareFen.Wpf.Controls.DragFrameworkElements.DragControlElements;
+    using MobiSystems.Wpf.Controls.DragFrameworkElements.DragControlElements;
     using Spreadsheet.EventSources;
     using Spreadsheet.FunctionsInterface;
     using Spreadsheet.ViewModels;
     using System.Windows.Interop;
-    using MiraLor;
+    using MSAppNS;
     using OfficeSuite.XLIntf.Factories;
     using OfficeSuite.XLIntf.XLObjects;
     using OfficeSuite.XLIntf.XLEnums;
-    using QuareFen.Wpf.Controls.MenuItems;
+    using MobiSystems.Wpf.Controls.MenuItems;
 
     /// <summary>
     /// Interaction logic for FunctionsLookupControl.xaml.

@@ -1,6 +1,6 @@
 using ExcelApp;
-using QuareFen.Wpf.Controls.Behaviors;
-using MiraLor;
+using MobiSystems.Wpf.Controls.Behaviors;
+using MSAppNS;
 using Spreadsheet.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,6 @@
-using MiraLor.Settings.Migrations;
-using QuareFen.Configuration;
-using QuareFen.Configuration.LocalStorageSettings;
+using MSAppNS.Settings.Migrations;
+using MobiSystems.Configuration;
+using MobiSystems.Configuration.LocalStorageSettings;
 using OfficeSuite.Settings;
 
 namespace Spreadsheet.Settings.Migrations

@@ -1,7 +1,7 @@
 using Spreadsheet.Utils;
-using QuareFen.Configuration.LocalStorageSettings;
-using QuareFen.Serialization;
-using QuareFen.Wpf.Controls.Popups.Helpers;
+using MobiSystems.Configuration.LocalStorageSettings;
+using MobiSystems.Serialization;
+using MobiSystems.Wpf.Controls.Popups.Helpers;
 using MSAppNS.Serialization;
 using MSAppNS.Settings;
 using MSAppNS.Settings.Migrations;

@@ -1,4 +1,4 @@
-using MiraLor;
+using MSAppNS;
 using DocumentLibrary;
 using System.Collections.Generic;
 using Spreadsheet.Utils;

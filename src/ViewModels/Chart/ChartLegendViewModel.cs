@@ -13,12 +13,12 @@ namespace Spreadsheet.ViewModels.Chart
         /// <summary>
         /// Each read of these properties builds a new command object.
         /// </summary>
-        public ICommand SetChartLegendNone => new MiraLor.DelegateCommand(arg => DoSetChartLegendNone(), arg => CommonCanExecute());
-        public ICommand SetChartLegendTop => new MiraLor.DelegateCommand(arg => DoSetChartLegendTop(), arg => CommonCanExecute());
-        public ICommand SetChartLegendLeft => new MiraLor.DelegateCommand(arg => DoSetChartLegendLeft(), arg => CommonCanExecute());
-        public ICommand SetChartLegendRight => new MiraLor.DelegateCommand(arg => DoSetChartLegendRight(), arg => CommonCanExecute());
-        public ICommand SetChartLegendTopRight => new MiraLor.DelegateCommand(arg => DoSetChartLegendTopRight(), arg => CommonCanExecute());
-        public ICommand SetChartLegendBottom => new MiraLor.DelegateCommand(arg => DoSetChartLegendBottom(), arg => CommonCanExecute());
+        public ICommand SetChartLegendNone => new MSAppNS.DelegateCommand(arg => DoSetChartLegendNone(), arg => CommonCanExecute());
+        public ICommand SetChartLegendTop => new MSAppNS.DelegateCommand(arg => DoSetChartLegendTop(), arg => CommonCanExecute());
+        public ICommand SetChartLegendLeft => new MSAppNS.DelegateCommand(arg => DoSetChartLegendLeft(), arg => CommonCanExecute());
+        public ICommand SetChartLegendRight => new MSAppNS.DelegateCommand(arg => DoSetChartLegendRight(), arg => CommonCanExecute());
+        public ICommand SetChartLegendTopRight => new MSAppNS.DelegateCommand(arg => DoSetChartLegendTopRight(), arg => CommonCanExecute());
+        public ICommand SetChartLegendBottom => new MSAppNS.DelegateCommand(arg => DoSetChartLegendBottom(), arg => CommonCanExecute());
 
         public ChartLegendViewModel(ShapesSheetEditor chartEditor, bool isExpanded = false) : base(chartEditor, isExpanded) { }
 

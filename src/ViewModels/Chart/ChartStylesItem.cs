@@ -78,8 +78,8 @@ namespace Spreadsheet.ViewModels.Chart
                     {
                         return;
                     }
-                    Image = MiraLor.Utils.ShapeEditingExtensions.ToImageSource(
-                    _chartEditor.getChartStylePreview((uint)StyleIndex, 80, 52, MiraLor.Utils.UIHelper.GetCurrentDPI()),
+                    Image = MSAppNS.Utils.ShapeEditingExtensions.ToImageSource(
+                    _chartEditor.getChartStylePreview((uint)StyleIndex, 80, 52, MSAppNS.Utils.UIHelper.GetCurrentDPI()),
                     null);
                 }));
         }

@@ -6,7 +6,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using ExcelLibInterop;
-using MiraLor.Utils;
+using MSAppNS.Utils;
 using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;
 using Spreadsheet.Services;

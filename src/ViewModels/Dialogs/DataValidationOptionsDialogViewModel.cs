@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ExcelLibInterop;
-using QuareFen;
-using MSAppNS = QuareFen.Office.Application;
+using MobiSystems;
+using MSAppNS = MobiSystems.Office.Application;
 using OfficeSuite.Localization;
 using Spreadsheet.EventSources;
 

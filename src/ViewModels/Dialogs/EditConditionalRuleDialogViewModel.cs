@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using MSAppNS = QuareFen.Office;
+using MSAppNS = MobiSystems.Office;
 using OfficeSuite.Localization;
 
 namespace Spreadsheet.ViewModels.Dialogs

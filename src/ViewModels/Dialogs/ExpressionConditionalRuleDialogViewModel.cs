@@ -1,6 +1,6 @@
 using ExcelLibInterop;
 using OfficeSuite.Localization;
-using QuareFen.Office;
+using MobiSystems.Office;
 using System.Windows;
 
 namespace Spreadsheet.ViewModels.Dialogs

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows.Media;
-using QuareFen.Office;
+using MobiSystems.Office;
 using ExcelLibInterop;
 
 namespace Spreadsheet.ViewModels.Dialogs

@@ -2,7 +2,7 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 
-using MSAppNS = QuareFen.Office;
+using MSAppNS = MobiSystems.Office;
 using ExcelLibInterop;
 using OfficeSuite.Localization;
 

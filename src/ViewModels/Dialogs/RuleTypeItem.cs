@@ -1,5 +1,5 @@
 using ExcelLibInterop;
-using QuareFen;
+using MobiSystems;
 using OfficeSuite.Localization;
 
 

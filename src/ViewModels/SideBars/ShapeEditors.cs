@@ -1,7 +1,7 @@
 using Spreadsheet.Utility;
 using System;
 
-using QuareFen.Wpf.Controls;
+using MobiSystems.Wpf.Controls;
 using MSAppNS.Controls;
 using DocumentLibrary;
 
@@ -16,13 +16,13 @@ namespace Spreadsheet.ViewModels.SideBars
         }
 
         public MSAppNS.Controls.ThemeColorsViewModel ThemeColorsViewModel => ViewModel.ThemeColorsViewModel;
-        public QuareFen.Wpf.Controls.ColorItem ToColorItem(DocumentLibrary.DrawMLColor drawMLColor) 
+        public MobiSystems.Wpf.Controls.ColorItem ToColorItem(DocumentLibrary.DrawMLColor drawMLColor) 
         { 
             // Conversion is delegated to the shared view model, passing null as its second
             // argument.
             return ViewModel.ToColorItem(drawMLColor, null);
         }
-        public DocumentLibrary.DrawMLColor ToDrawMLColor(QuareFen.Wpf.Controls.ColorItem colorItem)
+        public DocumentLibrary.DrawMLColor ToDrawMLColor(MobiSystems.Wpf.Controls.ColorItem colorItem)
         { 
             return ViewModel.ToDrawMLColor(colorItem);
         }
