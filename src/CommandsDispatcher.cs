@@ -1,7 +1,6 @@
 namespace Spreadsheet
 {
     using ExcelApp;
-    using MobiSystems.Misc.DocHelpers;
     using DocumentManagement;
     using ExcelLibInterop;
     using global::Spreadsheet.ViewModels;
@@ -9,7 +8,6 @@ namespace Spreadsheet
     using global::Spreadsheet.ViewModels.SideBars;
     using global::Spreadsheet.Views;
     using MSAppNS;
-    using MobiSystems.MnSpreadsheet;
     using MSAppNS.Commands;
     using MSAppNS.ResourceManagement;
     using System;

@@ -5,7 +5,6 @@ namespace Spreadsheet
     using System.Linq;
     using ExcelApp;
     using ExcelLibInterop;
-    using MobiSystems.Spreadsheet.SupportClasses.Entities;
     using System.Windows;
     using System.Windows.Media;
     using System.Windows.Controls;

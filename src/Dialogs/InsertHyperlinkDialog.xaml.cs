@@ -1,6 +1,5 @@
 using ExcelLibInterop;
 using MobiSystems.Wpf.Controls;
-using MobiSystems.Wpf.Helpers;
 using Spreadsheet.Controls;
 using Spreadsheet.ExcelWrappers;
 using System;

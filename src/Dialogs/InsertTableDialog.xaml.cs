@@ -1,5 +1,4 @@
 using MobiSystems.Wpf.Controls;
-using MobiSystems.Wpf.Helpers;
 using Spreadsheet.Controls;
 using Spreadsheet.ExcelWrappers;
 using ExcelLibInterop;

@@ -8,7 +8,6 @@ using MobiSystems.Wpf.Dialogs;
 using Spreadsheet.Managers;
 using Spreadsheet.Services;
 using System;
-using MobiSystems.Wpf.Bindings;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using Spreadsheet.ViewModels.Dialogs;

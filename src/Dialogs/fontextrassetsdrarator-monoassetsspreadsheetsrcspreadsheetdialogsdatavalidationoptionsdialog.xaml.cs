@@ -10,7 +10,6 @@ using MobiSystems.Wpf.Dialogs;
 using Spreadsheet.Managers;
 using Spreadsheet.Services;
 using System;
-using MobiSystems.Wpf.Bindings;
 using System.Windows.Media.Effects;
 using Spreadsheet.Controls;
 using ExcelLibInterop;

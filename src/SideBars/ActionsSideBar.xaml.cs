@@ -13,8 +13,6 @@ using System.ComponentModel;
 using OfficeSuite.Views;
 using Spreadsheet.ContextMenus;
 using MobiSystems;
-using MobiSystems.UI.Helpers;
-using MobiSystems.UI.Interfaces;
 
 namespace Spreadsheet.SideBars
 {

@@ -11,8 +11,6 @@ using Spreadsheet.ViewSource;
 using OfficeSuite.Views;
 using Spreadsheet.ContextMenus;
 using MobiSystems;
-using MobiSystems.UI.Helpers;
-using MobiSystems.UI.Interfaces;
 
 namespace Spreadsheet.SideBars
 {

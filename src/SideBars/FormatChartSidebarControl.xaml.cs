@@ -1,6 +1,4 @@
 using DocumentLibrary;
-using MobiSystems.UI.Helpers;
-using MobiSystems.UI.Interfaces;
 using OfficeSuite.Controls;
 using OfficeSuite.Views.Controller.SidebarSlides;
 using Spreadsheet.ViewModels;

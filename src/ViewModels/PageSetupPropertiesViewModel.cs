@@ -1,6 +1,5 @@
 using ExcelLibInterop;
 using MobiSystems.Logging;
-using MobiSystems.Office.OfficeFileFormats;
 using MSAppNS;
 using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;

@@ -1,4 +1,3 @@
-using MobiSystems.Wpf.Editors.Controls.ViewModels;
 using Fluent;
 
 namespace Spreadsheet.ViewModels

@@ -4,7 +4,6 @@ namespace Spreadsheet.Views
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using MobiSystems.Wpf.Controls.DragFrameworkElements.DragControlElements;
     using Spreadsheet.EventSources;
     using Spreadsheet.FunctionsInterface;
     using Spreadsheet.ViewModels;

@@ -7,7 +7,6 @@ using MobiSystems.Wpf;
 using OfficeSuite.Localization.Core;
 using Spreadsheet.EventSources;
 using Spreadsheet.ViewModels;
-using AppLocalStorage = MobiSystems.LocalStorage.LocalStorage;
 
 namespace Spreadsheet.Views
 {
