@@ -8,7 +8,6 @@ using Spreadsheet.ViewModels;
 using Spreadsheet.EventSources;
 using System.Windows.Input;
 using Spreadsheet.Pages;
-using SpreadsheetControls;
 
 namespace Spreadsheet.Controls
 {

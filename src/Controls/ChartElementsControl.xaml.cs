@@ -7,7 +7,6 @@ using Spreadsheet.Controls.DynamicGrid;
 using Spreadsheet.Pages;
 using Spreadsheet.CSharpAPI;
 using System.Windows.Input;
-using XLSLib.System;
 
 namespace Spreadsheet.Controls
 {

@@ -1,17 +1,11 @@
-using MsExcelIo;
 using System.Linq;
 using System.Windows;
 
 using MSAppNS.ResourceManagement;
 using OfficeSuite;
 using System;
-using DocumentStatistics;
 using OfficeUI.RibbonHelpers;
 
-using SS.Protocol.Excel.SnapshotCompression;
-using SS.Protocol.Excel.SnapshotLibrary;
-using MsExcelIo.cs;
-using WorkbookIO = MsExcelIo.WorkbookIO;
 using OfficeSuite.Editors;
 
 namespace ExcelApp

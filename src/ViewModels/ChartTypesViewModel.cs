@@ -13,7 +13,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
-using SpreadsheetLib.Utils;
 
 namespace Spreadsheet.ViewModels
 {

@@ -8,7 +8,6 @@ using ExcelApp;
 using MSAppNS;
 using Spreadsheet.EventSources;
 using Spreadsheet.Utils;
-using SpreadsheetLib.Utils;
 
 namespace Spreadsheet.ViewModels
 {

@@ -7,7 +7,6 @@ namespace Spreadsheet.Views
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
-    using XLIntf;
 
     /// <summary>
     /// Logica de interactiune pentru FunctionArgsPopup.xaml.

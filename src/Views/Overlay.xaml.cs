@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using QUI = ExcelLibInterop.QueuedUpdateInterface;
 using Spreadsheet.ViewModels;
 using Spreadsheet.EventSources;
 using Spreadsheet.Controls;

@@ -1,5 +1,4 @@
 #nullable enable
-using ExcelLib.EventSources;
 
 using ExcelLibInterop;
 

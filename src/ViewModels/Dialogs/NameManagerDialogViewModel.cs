@@ -1,5 +1,4 @@
 using ExcelLibInterop;
-using ExcelLibInterop.Helpers;
 using MSAppNS;
 using MSAppNS.Utils.AttachedBehaviors;
 using OfficeSuite.HelpersNamespace;

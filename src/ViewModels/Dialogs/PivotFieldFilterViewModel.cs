@@ -7,10 +7,8 @@ using System.ComponentModel;
 using ExcelLibInterop;
 using Spreadsheet.Services;
 using Spreadsheet.Dialogs;
-using ExcelLibInterop.Helpers;
 using OfficeSuite.HelpersNamespace;
 using System.Windows;
-using ExcelLibMobile;
 
 namespace Spreadsheet.ViewModels.Dialogs
 {

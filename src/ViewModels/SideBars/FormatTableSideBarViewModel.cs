@@ -1,5 +1,4 @@
 using ExcelLibInterop;
-using ExcelLibInterop.Components.Framework.Utils;
 using MSAppNS;
 using OfficeSuite.Localization;
 using OfficeSuite.Utils;

@@ -1,0 +1,327 @@
+// Stand-in for the spreadsheet engine interop (ExcelLibInterop): names, rules, filters, tables, pivots, charts, drawings,
+// printing and clipboard. Names, conditional-format rules, validation and page setup are kept and read back; the other
+// collections stay empty, so their queries answer empty/false/null and their commands change nothing.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using DocumentLibrary;
+
+namespace ExcelLibInterop
+{
+    public static partial class ExcelLib
+    {
+        // ---- defined names ----
+        static readonly Regex NameRx = new Regex(@"^[\p{L}_\\][\p{L}\p{N}_.]*$");
+        static bool ValidName(string n) => n != null && NameRx.IsMatch(n) && !new ExcelRange().IsValidAddress(n) && n.Length <= 255;
+        public static bool CanAddName() => hasDocument;
+        public static bool IsValidName(NameData d) => ValidName(d?.Name) && !names.Any(n => n.SheetIndex == d.SheetIndex && string.Equals(n.Name, d.Name, StringComparison.OrdinalIgnoreCase));
+        public static bool IsValidTableName(string n) => ValidName(n);
+        public static bool IsTableName(string n) => false;
+        public static void AddName(NameData d)
+        {
+            if (!IsValidName(d)) return;
+            names.Add(d.Clone());
+            modified = true;
+            viewer?.analyticsLogAddName();
+        }
+        public static bool ModifyName(NameData old, NameData d)
+        {
+            int i = names.FindIndex(n => n.SheetIndex == old.SheetIndex && string.Equals(n.Name, old.Name, StringComparison.OrdinalIgnoreCase));
+            if (i < 0 || !ValidName(d.Name)) return false;
+            names[i] = d.Clone();
+            modified = true;
+            viewer?.analyticsLogModifyName();
+            return true;
+        }
+        public static void DeleteNames(List<NameData> list)
+        {
+            names.RemoveAll(n => list.Any(d => d.SheetIndex == n.SheetIndex && string.Equals(d.Name, n.Name, StringComparison.OrdinalIgnoreCase)));
+            viewer?.analyticsLogDeleteName();
+        }
+        public static bool GetName(NameData d)
+        {
+            var n = names.FirstOrDefault(x => string.Equals(x.Name, d.Name, StringComparison.OrdinalIgnoreCase));
+            if (n == null) return false;
+            d.Range = n.Range;
+            d.Comment = n.Comment;
+            d.SheetIndex = n.SheetIndex;
+            return true;
+        }
+        public static List<NameData> GetAllNames() => names.Select(n => n.Clone()).ToList();
+        public static List<NameData> GetAllNamesQualified() => names.Select(n => { var c = n.Clone(); if (n.SheetIndex >= 0 && n.SheetIndex < sheets.Count) c.Name = sheets[n.SheetIndex].Name + "!" + n.Name; return c; }).ToList();
+        public static List<NameData> GetNamesForWorkbook() => names.Where(n => n.SheetIndex < 0).Select(n => n.Clone()).ToList();
+        public static List<NameData> GetNamesForSheet(string sheet) => names.Where(n => n.SheetIndex >= 0 && n.SheetIndex < sheets.Count && sheets[n.SheetIndex].Name == sheet).Select(n => n.Clone()).ToList();
+        public static List<NameData> GetNamesForActiveSheet() => names.Where(n => n.SheetIndex < 0 || n.SheetIndex == active).Select(n => n.Clone()).ToList();
+        public static Dictionary<string, bool> GetNamesAndFunctionsSuggestions(string prefix) =>
+            names.Where(n => n.Name.StartsWith(prefix ?? "", StringComparison.OrdinalIgnoreCase)).Select(n => n.Name).Distinct().ToDictionary(n => n, n => true);
+        public static uint GetCreateNamesFromSelectionFlags() => 0;
+        public static void CreateNamesFromSelection(uint flags, AsyncTaskCallback cb) => Run(cb);
+
+        // ---- functions and formula editing (no formula is parsed or evaluated) ----
+        public static int GetFunctionCategoriesCount() => 0;
+        public static string GetFunctionCategoryName(FuncCategory c) => c.ToString();
+        public static int GetFunctionsCount(string category) => 0;
+        public static string GetFunctionName(string category, int i) => "";
+        public static string GetFunctionInvariantName(string category, int i) => "";
+        public static string GetFunctionDescription(string name) => "";
+        public static bool IsValidFormulaString(string s) => !string.IsNullOrEmpty(s);
+        public static string FixFormulaString(string s) => s;
+        public static string CycleFormulaAbsRelValues(string s, ref int selStart, ref int selEnd) => s;
+        public static Tuple<string, int, int> CycleActiveFormulaAbsRelValues(string s, int pos) => Tuple.Create(string.Empty, pos, 0);
+        public static bool EnterSelectRefMode(string text, string initialSheet, int pos, bool makeVisible, bool absolute, bool is3d, bool resolveNames) => false;
+        public static void QuitSelectRefMode() { }
+        public static bool ChangeSheetWhileInSelectRefMode(int sheet) => false;
+        public static bool ChangeToInitialSheetWhileInSelectRefMode() => false;
+        public static void SetSelectedRefPos(int pos) { }
+        public static void SetActiveReference(uint index) { }
+        public static List<RefInfo> GetRefInfos() => new List<RefInfo>();
+        public static bool EnterChartSelectRefMode(string data, string labels, string series) => false;
+        public static void QuitChartSelectRefMode() { }
+        public static int FormulaErrorsCount(int sheet) => 0;
+        public static List<ulong> GetFormulaErrors(int sheet) => new List<ulong>();
+        public static ImportedFormulaErrorInfo GetWrongFormulaInfo(ulong id) => new ImportedFormulaErrorInfo { FormulaId = id };
+        public static bool SelectWrongFormula(ulong id) => false;
+        public static bool DeleteWrongFormula(ulong id) => false;
+        public static int GetCFruleIndex(ulong id) => -1;
+        public static void InFormulaFixMode(bool on) { }
+
+        // ---- conditional formats and validation ----
+        public static void ApplyConditionalFormatToSelection(ConditionalFormatData d, ErrorInfo err)
+        {
+            var c = d.Clone();
+            if (c.RangesToApplyTo.Count == 0) c.RangesToApplyTo.Add(ActiveRange.Address);
+            rules[nextRule++] = c;
+            modified = true;
+            viewer?.cfRulesChanged();
+        }
+        public static List<nuint> GetAllConditionalFormatsIds(bool onlySelection) => rules.Keys.ToList();
+        public static ConditionalFormatData GetConditionalFormatData(nuint id) => rules.TryGetValue(id, out var d) ? d.Clone() : null;
+        public static void ModifyConditionalFormat(ConditionalFormatData d, ErrorInfo err)
+        {
+            var id = rules.FirstOrDefault(kv => kv.Value.RuleType == d.RuleType && kv.Value.RangesToApplyTo.SequenceEqual(d.RangesToApplyTo)).Key;
+            if (id == 0) ApplyConditionalFormatToSelection(d, err);
+            else rules[id] = d.Clone();
+            viewer?.cfRulesChanged();
+        }
+        public static void DeleteCFRule(nuint id) { rules.Remove(id); viewer?.cfRulesChanged(); }
+        public static void ChangeCFRulePriority(nuint first, nuint second)
+        {
+            if (!rules.TryGetValue(first, out var a) || !rules.TryGetValue(second, out var b)) return;
+            rules[first] = b;
+            rules[second] = a;
+        }
+        public static DataValidationUIOptions GetDataValidation() => Act.Validation?.Clone() ?? new DataValidationUIOptions();
+        public static DataValidationUIOptions GetDataValidation(ulong formulaId) => GetDataValidation();
+        public static DataValidationUIOptions GetDataValidation(CellAddress cell) => Act.Validation?.Clone();
+        public static void SetDataValidation(DataValidationUIOptions d) { Act.Validation = d?.Clone(); viewer?.addedDataValidation(); }
+        public static bool IsCircleInvalidDataOn() => circleInvalid;
+        public static bool CanSetCircleInvalidData() => hasDocument;
+        public static void SetCircleInvalidDataOn(bool on) => circleInvalid = on;
+        static bool circleInvalid;
+
+        // ---- filters, sort, outline, subtotals (no table data is kept, so there is nothing to filter) ----
+        public static FilterUIData FilterForCell(CellAddress cell) => new FilterUIData();
+        public static FilterUIData BuildMultiChoiceFilter(CellAddress cell) => new FilterUIData { Type = FilterType.MultiChoice };
+        public static FilterUIData BuildMultiChoiceFilterNew(CellAddress cell) => BuildMultiChoiceFilter(cell);
+        public static MultiChoiceNodeNet expandMultiChoiceFilter(int filter, int level, string date) => new MultiChoiceNodeNet();
+        public static void SetFilter(int filterIndex, FilterUIData data) => viewer?.analyticsLogFilterAction(true);
+        public static void ClearFilter(int filterIndex, int id) => viewer?.analyticsLogFilterAction(false);
+        public static void SortFilter(int filterIndex, int id, bool ascending) { }
+        public static bool CanReapplyFilters() => false;
+        public static void ReapplyFilters() { }
+        public static string GetSortHeading(int index, bool hasHeaders, bool byRows) =>
+            hasHeaders ? GetCellFormulaValue(byRows ? new CellAddress(ActiveRange.TopLeft.Row + index, ActiveRange.TopLeft.Col) : new CellAddress(ActiveRange.TopLeft.Row, ActiveRange.TopLeft.Col + index))
+                       : byRows ? (ActiveRange.TopLeft.Row + index + 1).ToString() : ExcelRange.ColumnName(ActiveRange.TopLeft.Col + index);
+        public static bool CanOutlineGroup() => hasDocument;
+        public static bool CanOutlineUngroup() => false;
+        public static bool CanOutlineShowDetails() => false;
+        public static bool CanOutlineHideDetails() => false;
+        public static bool CanClearOutlines() => false;
+        public static bool IsOutlineDirectionDetermined() => ActiveRange.IsEntireRow || ActiveRange.IsEntireColumn;
+        public static void ModifyOutlineGroup(bool group) { }
+        public static void ModifyOutlineGroup(bool rows, bool group) { }
+        public static void OutlineShowHideDetail(bool show) { }
+        public static void OutlineButtonTapped(bool rows, int index) { }
+        public static void OutlineHeaderTapped(bool rows, int level) { }
+        public static void ClearOutlines() { }
+        public static bool CanEnableSubtotals() => false;
+        public static bool SubtotalPrepareSelection() => false;
+        public static SubtotalUIData GetSubtotalUIData() => new SubtotalUIData();
+        public static void InsertSubtotals(SubtotalUIData data) { }
+        public static bool DoTextToColumns(QuickTextToColumnsOptions options) => false;
+
+        // ---- find and replace ----
+        public static bool CanFind() => hasDocument;
+        public static bool CanReplace() => hasDocument && Act.Protection == null;
+        static bool Matches(string v, FindReplaceCommandOptions o) => o.IsEntireCells
+            ? string.Equals(v, o.SearchText, o.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase)
+            : v.IndexOf(o.SearchText ?? "", o.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) >= 0;
+        public static void Find(FindReplaceCommandOptions o)
+        {
+            var cells = Act.Cells.Where(kv => Matches(kv.Value, o)).Select(kv => kv.Key).OrderBy(k => k.Item1).ThenBy(k => k.Item2).ToList();
+            if (!o.IsForward) cells.Reverse();
+            var start = (o.StartRow, o.StartCol);
+            var hit = cells.FirstOrDefault(k => o.IsForward ? k.CompareTo(start) > 0 : k.CompareTo(start) < 0);
+            if (!cells.Contains(hit)) { if (cells.Count == 0) return; hit = cells[0]; }
+            ActiveRange = new ExcelRange(new CellAddress(hit.Item1, hit.Item2));
+            baseView?.makeSelectionVisible();
+        }
+        public static void Replace(FindReplaceCommandOptions o)
+        {
+            var c = ActiveRange.ActiveCell;
+            if (Act.Cells.TryGetValue((c.Row, c.Col), out var v) && Matches(v, o)) ReplaceIn(c.Row, c.Col, v, o);
+            Find(o);
+        }
+        public static void ReplaceAll(FindReplaceCommandOptions o)
+        {
+            var hits = Act.Cells.Where(kv => Matches(kv.Value, o)).ToList();
+            foreach (var kv in hits) ReplaceIn(kv.Key.Item1, kv.Key.Item2, kv.Value, o);
+            viewer?.cellsReplaced(hits.Count);
+        }
+        static void ReplaceIn(int row, int col, string v, FindReplaceCommandOptions o) =>
+            SetCellText(new CellAddress(row, col), o.IsEntireCells ? o.ReplaceText : Regex.Replace(v, Regex.Escape(o.SearchText), (o.ReplaceText ?? "").Replace("$", "$$"), o.IsCaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase));
+        public static bool FindAndSelect(uint index) => false;
+
+        // ---- tables ----
+        public static bool CanInsertTable() => hasDocument;
+        public static void InsertTable(string range, bool hasHeaders) { }
+        public static StTableProperties GetTablePropsAndIndex() => new StTableProperties();
+        public static bool CanSetRangeToTable(int index, string range) => false;
+        public static void EditTable(StTableProperties props) { }
+        public static void deleteTable(int index) { }
+
+        // ---- pivot tables (none exist) ----
+        public static bool CanInsertPivotTable() => hasDocument;
+        public static bool CanInsertPivotOnRange(string range) => new ExcelRange().IsValidAddress(range);
+        public static bool IsValidPivotDataRange(string range) => new ExcelRange().IsValidAddress(range);
+        public static bool IsValidPivotDestRange(string range) => new ExcelRange().IsValidAddress(range);
+        public static bool IsValidPivotTableName(string name) => ValidName(name);
+        public static bool ExpandSelectionForInsertPivotTable() => false;
+        public static void InsertPivotTable(CreatePivotTableParams p, AsyncTaskCallback cb) { Run(cb, false); }
+        public static bool IsPivotTableSelected() => false;
+        public static int GetSelectedPivotTableIdx() => -1;
+        public static bool CanDeleteSelectedPivotTable() => false;
+        public static void DeleteSelectedPivotTable() { }
+        public static PivotTableCellData GetActiveCellPivotFieldInfo() => new PivotTableCellData();
+        public static PivotBuildUIData GetSelectedPivotBuildData() => null;
+        public static void SetSelectedPivotBuildData(PivotBuildUIData data, AsyncTaskCallback cb) => Run(cb, false);
+        public static PivotTableUIData GetSelectedPivotTableData() => new PivotTableUIData();
+        public static void SetSelectedPivotTableData(PivotTableUIData data) { }
+        public static PivotStyleUIData GetSelectedPivotStyleData() => new PivotStyleUIData();
+        public static void SetSelectedPivotStyleData(PivotStyleUIData data) { }
+        public static PivotGrandTotalsUIData GetSelectedPivotTableGrandTotalData() => new PivotGrandTotalsUIData();
+        public static void SetSelectedPivotGrandTotalData(PivotGrandTotalsUIData data, AsyncTaskCallback cb) => Run(cb, false);
+        public static PivotSubtotalsUIData GetSelectedPivotTableSubtotalData() => new PivotSubtotalsUIData();
+        public static void SetSelectedPivotSubtotalData(PivotSubtotalsUIData data, AsyncTaskCallback cb) => Run(cb, false);
+        public static PivotFieldFilterData GetPivotFilterData(CellAddress cell) => new PivotFieldFilterData();
+        public static PivotFieldFilterData GetPivotFilterData(int tableId, int fieldIndex) => new PivotFieldFilterData { TableId = tableId, FieldId = fieldIndex };
+        public static void SetPivotFilterData(PivotFieldFilterData data, AsyncTaskCallback cb) => Run(cb, false);
+        public static void ClearPivotFieldFilter(int tableId, int fieldId, AsyncTaskCallback cb) => Run(cb, false);
+        public static PivotPageFilterData PivotPageFilterItems(CellAddress cell) => new PivotPageFilterData();
+        public static void SetPivotPageFilter(PivotPageFilterData data, AsyncTaskCallback cb) => Run(cb, false);
+        public static bool CanSetPivotDateGrouping(int table, int field) => false;
+        public static PivotDateGroupOptions GetPivotDateGroupOptions(int table, int field) => new PivotDateGroupOptions();
+        public static void SetPivotDateGroupOptions(int table, PivotDateGroupOptions options, AsyncTaskCallback cb) => Run(cb, false);
+        public static bool CanUngroupSelectedPivotField() => false;
+        public static void UngroupSelectedPivotField(AsyncTaskCallback cb) => Run(cb, false);
+        public static bool CanRefreshSelectedPivotDataSource() => false;
+        public static void RefreshSelectedPivotDataSource(AsyncTaskCallback cb) => Run(cb, false);
+        public static bool CanRefreshAllPivotDataSources() => false;
+        public static void RefreshAllPivotDataSources(AsyncTaskCallback cb) => Run(cb, false);
+        public static void TogglePivotExpansion(AsyncTaskCallback cb) => Run(cb, false);
+        public static bool CanRefreshExternalLinks() => false;
+        public static void RefreshExternalLinks(AsyncTaskCallback cb) => Run(cb, false);
+
+        // ---- charts, images and shapes (none exist) ----
+        public static bool CanInsertChart() => hasDocument;
+        public static void InsertChart(ChartType type, bool newSheet, bool defaultChart) { }
+        public static bool InsertChart(InsertType type, bool newSheet) => false;
+        public static string GetChartDataRange() => "";
+        public static void SetChartDataRange(string range) { }
+        public static List<string> GetChartDataRanges() => new List<string> { "", "", "" };
+        public static void SetChartDataRanges(string labels, string series, string data) { }
+        public static bool GetChartSeriesOrientaion() => true;
+        public static void SetChartSeriesOrientaion(bool inColumns) { }
+        public static string ResolveChartFormula(string formula) => formula;
+        public static bool IsValidChartDataRange(string s) => new ExcelRange().IsValidAddress(s);
+        public static bool IsValidSeriesRange(string s) => new ExcelRange().IsValidAddress(s);
+        public static bool IsValidChartHorizontalLabels(string s) => string.IsNullOrEmpty(s) || new ExcelRange().IsValidAddress(s);
+        public static bool IsValidChartTitle(string s) => true;
+        public static bool CanInsertImage() => hasDocument;
+        public static bool InsertImage(string path) => false;
+        public static bool InsertImageAtCell(CellAddress cell, string path) => false;
+        public static bool InsertFilesAtCell(CellAddress cell, List<string> files, bool horizontal) => false;
+        public static void InsertPictures(List<ImageInfo> images) { }
+        public static List<string> GetSupportedImageMimeTypes() => new List<string>();
+        public static bool CanReplaceSelectedImage() => false;
+        public static void ReplaceSelectedImage(string path, string mime) { }
+        public static bool CanSaveSelectedImage() => false;
+        public static bool CanSaveSelectedAsImage() => false;
+        public static void SaveSelectedImage(string path) { }
+        public static bool GetSelectedImageInfo(OriginalImageInfo info) => false;
+        public static BitmapSource SelectedDrawingImage(double dpiX, double dpiY, bool scaled) => null;
+        public static Rect SelectedDrawingBoundingBox(bool screen) => Rect.Empty;
+        public static int SelectedDrawingType() => -1;
+        public static int getSelectedDrawingIndex() => -1;
+        public static void SelectObject(int index) { }
+        public static void DeselectObject() { }
+        public static void DeleteSelectedDrawing() { }
+        public static void LockSelectedObject(bool locked) { }
+        public static void SetObjectRotation(int index, int angle) { }
+        public static bool CanInsertShape() => hasDocument;
+        public static bool InsertShapeBegin(System.Windows.Point p, int type, int head, int tail) => false;
+        public static void InsertShapeResize(System.Windows.Point p, bool keepRatio) { }
+        public static void InsertShapeEnd() { }
+        public static void InsertShapeCancel() { }
+        public static void InsertAutoShape(System.Windows.Point p, int type, int head, int tail) { }
+        public static IntPtr getSheetsShapesEditor() => IntPtr.Zero;
+        public static IntPtr getAutoShapesBuilder() => IntPtr.Zero;
+        public static bool canUndoTextEditShape() => false;
+        public static bool canRedoTextEditShape() => false;
+        public static void undoTextEditShape() { }
+        public static void redoTextEditShape() { }
+        public static void pastePlainTextInShape(string text) { }
+        public static List<string> getThemeColorNames() => new List<string>();
+        public static int getThemeColorRGB(string name) => 0;
+        public static List<int> getColorShadesRGB(string name) => new List<int>();
+
+        // ---- page setup and printing (nothing is laid out, so there are no pages) ----
+        public static PageSetupUIOptions GetActivePageSetup() => Act.PageSetup.Clone();
+        public static bool CanSetActivePageSetup() => hasDocument;
+        public static void SetActivePageSetup(PageSetupUIOptions o) => Act.PageSetup = o.Clone();
+        public static PageSetupUIOptions GetPageSetup(ulong page) => GetActivePageSetup();
+        public static void SetPageSetup(ulong page, PageSetupUIOptions o) => SetActivePageSetup(o);
+        public static void SetPreviewOptions(PageSetupUIOptions o) { }
+        public static void BeginPrintPreviewSession() { }
+        public static void EndPrintPreviewSession() { }
+        public static uint GetNumberOfPages() => 0;
+        public static bool CanApplyPrintScale(ulong page) => true;
+        public static bool CanActiveSheetPrintScale() => true;
+        public static HeaderFooterUISection ConvertHFtoUI(string hf) => new HeaderFooterUISection { Center = hf };
+        public static string GenerateTitleForHFPreset(HeaderFooterUISection s) => string.Join(", ", new[] { s.Left, s.Center, s.Right }.Where(x => !string.IsNullOrEmpty(x)));
+        public static SetPrintAreaResult CanSetPrintArea() => ActiveRange.RowsCount * ActiveRange.ColumnsCount == 1 ? SetPrintAreaResult.InfoSingleCell : SetPrintAreaResult.OK;
+        public static void SetPrintArea() { }
+        public static void AddToPrintArea() { }
+        public static void ClearPrintArea() { }
+        public static void AddManualPageBreak() { }
+        public static void RemoveManualPageBreak() { }
+        public static void ClearAllManualPageBreaks() { }
+        public static void MovePageBreak(bool vertical, CellAddress cell, int rowCol) { }
+        public static bool PageBreaksVisible() => Act.PageBreaks;
+        public static void ShowPageBreaks(bool show) => Act.PageBreaks = show;
+
+        // ---- clipboard ----
+        public static bool isActiveCopy(ClipboardCopyType t) => activeCopies.Contains(t);
+        public static void setActiveCopy(ClipboardCopyType t, bool on) { if (on) activeCopies.Add(t); else activeCopies.Remove(t); }
+        public static void setCopyCutRange(bool cut) => copyCut = true;
+        public static bool hasCopyCutRange(bool any) => copyCut;
+        public static SelectionPosAndVisibility getCopyCutRect() => new SelectionPosAndVisibility();
+        public static List<string> getCopyFormats() => new List<string>();
+        public static string getCopyCutData(string format, bool cut, int dpi, bool skipLarge) => null;
+        public static bool CalcPasteRegion(bool a, bool b, bool c) => false;
+    }
+}

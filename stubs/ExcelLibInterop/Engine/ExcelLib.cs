@@ -1,0 +1,438 @@
+// Stand-in for the spreadsheet engine interop (ExcelLibInterop): one in-memory workbook. New/Open give one empty sheet;
+// values, formats, names and sheet settings that are set are read back. No file format is read or written (Save writes
+// nothing), no formula is evaluated, nothing is drawn; asynchronous calls complete at once through their callback.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using ExcelAppCommon.Graphics;
+
+namespace ExcelLibInterop
+{
+    public class RefInfo
+    {
+        public bool IsActive { get; set; }
+        public Color Color { get; set; }
+        public Rect BoundingBox { get; set; }
+        public int TextPos { get; set; }
+        public int TextLen { get; set; }
+    }
+
+    public static partial class ExcelLib
+    {
+        internal class Sheet
+        {
+            public string Name;
+            public bool Hidden, Rtl, Frozen, PageBreaks;
+            public bool Gridlines = true, Headings = true;
+            public uint TabColor;
+            public SheetProtection Protection;
+            public ESheetViewMode ViewMode;
+            public ExcelRange Selection = new ExcelRange(0, 0, 0, 0);
+            public PageSetupUIOptions PageSetup = new PageSetupUIOptions();
+            public DataValidationUIOptions Validation;
+            public readonly Dictionary<(int, int), string> Cells = new();
+            public readonly List<(ExcelRange Range, Format Format)> Formats = new();
+            public readonly Dictionary<(int, int), (string Author, string Text)> Comments = new();
+            public readonly Dictionary<(int, int), HyperlinkProperties> Links = new();
+        }
+
+        // Event codes of the document events the front end listens to.
+        const int EvtDocLoaded = 2, EvtActiveSheet = 3, EvtSheetInserted = 7, EvtSheetDeleted = 8, EvtSheetRenamed = 10,
+            EvtCellsNeedsRedraw = 19, EvtRtlViewChanged = 32, EvtSheetVisibilityChanged = 33;
+
+        static readonly List<Sheet> sheets = new();
+        static readonly List<NameData> names = new();
+        static readonly Dictionary<nuint, ConditionalFormatData> rules = new();
+        static readonly List<LogWriter> logs = new();
+        static readonly HashSet<ClipboardCopyType> activeCopies = new();
+        static int active;
+        static nuint nextRule = 1;
+        static bool modified, hasDocument, copyCut;
+        static string docId = Guid.NewGuid().ToString();
+        static EventsSubscriber subscriber;
+        static Viewer viewer;
+
+        public static BaseView baseView { get; set; }
+        public static int TabRatio { get; set; } = 600;
+
+        static ExcelLib() => Reset();
+        static Sheet Act => sheets[active];
+        internal static string ActiveSheetName => Act.Name;
+        static void Post(int evt, int code = 0) => subscriber?.OnEvent(evt, new DocEventData { errCode = code }, docId);
+        static void Log(string s) { foreach (var w in logs) w.WriteLog(s); }
+        static void Modified() { modified = true; Post(EvtCellsNeedsRedraw); }
+        static bool Run(AsyncTaskCallback cb, bool ok = true)
+        {
+            if (cb == null) return ok;
+            ok &= cb.Start();
+            cb.End(ok);
+            return ok;
+        }
+
+        // ---- lifetime and document ----
+        public static void Initialize(ResourceProviderBase resources, bool useLocalizedFunctions) => Reset();
+        public static void Shutdown() { subscriber?.Release(); subscriber = null; viewer = null; }
+        public static void SetCrashlytics(ICrashlytics crashlytics) { }
+        public static void SetClipboardConverter(EClipboardFormat format, HTMLClipboardConverter converter) { }
+        public static void SetScreenDPI(double dpi) { }
+        public static void Register(EventsSubscriber s) => subscriber = s;
+        public static void SetViewer(Viewer v) => viewer = v;
+        public static void SetMode(bool isPremium) { }
+        public static void SetViewerModeOnly(bool viewOnly) { }
+        public static void setCurrentUser(string name) { }
+        public static void AddLog(LogWriter w) => logs.Add(w);
+        public static void RemoveLog(LogWriter w) => logs.Remove(w);
+        public static string GetDocId() => docId;
+        public static bool HasDocument => hasDocument;
+        public static bool IsModified() => modified;
+        public static void ClearModified() => modified = false;
+        public static void DataCheckPoint() { }
+        public static string GetMacroFile() => null;
+        public static void StartMacroRecording(string file) { }
+        public static void StopMacroRecording() { }
+        public static JsonExecutor GetJsonExecutor() => new JsonExecutor();
+        public static string GetFileStatsAsJson() => "{\"sheets\":" + sheets.Count + ",\"cells\":" + sheets.Sum(s => s.Cells.Count) + "}";
+
+        static void Reset()
+        {
+            sheets.Clear();
+            names.Clear();
+            rules.Clear();
+            sheets.Add(new Sheet { Name = "Sheet1" });
+            active = 0;
+            modified = false;
+        }
+
+        static void Load(string path, bool isNew)
+        {
+            Reset();
+            hasDocument = true;
+            docId = Guid.NewGuid().ToString();
+            viewer?.setPropsForLoadedFile(path, Path.GetFileName(path ?? ""), 0, isNew, 0);
+            Log((isNew ? "New " : "Open ") + path);
+            Post(EvtDocLoaded);
+        }
+
+        public static void New(string path, string tempDir, bool async, bool rtl)
+        {
+            Load(path, true);
+            Act.Rtl = rtl;
+        }
+        public static bool Open(string path, string tempDir, bool async, AsyncTaskCallback cb, TextImportOptions textOptions)
+        {
+            bool ok = File.Exists(path);
+            if (ok) Load(path, false);
+            return Run(cb, ok);
+        }
+        public static bool RecoverFile(string path, string tempDir, bool async, AsyncTaskCallback cb) => Open(path, tempDir, async, cb, null);
+        public static bool Save(AsyncTaskCallback cb, string path, string type, TextExportOptions textOptions)
+        {
+            viewer?.setPropsForSaveFile(path, 0);
+            modified = false;
+            Log("Save " + path);
+            return Run(cb);
+        }
+        public static void Close(bool save, AsyncTaskCallback cb)
+        {
+            hasDocument = false;
+            Run(cb);
+        }
+        public static EFileFormats RecognizeFormat(string path) => Path.GetExtension(path ?? "").ToLowerInvariant() switch
+        {
+            ".csv" => EFileFormats.CSV_OOC,
+            ".txt" or ".prn" => EFileFormats.TXT_OOC,
+            ".tab" or ".tsv" => EFileFormats.TAB_OOC,
+            _ => EFileFormats.Native,
+        };
+        public static EFileFormats GetFileFormat(string path, bool checkContent) => RecognizeFormat(path);
+        public static TextImportOptions RecognizeFile(string path) => new TextImportOptions { SplitByCommas = RecognizeFormat(path) == EFileFormats.CSV_OOC };
+        public static bool SupportsEncoding(string name) => true;
+        public static void GetPreviewData(string path, int start, int count, TextImportOptions options) => options.DelimitedPreview = new List<List<string>>();
+        public static void GetPreviewData(int start, int count, TextExportOptions options) => options.ExportPreview = new List<string>();
+        public static void DoImport(string path, TextImportOptions options, AsyncTaskCallback cb) => Run(cb, false);
+        public static bool CanImportText() => hasDocument;
+        public static bool ImportText(CellAddress cell, string text) => false;
+        public static void ExportToXPSFile(string path, PageSetupUIOptions options, AsyncTaskCallback cb) => Run(cb, false);
+        public static void DeliverEvent(int eventType, DocEventData data, AsyncTaskCallback cb) => Run(cb);
+        public static void FinishAsyncCommand(int result) { }
+        public static void CancelAsyncOperation() { }
+        public static void SetOperationCancelled() { }
+        public static void Recalculate(AsyncTaskCallback cb) => Run(cb);
+        public static bool CanRecalculate() => hasDocument;
+        public static void Undo() { }
+
+        // ---- sheets ----
+        public static List<string> SheetNames => sheets.Select(s => s.Name).ToList();
+        public static int ActiveSheet => active;
+        public static SheetInfoNet GetSheetInfo(int i) => new SheetInfoNet { IsHidden = sheets[i].Hidden, IsProtected = sheets[i].Protection != null };
+        public static Color GetSheetTabColor(int i) => Color.FromArgb((byte)(sheets[i].TabColor >> 24), (byte)(sheets[i].TabColor >> 16), (byte)(sheets[i].TabColor >> 8), (byte)sheets[i].TabColor);
+        public static void SetActiveSheetTabColor(Color c) { Act.TabColor = (uint)(c.A << 24 | c.R << 16 | c.G << 8 | c.B); viewer?.activeSheetTabColorChanged(); }
+        public static int GetSheetIndexInDocument(int visualIndex) => Visible().ElementAtOrDefault(visualIndex);
+        public static int GetVisualIndexForSheet(int index) => Visible().IndexOf(index);
+        static List<int> Visible() => Enumerable.Range(0, sheets.Count).Where(i => !sheets[i].Hidden).ToList();
+        public static void ChangeActiveSheet(int i)
+        {
+            if (i < 0 || i >= sheets.Count || i == active) return;
+            active = i;
+            Post(EvtActiveSheet);
+        }
+        public static bool CanPerformSheetAction(bool select, int index) => index >= 0 && index < sheets.Count;
+        public static bool CanInsertSheet() => hasDocument;
+        public static void InsertSheet(bool rtl)
+        {
+            int n = 1;
+            while (sheets.Any(s => s.Name == "Sheet" + n)) n++;
+            sheets.Insert(active + 1, new Sheet { Name = "Sheet" + n, Rtl = rtl });
+            active++;
+            modified = true;
+            Post(EvtSheetInserted, active);
+            Post(EvtActiveSheet);
+        }
+        public static bool CanDuplicateSheet() => hasDocument;
+        public static void DuplicateSheet(int i)
+        {
+            var src = sheets[i];
+            var copy = new Sheet { Name = src.Name + " (2)", Rtl = src.Rtl, TabColor = src.TabColor, Gridlines = src.Gridlines, Headings = src.Headings, PageSetup = src.PageSetup.Clone() };
+            foreach (var kv in src.Cells) copy.Cells[kv.Key] = kv.Value;
+            copy.Formats.AddRange(src.Formats);
+            sheets.Insert(i + 1, copy);
+            modified = true;
+            Post(EvtSheetInserted, i + 1);
+        }
+        public static bool CanDeleteActiveSheet() => Visible().Count > 1;
+        public static void DeleteActiveSheet()
+        {
+            if (!CanDeleteActiveSheet()) return;
+            int i = active;
+            sheets.RemoveAt(i);
+            active = Math.Min(i, sheets.Count - 1);
+            modified = true;
+            Post(EvtSheetDeleted, i);
+            Post(EvtActiveSheet);
+        }
+        public static bool CanRenameSheet() => hasDocument && Act.Protection == null;
+        public static bool RenameActiveSheet(string name)
+        {
+            if (string.IsNullOrWhiteSpace(name) || sheets.Any(s => s != Act && string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase))) return false;
+            Act.Name = name;
+            modified = true;
+            Post(EvtSheetRenamed, active);
+            return true;
+        }
+        public static bool CanHideSheet() => Visible().Count > 1;
+        public static void HideSheet(int i)
+        {
+            if (Visible().Count < 2) return;
+            sheets[i].Hidden = true;
+            if (i == active) ChangeActiveSheet(Visible()[0]);
+            Post(EvtSheetVisibilityChanged);
+        }
+        public static bool CanUnHideSheets() => sheets.Any(s => s.Hidden);
+        public static void UnHideSheets(List<int> list)
+        {
+            foreach (var i in list) sheets[i].Hidden = false;
+            Post(EvtSheetVisibilityChanged);
+        }
+        public static void MoveSheets(int position, List<string> sheetNames)
+        {
+            var moved = sheets.Where(s => sheetNames.Contains(s.Name)).ToList();
+            var act = Act;
+            int before = sheets.Take(Math.Min(position, sheets.Count)).Count(s => moved.Contains(s));
+            sheets.RemoveAll(moved.Contains);
+            sheets.InsertRange(Math.Clamp(position - before, 0, sheets.Count), moved);
+            active = sheets.IndexOf(act);
+            Post(EvtSheetVisibilityChanged);
+        }
+        public static bool IsActiveSheetRtl => Act.Rtl;
+        public static bool CanSetActiveSheetRtl() => hasDocument;
+        public static void SetActiveSheetRtl(bool rtl) { Act.Rtl = rtl; Post(EvtRtlViewChanged); }
+        public static bool IsChartSheetActive() => false;
+        public static ESheetViewMode GetActiveSheetViewMode() => Act.ViewMode;
+        public static bool CanSetActiveSheetViewMode() => hasDocument;
+        public static void SetActiveSheetViewMode(ESheetViewMode mode) => Act.ViewMode = mode;
+        public static uint GetActiveSheetZoomScale() => (uint)Math.Round((baseView?.Zoom ?? 1) * 100);
+        public static bool AreGridlinesVisible => Act.Gridlines;
+        public static bool AreHeadingsVisible => Act.Headings;
+        public static bool IsFrozen => Act.Frozen;
+        public static bool CanToggleGridlinesVisiblity() => hasDocument;
+        public static bool CanToggleHeadingsVisiblity() => hasDocument;
+        public static bool CanToggleFreeze() => hasDocument;
+        public static void ToggleGridlinesVisiblity() => Act.Gridlines = !Act.Gridlines;
+        public static void ToggleHeadingsVisiblity() { Act.Headings = !Act.Headings; viewer?.showHeaders(Act.Headings); }
+        public static void ToggleFreeze() => Act.Frozen = !Act.Frozen;
+        public static System.Windows.Size GetHeadingsSize() => Act.Headings ? new System.Windows.Size(40, 20) : new System.Windows.Size(0, 0);
+        public static System.Windows.Point GetScrollSizes() => new System.Windows.Point((ExcelRange.MaxCol + 1) * 64.0, (ExcelRange.MaxRow + 1) * 20.0);
+        public static void FixScrollPosition() => baseView?.makeSelectionVisible();
+
+        // ---- protection ----
+        public static bool IsActiveSheetProtected() => Act.Protection != null;
+        public static SheetProtection SheetProtectionOptions() => Act.Protection ?? new SheetProtection();
+        public static bool CanProtectSheet() => hasDocument && Act.Protection == null;
+        public static bool CanUnProtectSheet() => Act.Protection != null;
+        public static void ProtectSheet(SheetProtection p) { Act.Protection = p; viewer?.activeSheetProtectionChanged(); }
+        public static bool UnProtectSheet(string password)
+        {
+            if (Act.Protection == null || (Act.Protection.Password ?? "") != (password ?? "")) return false;
+            Act.Protection = null;
+            viewer?.activeSheetProtectionChanged();
+            return true;
+        }
+        public static bool ProtectionForbidsSetActiveCellText() => Act.Protection?.Contents == true;
+        public static bool PivotTableForbidsSetActiveCellText() => false;
+
+        // ---- selection ----
+        public static ExcelRange ActiveRange
+        {
+            get => Act.Selection;
+            set
+            {
+                var l = baseView?.Listener;
+                l?.selectionWillChange();
+                Act.Selection = new ExcelRange(value.TopLeft.Row, value.TopLeft.Col, value.BottomRight.Row, value.BottomRight.Col) { ActiveCell = value.ActiveCell.Copy() };
+                l?.selectionDidChange(false);
+            }
+        }
+        public static ExcelSelection CurrentSelection => new ExcelSelection { Range = ActiveRange };
+        public static bool IsSelectionEmpty() => !Act.Cells.Keys.Any(k => ActiveRange.Contains(k.Item1, k.Item2));
+        public static bool CanSelectAll() => hasDocument;
+        public static bool CanGotoCell() => hasDocument;
+        public static bool Goto(string reference)
+        {
+            var name = names.FirstOrDefault(n => string.Equals(n.Name, reference, StringComparison.OrdinalIgnoreCase));
+            var r = new ExcelRange();
+            if (!r.IsValidAddress(name?.Range ?? reference)) return false;
+            r = new ExcelRange(name?.Range ?? reference);
+            int i = r.Sheet == null ? active : sheets.FindIndex(s => s.Name == r.Sheet);
+            if (i < 0) return false;
+            ChangeActiveSheet(i);
+            ActiveRange = r;
+            baseView?.makeSelectionVisible();
+            return true;
+        }
+        public static ExcelRangeData CellAddressData(string address) => ExcelRange.Data(address);
+        public static void DropSelection(CellAddress where, KeyboardFlags flags) { }
+        public static bool StartAutoFill() => false;
+        public static void AutoFill(FillOptions options) { }
+        public static void StopAutoFill() { }
+        public static bool CanResizeRowColumn() => false;
+        public static void ResizeRow(int row, double height) { }
+        public static void ResizeColumn(int col, double width) { }
+
+        // ---- cells ----
+        public static string FormulaText => Act.Cells.TryGetValue((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col), out var t) ? t : "";
+        public static string FormulaTextForEditing => FormulaText;
+        public static string GetCellFormulaValue(CellAddress c) => Act.Cells.TryGetValue((c.Row, c.Col), out var t) ? t : "";
+        public static string GetCellTextDisplayValue(CellAddress c) => GetCellFormulaValue(c);
+        public static List<FontRun> GetActiveCellTextFormatting() => new List<FontRun>();
+        public static bool CanEditCell() => hasDocument && !ProtectionForbidsSetActiveCellText();
+        public static void SetCellText(CellAddress c, string text) => SetCellText(c, text, null);
+        public static void SetCellText(CellAddress c, string text, List<FontRun> runs)
+        {
+            if (string.IsNullOrEmpty(text)) Act.Cells.Remove((c.Row, c.Col));
+            else Act.Cells[(c.Row, c.Col)] = text;
+            Modified();
+        }
+        public static void SetActiveCellText(string text) => SetCellText(ActiveRange.ActiveCell, text);
+        public static void SetRangeText(string text, List<FontRun> runs)
+        {
+            var r = ActiveRange;
+            for (int row = r.TopLeft.Row; row <= r.BottomRight.Row; row++)
+                for (int col = r.TopLeft.Col; col <= r.BottomRight.Col; col++)
+                    SetCellText(new CellAddress(row, col), text, runs);
+        }
+        public static void EnterArrayFormula(string text) => SetRangeText(text, null);
+        public static void AutoSum(string function) { }
+        public static bool CanInsertFunction() => hasDocument;
+        public static string autoComplete(string text, int row, int col) =>
+            string.IsNullOrEmpty(text) ? "" : Act.Cells.Where(kv => kv.Key.Item2 == col && kv.Key.Item1 != row && kv.Value.StartsWith(text, StringComparison.OrdinalIgnoreCase)).Select(kv => kv.Value).FirstOrDefault() ?? "";
+
+        // ---- formats: each applied format is kept with its range, a cell's format is all of them applied in order ----
+        static Format CellFormat(CellAddress c)
+        {
+            var f = new Format();
+            foreach (var (r, rf) in Act.Formats) if (r.Contains(c.Row, c.Col)) f.Apply(rf);
+            return f;
+        }
+        public static bool CanApplyCellFormat() => hasDocument && Act.Protection?.FormatCells != false;
+        public static bool ApplySelectionFormat(Format f)
+        {
+            var r = ActiveRange;
+            Act.Formats.Add((new ExcelRange(r.TopLeft.Row, r.TopLeft.Col, r.BottomRight.Row, r.BottomRight.Col), f.Clone()));
+            Modified();
+            return true;
+        }
+        public static bool ApplySelectionFormat(Format f, Border insideH, Border insideV) => ApplySelectionFormat(f);
+        public static bool GetSelectionFormat(out Format f)
+        {
+            f = CellFormat(ActiveRange.ActiveCell);
+            return true;
+        }
+        public static void GetSelectionAndMergeFormat(ref Format f) => GetSelectionFormat(out f);
+        public static void CollectBorders(ref Borders outside, ref Border insideH, ref Border insideV, ref bool hasInsideH, ref bool hasInsideV)
+        {
+            outside = CellFormat(ActiveRange.ActiveCell).Borders ?? new Borders();
+            hasInsideH = ActiveRange.RowsCount > 1;
+            hasInsideV = ActiveRange.ColumnsCount > 1;
+        }
+        public static bool ChangeDecimalPlacesOfSelection(int delta) => false;
+        public static string GetPreviewForNumberFormatAndActiveCell(NumberFormat f) =>
+            double.TryParse(FormulaText, out var v) ? NumberFormat.FormatNumber(v, f) : FormulaText;
+        public static bool CanApplyCellStyle() => hasDocument;
+        public static void ApplyCellStyle(BuiltInStyle style) { }
+        public static BuiltInStyle GetActiveCellPredefinedStyleId() => BuiltInStyle.BuiltInStyle_Normal;
+        public static bool IsInFormatPainterMode() => false;
+
+        // ---- previews (the stand-in draws nothing) ----
+        public static ImageSource GetPreviewForBuiltinCellStyle(System.Windows.Size size, BuiltInStyle style, double dpiX, double dpiY, bool rtl) => null;
+        public static ImageSource GetPreviewForConditionalFormat(System.Windows.Size size, ConditionalFormatData data, double dpiX, double dpiY, bool rtl) => null;
+        public static ImageSource GetPreviewForTableStyle(System.Windows.Size size, string style, double dpiX, double dpiY, StTableProperties props) => null;
+        public static ImageSource GetPreviewForPivotTableStyle(System.Windows.Size size, string style, double dpiX, double dpiY, PivotStyleUIData data, PivotGrandTotalsUIData totals) => null;
+        public static ImageSource GeneratePreviewForHFSection(int part, HeaderFooterUISection section, int width, int height, int dpiX, int dpiY) => null;
+        public static ImageSource GetPreviewOfPage(int page, double width, double height, System.Windows.Point topLeft, double scale, int dpiX, int dpiY) => null;
+
+        // ---- comments and hyperlinks ----
+        public static bool CanSetComment() => hasDocument;
+        public static void GetComment(out string text, out string author)
+        {
+            Act.Comments.TryGetValue((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col), out var c);
+            text = c.Text;
+            author = c.Author;
+        }
+        public static void GetComment(CellAddress cell, ref string author, ref string text)
+        {
+            if (Act.Comments.TryGetValue((cell.Row, cell.Col), out var c)) { author = c.Author; text = c.Text; }
+        }
+        public static void SetComment(CellAddress cell, string text, string author)
+        {
+            if (string.IsNullOrEmpty(text)) Act.Comments.Remove((cell.Row, cell.Col));
+            else Act.Comments[(cell.Row, cell.Col)] = (author, text);
+            Modified();
+        }
+        public static bool CanSetHyperlink() => hasDocument;
+        public static bool CanEditHyperlink() => Act.Links.ContainsKey((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col));
+        public static bool ContainsHyperlinks() => Act.Links.Keys.Any(k => ActiveRange.Contains(k.Item1, k.Item2));
+        public static bool GetHyperlink(out HyperlinkProperties hp) => GetHyperlink(ActiveRange.ActiveCell, out hp);
+        public static bool GetHyperlink(CellAddress cell, out HyperlinkProperties hp)
+        {
+            hp = Act.Links.TryGetValue((cell.Row, cell.Col), out var h) ? h.Clone() : null;
+            return hp != null;
+        }
+        public static void SetHyperlink(HyperlinkProperties hp)
+        {
+            var c = (ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col);
+            Act.Links[c] = hp.Clone();
+            if (!Act.Cells.ContainsKey(c) && !string.IsNullOrEmpty(hp.DisplayString)) Act.Cells[c] = hp.DisplayString;
+            Modified();
+        }
+        public static bool GetShapeHyperlink(int shapeId, out HyperlinkProperties hp)
+        {
+            hp = null;
+            return false;
+        }
+    }
+}

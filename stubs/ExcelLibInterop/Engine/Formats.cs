@@ -1,0 +1,237 @@
+// Stand-in for the spreadsheet engine interop (ExcelLibInterop): cell format data; an unset part is null and means "mixed or unchanged".
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Windows.Media;
+
+namespace ExcelLibInterop
+{
+    public class Format
+    {
+        public Font Font { get; set; }
+        public Alignment Alignment { get; set; }
+        public Borders Borders { get; set; }
+        public Pattern Pattern { get; set; }
+        public Protection Protection { get; set; }
+        public NumberFormat NumberFormat { get; set; }
+
+        public Format Clone() => new Format
+        {
+            Font = Font?.Clone(), Alignment = Alignment?.Clone(), Borders = Borders?.Clone(),
+            Pattern = Pattern?.Clone(), Protection = Protection?.Clone(), NumberFormat = NumberFormat?.Clone()
+        };
+
+        // Copies every set part of f over this format (the engine's "apply to selection").
+        internal void Apply(Format f)
+        {
+            if (f == null) return;
+            Font = Merge(Font, f.Font);
+            Alignment = Merge(Alignment, f.Alignment);
+            Pattern = Merge(Pattern, f.Pattern);
+            Protection = Merge(Protection, f.Protection);
+            if (f.NumberFormat != null) NumberFormat = f.NumberFormat.Clone();
+            if (f.Borders != null)
+            {
+                Borders ??= new Borders();
+                foreach (var p in typeof(Borders).GetProperties())
+                    if (p.GetValue(f.Borders) is Border b) p.SetValue(Borders, Merge((Border)p.GetValue(Borders), b));
+            }
+        }
+
+        internal static T Merge<T>(T dst, T src) where T : class, new()
+        {
+            if (src == null) return dst;
+            dst ??= new T();
+            foreach (var p in typeof(T).GetProperties())
+            {
+                var v = p.GetValue(src);
+                if (v != null) p.SetValue(dst, v);
+            }
+            return dst;
+        }
+    }
+
+    public class Font
+    {
+        public string Name { get; set; }
+        public double? Size { get; set; }
+        public bool? Bold { get; set; }
+        public bool? Italic { get; set; }
+        public bool? Underline { get; set; }
+        public bool? DoubleUnderline { get; set; }
+        public EFontUnderline? UnderlineKind { get; set; }
+        public bool? Strikethrough { get; set; }
+        public bool? Outline { get; set; }
+        public bool? Shadow { get; set; }
+        public EFontVertAlign? VerticalAlign { get; set; }
+        public Color? Color { get; set; }
+        public byte? ColorIndex { get; set; }
+        public byte? Charset { get; set; }
+        public int? Weight { get; set; }
+        public int? Scheme { get; set; }
+        public Font Clone() => (Font)MemberwiseClone();
+    }
+
+    public class Alignment
+    {
+        public EAlignHor? Horizontal { get; set; }
+        public EAlignVert? Vertical { get; set; }
+        public EAlignTextDir? Direction { get; set; }
+        public int? Angle { get; set; }
+        public uint? Indent { get; set; }
+        public bool? Wrap { get; set; }
+        public bool? ShrinkToFit { get; set; }
+        public bool? Justify { get; set; }
+        public bool? VerticalText { get; set; }
+        public bool? Merge { get; set; }
+        public Alignment Clone() => (Alignment)MemberwiseClone();
+    }
+
+    public class Border
+    {
+        public EBorderStyle? Style { get; set; }
+        public EBorderWeight? Weight { get; set; }
+        public Color? Color { get; set; }
+        public Border Clone() => (Border)MemberwiseClone();
+    }
+
+    public class Borders
+    {
+        public Border Left { get; set; }
+        public Border Top { get; set; }
+        public Border Right { get; set; }
+        public Border Bottom { get; set; }
+        public Border DiagonalLeft { get; set; }
+        public Border DiagonalRight { get; set; }
+        public Borders Clone() => new Borders
+        {
+            Left = Left?.Clone(), Top = Top?.Clone(), Right = Right?.Clone(), Bottom = Bottom?.Clone(),
+            DiagonalLeft = DiagonalLeft?.Clone(), DiagonalRight = DiagonalRight?.Clone()
+        };
+    }
+
+    public class Pattern
+    {
+        public EPatternType? Type { get; set; }
+        public Color? ForeColor { get; set; }
+        public Color? BackColor { get; set; }
+        public Pattern Clone() => (Pattern)MemberwiseClone();
+    }
+
+    public class Protection
+    {
+        public bool? Locked { get; set; }
+        public bool? FormulaHidden { get; set; }
+        public Protection Clone() => (Protection)MemberwiseClone();
+    }
+
+    public class NumberFormatUIData
+    {
+        public int? DecimalPlaces { get; set; }
+        public bool? HasThousandsSeparator { get; set; }
+        public bool? IsNegativeInRed { get; set; }
+        public bool? IsTime { get; set; }
+        public string CurrencyString { get; set; }
+        public int? Locale { get; set; }
+        internal NumberFormatUIData Clone() => (NumberFormatUIData)MemberwiseClone();
+    }
+
+    public class FormatTypeTraits
+    {
+        public bool supportsPrecision { get; set; }
+        public bool supports1000 { get; set; }
+        public bool supportsNegativeVariants { get; set; }
+        public bool supportsCurrencySymbol { get; set; }
+        public bool supportsLocales { get; set; }
+        public bool supportsVariations { get; set; }
+    }
+
+    public class NumberFormat
+    {
+        public EFormatTypes Type { get; set; }
+        public string Pattern { get; set; }
+        public NumberFormatUIData UIData { get; set; } = new NumberFormatUIData();
+
+        public NumberFormat Clone()
+        {
+            var n = (NumberFormat)MemberwiseClone();
+            n.UIData = UIData?.Clone();
+            return n;
+        }
+
+        static string Digits(int dec) => dec > 0 ? "." + new string('0', dec) : "";
+        static NumberFormat Make(EFormatTypes t, string p, int? dec = null) => new NumberFormat { Type = t, Pattern = p, UIData = { DecimalPlaces = dec } };
+        static string Symbol(int lcid) { try { return new CultureInfo(lcid).NumberFormat.CurrencySymbol; } catch (CultureNotFoundException) { return CultureInfo.CurrentCulture.NumberFormat.CurrencySymbol; } }
+        static NumberFormat Money(EFormatTypes t, string sym, int lcid, int dec, int neg)
+        {
+            var f = Make(t, "\"" + sym + "\"#,##0" + Digits(dec), dec);
+            f.UIData.CurrencyString = sym;
+            f.UIData.Locale = lcid;
+            f.UIData.IsNegativeInRed = (neg & 1) == 1;
+            if (f.UIData.IsNegativeInRed == true) f.Pattern += ";[Red]" + f.Pattern;
+            return f;
+        }
+
+        public static NumberFormat General() => Make(EFormatTypes.FMT_GENERAL, "General");
+        public static NumberFormat Text() => Make(EFormatTypes.FMT_TEXT, "@");
+        public static NumberFormat Number(int dec, bool thousands, int neg)
+        {
+            var f = Make(EFormatTypes.FMT_NUMBER, (thousands ? "#,##0" : "0") + Digits(dec), dec);
+            f.UIData.HasThousandsSeparator = thousands;
+            f.UIData.IsNegativeInRed = (neg & 1) == 1;
+            return f;
+        }
+        public static NumberFormat Currency(int lcid, int dec, int neg) => Money(EFormatTypes.FMT_CURRENCY, Symbol(lcid), lcid, dec, neg);
+        public static NumberFormat Currency(string symbol, int dec, int neg) => Money(EFormatTypes.FMT_CURRENCY, symbol, 0, dec, neg);
+        public static NumberFormat Accounting(int lcid, int dec) => Money(EFormatTypes.FMT_ACCOUNTING, Symbol(lcid), lcid, dec, 0);
+        public static NumberFormat Accounting(string symbol, int dec) => Money(EFormatTypes.FMT_ACCOUNTING, symbol, 0, dec, 0);
+        public static NumberFormat Date() => Date(null);
+        public static NumberFormat Date(string pattern) => Make(EFormatTypes.FMT_DATE, pattern ?? CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern);
+        public static NumberFormat Time() => Time(null);
+        public static NumberFormat Time(string pattern)
+        {
+            var f = Make(EFormatTypes.FMT_DATE, pattern ?? CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern);
+            f.UIData.IsTime = true;
+            return f;
+        }
+        public static NumberFormat Percentage(int dec) => Make(EFormatTypes.FMT_PERCENTAGE, "0" + Digits(dec) + "%", dec);
+        public static NumberFormat Scientific(int dec) => Make(EFormatTypes.FMT_SCIENTIFIC, "0" + Digits(dec) + "E+00", dec);
+        public static NumberFormat Fraction(string pattern) => Make(EFormatTypes.FMT_FRACTION, pattern);
+        public static NumberFormat Special(string pattern) => Make(EFormatTypes.FMT_SPECIAL, pattern);
+
+        public static FormatTypeTraits TypeTraits(EFormatTypes t) => new FormatTypeTraits
+        {
+            supportsPrecision = t is EFormatTypes.FMT_NUMBER or EFormatTypes.FMT_CURRENCY or EFormatTypes.FMT_ACCOUNTING or EFormatTypes.FMT_PERCENTAGE or EFormatTypes.FMT_SCIENTIFIC,
+            supports1000 = t == EFormatTypes.FMT_NUMBER,
+            supportsNegativeVariants = t is EFormatTypes.FMT_NUMBER or EFormatTypes.FMT_CURRENCY,
+            supportsCurrencySymbol = t is EFormatTypes.FMT_CURRENCY or EFormatTypes.FMT_ACCOUNTING,
+            supportsLocales = t is EFormatTypes.FMT_CURRENCY or EFormatTypes.FMT_ACCOUNTING or EFormatTypes.FMT_DATE,
+            supportsVariations = t is EFormatTypes.FMT_DATE or EFormatTypes.FMT_FRACTION or EFormatTypes.FMT_SPECIAL,
+        };
+
+        static CultureInfo Culture(int lcid) { try { return new CultureInfo(lcid); } catch (CultureNotFoundException) { return CultureInfo.CurrentCulture; } }
+        public static string[] PredefinedDateFormats(int lcid) => Culture(lcid).DateTimeFormat.GetAllDateTimePatterns('d');
+        public static string[] PredefinedTimeFormats(int lcid) => Culture(lcid).DateTimeFormat.GetAllDateTimePatterns('t');
+        public static string[] PredefinedFractionFormats() => Array.Empty<string>();
+        public static string[] PredefinedSpecialFormats(int lcid) => Array.Empty<string>();
+        public static string[] CustomFormats() => Array.Empty<string>();
+        public static List<int> SupportedLocales() => new List<int> { CultureInfo.CurrentCulture.LCID };
+
+        // Formats with .NET's own rules: no Excel format code is interpreted.
+        public static string FormatNumber(double value, NumberFormat f)
+        {
+            if (f?.Type == EFormatTypes.FMT_DATE) return DateTime.FromOADate(value).ToString(f.UIData.IsTime == true ? "t" : "d");
+            if (f == null || f.Type is EFormatTypes.FMT_GENERAL or EFormatTypes.FMT_TEXT || f.Pattern == null) return value.ToString(CultureInfo.CurrentCulture);
+            try { return value.ToString(f.Pattern.Split(';')[0].Replace("\"", ""), CultureInfo.CurrentCulture); }
+            catch (FormatException) { return value.ToString(CultureInfo.CurrentCulture); }
+        }
+        public static double DateValue(string s) => DateTime.TryParse(s, out var d) ? d.Date.ToOADate() : 0;
+        public static double TimeValue(string s) => DateTime.TryParse(s, out var d) ? d.TimeOfDay.TotalDays : 0;
+    }
+
+    public class FontRun
+    {
+        public int Pos { get; set; }
+        public Font Font { get; set; }
+    }
+}
