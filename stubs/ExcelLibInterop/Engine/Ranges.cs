@@ -50,9 +50,9 @@ namespace ExcelLibInterop
         internal const int MaxRow = 1048575, MaxCol = 16383;
         static readonly Regex A1 = new Regex(@"^(?:(?:'(?<s>(?:[^']|'')+)'|(?<s>[^!':]+))!)?(?<r1>\$?[A-Za-z]{1,3}\$?\d+|\$?[A-Za-z]{1,3}|\$?\d+)(?::(?<r2>\$?[A-Za-z]{1,3}\$?\d+|\$?[A-Za-z]{1,3}|\$?\d+))?$");
 
-        public string Sheet { get; set; }
+        internal string Sheet { get; set; }
         public CellAddress TopLeft { get; set; } = new CellAddress();
-        public CellAddress BottomRight { get; set; } = new CellAddress();
+        internal CellAddress BottomRight { get; set; } = new CellAddress();
         public CellAddress ActiveCell { get; set; } = new CellAddress();
 
         public ExcelRange() { }
