@@ -15,6 +15,8 @@ using Spreadsheet.Utils;
 using Execute = System.Windows.Input.ExecutedRoutedEventArgs;
 using CanExecute = System.Windows.Input.CanExecuteRoutedEventArgs;
 using System.Runtime.InteropServices;
+using Color = System.Windows.Media.Color;
+using Point = System.Windows.Point;
 
 namespace Spreadsheet.ViewModels
 {

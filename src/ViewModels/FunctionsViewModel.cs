@@ -1,4 +1,3 @@
-using DocumentLibrary;
 using MobiSystems;
 using OfficeSuite.Localization;
 using System;

@@ -12,6 +12,8 @@ using System.Windows.Media;
 using DocumentLibrary;
 using System.ComponentModel;
 using Spreadsheet.EventSources;
+using Color = System.Windows.Media.Color;
+using String = System.String;
 
 namespace Spreadsheet.ViewModels.SideBars
 {
