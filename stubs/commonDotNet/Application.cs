@@ -1,0 +1,309 @@
+// Stand-in for the host application framework (commonDotNet): application, windows, message boxes, account/app mode and utilities.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Threading;
+using MSAppNS.Banderols.UI;
+using MSAppNS.LockedFeatures;
+using MSAppNS.ViewModels;
+
+namespace MSAppNS
+{
+    public class MSApplication : Application
+    {
+        public static new MSApplication Current => Application.Current as MSApplication;
+        public static MSApplication CurrentMSApp => Current;
+        public static string ApplicationName { get; set; } = "Sheets";
+
+        public OfficeWindowViewModel WindowViewModel => MainWindow?.DataContext as OfficeWindowViewModel;
+        public FileDialogs.LastOpenedLocationStore LastOpenedPictureStore { get; } = new FileDialogs.LastOpenedLocationStore();
+        public LockedFeaturesDialogService LockedFeaturesDialogService => LockedFeaturesDialogService.Default;
+    }
+
+    public abstract class ViewModelBase : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+        protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+
+    public class MSWindow : Window
+    {
+        public OfficeWindowViewModel ViewModel => DataContext as OfficeWindowViewModel;
+    }
+
+    public class OfficeWindowBase : MSWindow { }
+
+    public class OfficeDocumentViewModel
+    {
+        public OfficeFile CurrentFile { get; set; } = new OfficeFile();
+        public string CurrentAuthor { get; set; } = Environment.UserName;
+    }
+
+    public class OfficeFile
+    {
+        public string FilePath { get; set; }
+        public string FileName { get; set; }
+    }
+
+    public enum MSMessageBoxButton { OK, OKCancel, YesNo, YesNoCancel }
+
+    public enum MSMessageBoxImage { None, Error, Question, Warning }
+
+    public enum MSMessageBoxResult { None, OK, Cancel, Yes, No }
+
+    public static class MSMessageBox
+    {
+        public static MSMessageBoxResult Show(string message, string caption = null, MSMessageBoxButton button = MSMessageBoxButton.OK,
+            MSMessageBoxImage image = MSMessageBoxImage.None, Window owner = null)
+            => Show(owner, message, caption, button, image);
+
+        public static MSMessageBoxResult Show(Window owner, string message, string caption, MSMessageBoxButton button, MSMessageBoxImage image)
+        {
+            caption ??= MSApplication.ApplicationName;
+            var b = button switch
+            {
+                MSMessageBoxButton.OKCancel => MessageBoxButton.OKCancel,
+                MSMessageBoxButton.YesNo => MessageBoxButton.YesNo,
+                MSMessageBoxButton.YesNoCancel => MessageBoxButton.YesNoCancel,
+                _ => MessageBoxButton.OK
+            };
+            var i = image switch
+            {
+                MSMessageBoxImage.Error => MessageBoxImage.Error,
+                MSMessageBoxImage.Question => MessageBoxImage.Question,
+                MSMessageBoxImage.Warning => MessageBoxImage.Warning,
+                _ => MessageBoxImage.None
+            };
+            var r = owner != null ? MessageBox.Show(owner, message, caption, b, i) : MessageBox.Show(message, caption, b, i);
+            return r switch
+            {
+                MessageBoxResult.OK => MSMessageBoxResult.OK,
+                MessageBoxResult.Cancel => MSMessageBoxResult.Cancel,
+                MessageBoxResult.Yes => MSMessageBoxResult.Yes,
+                MessageBoxResult.No => MSMessageBoxResult.No,
+                _ => MSMessageBoxResult.None
+            };
+        }
+    }
+
+    public static class AppConfiguration
+    {
+        public static MobiSystems.Wpf.Enums.AutomationMode AutomationMode { get; set; }
+        public static bool ShowDebugCommands { get; set; }
+        public static bool ShowTestButtons { get; set; }
+    }
+
+    public static class DpiAwareImageTools
+    {
+        /// <summary>Finds the image among the application resources by name; null when it is not there.</summary>
+        public static ImageSource LoadImage(string name, string extension) => Application.Current?.TryFindResource(name) as ImageSource;
+    }
+
+    public static class ResourceImageExtensions
+    {
+        public static ImageSource Image(ResourceDictionary resources, string key) => resources?[key] as ImageSource;
+    }
+
+    public static class MSDispatcher
+    {
+        public static Dispatcher Dispatcher => Application.Current?.Dispatcher ?? System.Windows.Threading.Dispatcher.CurrentDispatcher;
+    }
+}
+
+namespace MSAppNS.ViewModels
+{
+    public class OfficeWindowViewModel : INotifyPropertyChanged
+    {
+        OfficeDocumentViewModel document;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public BanderolsViewModel BanderolsViewModel { get; } = new BanderolsViewModel();
+
+        public OfficeDocumentViewModel Document
+        {
+            get => document;
+            set
+            {
+                document = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Document)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(HasDocument)));
+            }
+        }
+
+        public bool HasDocument => document != null;
+    }
+}
+
+namespace MSAppNS.Utils
+{
+    public static class UIHelper
+    {
+        public static int GetCurrentDPI()
+        {
+            var source = Application.Current?.MainWindow != null ? PresentationSource.FromVisual(Application.Current.MainWindow) : null;
+            return source?.CompositionTarget != null ? (int)Math.Round(96 * source.CompositionTarget.TransformToDevice.M11) : 96;
+        }
+    }
+
+    public static class UriUtils
+    {
+        public static void Open(string uri, bool checkScheme)
+        {
+            if (string.IsNullOrEmpty(uri))
+                return;
+            if (checkScheme && !(Uri.TryCreate(uri, UriKind.Absolute, out var u) && (u.Scheme == Uri.UriSchemeHttp || u.Scheme == Uri.UriSchemeHttps || u.Scheme == Uri.UriSchemeMailto)))
+                return;
+            Process.Start(new ProcessStartInfo(uri) { UseShellExecute = true });
+        }
+    }
+
+    public static class ShapeEditingExtensions
+    {
+        /// <summary>The stand-in engine draws nothing, so there is no picture to convert.</summary>
+        public static ImageSource ToImageSource(this DocumentLibrary.SkBitmapWrapper bitmap, Size? size = null) => null;
+    }
+}
+
+namespace MSAppNS.Utils.AttachedBehaviors
+{
+    public enum SortState { None, Unsorted, Sorted, Ascending, Descending }
+}
+
+namespace MSAppNS.Utils.Analytics
+{
+    public enum TriggeredBySource { Ribbon }
+
+    public interface IGA4Analytics
+    {
+        void TrackEvent(Enum eventName, Dictionary<Enum, object> properties);
+    }
+
+    /// <summary>No analytics service is reached; events are written to the trace.</summary>
+    public static class MSGA4Analytics
+    {
+        public static void TrackEvent(Enum eventName, Dictionary<Enum, object> properties)
+            => Trace.WriteLine($"analytics: {eventName} ({properties?.Count ?? 0} properties)");
+    }
+}
+
+namespace MSAppNS.AppMode
+{
+    public class ApplicationModeChangedEventArgs : EventArgs { }
+
+    public interface IApplicationMode : INotifyPropertyChanged
+    {
+        bool IsViewMode { get; }
+        bool IsPremium { get; }
+        event EventHandler<ApplicationModeChangedEventArgs> ModeChanged;
+    }
+
+    /// <summary>Not premium and not view-only unless a test sets it.</summary>
+    public class ApplicationMode : Prism.Mvvm.BindableBase, IApplicationMode
+    {
+        bool isViewMode, isPremium;
+
+        public event EventHandler<ApplicationModeChangedEventArgs> ModeChanged;
+
+        public bool IsViewMode
+        {
+            get => isViewMode;
+            set { isViewMode = value; ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
+        }
+
+        public bool IsPremium
+        {
+            get => isPremium;
+            set { isPremium = value; ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
+        }
+    }
+}
+
+namespace MSAppNS.MSConnect
+{
+    public class MSConnect
+    {
+        public static MSConnect Instance { get; } = new MSConnect();
+        public AppMode.ApplicationMode ApplicationMode { get; } = new AppMode.ApplicationMode();
+        public ConnectUser CurrentUser { get; set; }
+    }
+
+    public class ConnectUser : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+        public string Name { get; set; }
+    }
+}
+
+namespace MSAppNS.FileDialogs
+{
+    public class LastOpenedLocationStore
+    {
+        public string Directory { get; set; }
+    }
+
+    public class OpenFileSelector
+    {
+        readonly LastOpenedLocationStore store;
+
+        public OpenFileSelector(LastOpenedLocationStore store) => this.store = store;
+
+        public bool TryGetFileName(string filter, string title, out string fileName)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = filter, Title = title, InitialDirectory = store?.Directory };
+            fileName = dialog.ShowDialog() == true ? dialog.FileName : null;
+            if (fileName != null && store != null)
+                store.Directory = System.IO.Path.GetDirectoryName(fileName);
+            return fileName != null;
+        }
+    }
+}
+
+namespace OnlineImageSearch
+{
+    public class ImageResult
+    {
+        public string Path { get; set; }
+        public string MIME { get; set; }
+    }
+
+    public class DisposableList<T> : List<T>, IDisposable
+    {
+        public void Dispose()
+        {
+            foreach (var item in this)
+                (item as IDisposable)?.Dispose();
+            Clear();
+        }
+    }
+
+    /// <summary>No online image service is reached: the gallery returns no pictures.</summary>
+    public static class OnlineGallery
+    {
+        public static DisposableList<ImageResult> ShowGallery(string[] mimeTypes, bool singleSelection) => null;
+    }
+}
+
+namespace MarkupConverter
+{
+    /// <summary>Shows the HTML flavour of the clipboard as it would be pasted.</summary>
+    public class HTMLPasteDiagnostics : Window
+    {
+        public HTMLPasteDiagnostics()
+        {
+            Title = "HTML paste diagnostics";
+            Width = 700;
+            Height = 500;
+            var text = System.Windows.Clipboard.ContainsText(TextDataFormat.Html) ? System.Windows.Clipboard.GetText(TextDataFormat.Html) : string.Empty;
+            Content = new System.Windows.Controls.TextBox
+            {
+                Text = text, IsReadOnly = true, AcceptsReturn = true, TextWrapping = TextWrapping.NoWrap,
+                VerticalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Auto,
+                HorizontalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Auto
+            };
+        }
+    }
+}

@@ -1,0 +1,194 @@
+// Stand-in for the host application framework (commonDotNet): back-stage (file menu) view models and the services it is built from.
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows.Input;
+using MSAppNS.Controls.FileMenuWindow;
+using MSAppNS.Controls.FileMenuWindow.About;
+using MSAppNS.Controls.FileMenuWindow.Account.ViewModels;
+using MSAppNS.Controls.FileMenuWindow.SaveAs.ViewModels;
+
+namespace MSAppNS
+{
+    public interface IRecoveryFilesManager { }
+
+    /// <summary>The back-stage: the page shown and how it is left.</summary>
+    public class FileMenuWindowViewModel : INotifyPropertyChanged
+    {
+        bool backDisabled;
+
+        public FileMenuWindowViewModel(CommonFileMenuItemsFactory itemsFactory, bool showBackButton)
+        {
+            ItemsFactory = itemsFactory;
+            ShowBackButton = showBackButton;
+            BackCommand = new DelegateCommand(p => CloseRequested?.Invoke(this, EventArgs.Empty), p => !backDisabled);
+        }
+
+        public event EventHandler CloseRequested;
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public CommonFileMenuItemsFactory ItemsFactory { get; }
+        public bool ShowBackButton { get; }
+        public ICommand BackCommand { get; }
+        public string SelectedMenu { get; private set; }
+        public IFileMenuItemParameters Parameters { get; private set; }
+
+        public void ActivateFileMenu(string selectedMenu, bool disableBackCommand, IFileMenuItemParameters parameters)
+        {
+            SelectedMenu = selectedMenu;
+            Parameters = parameters;
+            backDisabled = disableBackCommand;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedMenu)));
+            CommandManager.InvalidateRequerySuggested();
+        }
+
+        public void OnFileMenuDeactivated()
+        {
+            SelectedMenu = null;
+            Parameters = null;
+            backDisabled = false;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedMenu)));
+        }
+    }
+
+    public class FileMenuAboutViewModel
+    {
+        public FileMenuAboutViewModel(AutoUpdate.IUpdateChannelStore updateChannelStore, Func<IBetaChannelViewModel> betaChannelViewModelFactory,
+            NewFeatures.WhatIsNewFeatures whatIsNew, OfficeSuiteLibrariesUsedProvider librariesUsedProvider, string languageCode)
+        {
+            UpdateChannelStore = updateChannelStore;
+            BetaChannelViewModelFactory = betaChannelViewModelFactory;
+            WhatIsNew = whatIsNew;
+            LibrariesUsedProvider = librariesUsedProvider;
+            LanguageCode = languageCode;
+        }
+
+        public AutoUpdate.IUpdateChannelStore UpdateChannelStore { get; }
+        public Func<IBetaChannelViewModel> BetaChannelViewModelFactory { get; }
+        public NewFeatures.WhatIsNewFeatures WhatIsNew { get; }
+        public OfficeSuiteLibrariesUsedProvider LibrariesUsedProvider { get; }
+        public string LanguageCode { get; }
+    }
+}
+
+namespace MSAppNS.AutoUpdate
+{
+    public interface IUpdateChannelStore { }
+}
+
+namespace MSAppNS.OfficeSuiteUrl
+{
+    public interface IOfficeSuiteUrlBuilder { }
+}
+
+namespace MSAppNS.Services
+{
+    public class ProfileImages { }
+}
+
+namespace MSAppNS.Controls.FileMenuWindow
+{
+    public interface IFileMenuItemParameters { }
+
+    /// <summary>What the back-stage pages are built from.</summary>
+    public class CommonFileMenuItemsFactory
+    {
+        public CommonFileMenuItemsFactory(FileMenuAboutViewModel aboutViewModel, ISaveExtensionKey saveExtensionKey, OfficeSuiteUrl.IOfficeSuiteUrlBuilder urlBuilder,
+            Prism.Events.IEventAggregator eventAggregator, IRecoveryFilesManager recoveryFilesManager, AppMode.IApplicationMode applicationMode,
+            FileNew.IPaidTemplates paidTemplates, Utils.Analytics.IGA4Analytics analytics, Services.ProfileImages profileImages,
+            OfficeSuite.Settings.ISharedSettingsRepository sharedSettingsRepository)
+        {
+            AboutViewModel = aboutViewModel;
+            SaveExtensionKey = saveExtensionKey;
+            UrlBuilder = urlBuilder;
+            EventAggregator = eventAggregator;
+            RecoveryFilesManager = recoveryFilesManager;
+            ApplicationMode = applicationMode;
+            PaidTemplates = paidTemplates;
+            Analytics = analytics;
+            ProfileImages = profileImages;
+            SharedSettingsRepository = sharedSettingsRepository;
+        }
+
+        public FileMenuAboutViewModel AboutViewModel { get; }
+        public ISaveExtensionKey SaveExtensionKey { get; }
+        public OfficeSuiteUrl.IOfficeSuiteUrlBuilder UrlBuilder { get; }
+        public Prism.Events.IEventAggregator EventAggregator { get; }
+        public IRecoveryFilesManager RecoveryFilesManager { get; }
+        public AppMode.IApplicationMode ApplicationMode { get; }
+        public FileNew.IPaidTemplates PaidTemplates { get; }
+        public Utils.Analytics.IGA4Analytics Analytics { get; }
+        public Services.ProfileImages ProfileImages { get; }
+        public OfficeSuite.Settings.ISharedSettingsRepository SharedSettingsRepository { get; }
+    }
+}
+
+namespace MSAppNS.Controls.FileMenuWindow.FileNew
+{
+    public interface IPaidTemplates { }
+}
+
+namespace MSAppNS.Controls.FileMenuWindow.About
+{
+    public class OfficeSuiteLibrariesUsedProvider { }
+}
+
+namespace MSAppNS.Controls.FileMenuWindow.Account.ViewModels
+{
+    public interface IBetaChannelViewModel { }
+}
+
+namespace MSAppNS.Controls.FileMenuWindow.SaveAs.ViewModels
+{
+    public interface ISaveExtensionKey
+    {
+        string Key();
+    }
+}
+
+namespace MSAppNS.Controls.FileMenuWindow.Settings.ViewModels
+{
+    public abstract class SettingsViewModelBase : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+        protected void RaisePropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+    }
+
+    public class SelectableItemViewModel : SettingsViewModelBase
+    {
+        bool isSelected;
+
+        public SelectableItemViewModel(string title, string id)
+        {
+            Title = title;
+            Id = id;
+        }
+
+        public string Title { get; }
+        public string Id { get; }
+
+        public bool IsSelected
+        {
+            get => isSelected;
+            set { isSelected = value; RaisePropertyChanged(nameof(IsSelected)); }
+        }
+    }
+
+    /// <summary>The settings page: the option pages it lists.</summary>
+    public class FileMenuSettingsViewModel : SettingsViewModelBase
+    {
+        ObservableCollection<SettingsViewModelBase> options;
+
+        public FileMenuSettingsViewModel(bool enableUpdateOptions, bool enableReceiveNotificationsOption)
+        {
+            EnableUpdateOptions = enableUpdateOptions;
+            EnableReceiveNotificationsOption = enableReceiveNotificationsOption;
+        }
+
+        public bool EnableUpdateOptions { get; }
+        public bool EnableReceiveNotificationsOption { get; }
+        public ObservableCollection<SettingsViewModelBase> Options => options ??= GenerateOptions();
+
+        protected virtual ObservableCollection<SettingsViewModelBase> GenerateOptions() => new ObservableCollection<SettingsViewModelBase>();
+    }
+}

@@ -1,0 +1,156 @@
+// Stand-in for the host application framework (commonDotNet): premium/locked features. Nothing is purchased here: every premium feature stays locked unless a test unlocks the app mode.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using MSAppNS.LockedFeatures;
+using MSAppNS.Utils.Analytics;
+
+namespace MSAppNS.LockedFeatures
+{
+    public interface IRelatedFeatures
+    {
+        IEnumerable<string> GetRelatedFeatures(string featureId);
+    }
+
+    public abstract class CommonRelatedFeatures : IRelatedFeatures
+    {
+        public abstract IEnumerable<string> GetRelatedFeatures(string featureId);
+    }
+
+    public class LockedFeature
+    {
+        public string Id { get; set; }
+        public string TitleKey { get; set; }
+        public string MessageKey { get; set; }
+        public string ImageSource { get; set; }
+        public IEnumerable<string> RelatedFeatures { get; set; }
+        public bool ShowWatermarkOption { get; set; }
+    }
+
+    public abstract class LockedFeaturesBase
+    {
+        readonly Dictionary<string, LockedFeature> features = new Dictionary<string, LockedFeature>();
+
+        protected abstract void RegisterFeatures();
+
+        /// <summary>The registered features, by id; registration runs on first use.</summary>
+        public IReadOnlyDictionary<string, LockedFeature> Features
+        {
+            get
+            {
+                if (features.Count == 0)
+                    RegisterFeatures();
+                return features;
+            }
+        }
+
+        protected void AddFeature(string featureId, string titleKey, string messageKey, string imageSource, IEnumerable<string> relatedFeatures, bool showWatermarkOption = false)
+            => features[featureId] = new LockedFeature
+            {
+                Id = featureId, TitleKey = titleKey, MessageKey = messageKey, ImageSource = imageSource,
+                RelatedFeatures = relatedFeatures, ShowWatermarkOption = showWatermarkOption
+            };
+
+        protected IEnumerable<string> GetConvertAppleiWorkFilesRelatedFeatures()
+            => Array.Empty<string>();
+    }
+
+    public class LockedFeatureDialogResult
+    {
+        public bool IsDisplayed { get; set; }
+        public bool Continue { get; set; }
+    }
+
+    /// <summary>Premium app: the feature runs. Otherwise it stays locked (the upsell is shown and not accepted).</summary>
+    public class LockedFeaturesDialogService
+    {
+        public static LockedFeaturesDialogService Default { get; } = new LockedFeaturesDialogService();
+
+        public LockedFeatureDialogResult ShowLockedFeatureDialogIfNeeded(string featureId, Window owner, TriggeredBySource source)
+        {
+            bool premium = MSConnect.MSConnect.Instance.ApplicationMode.IsPremium;
+            return new LockedFeatureDialogResult { IsDisplayed = !premium, Continue = premium };
+        }
+    }
+}
+
+namespace MSAppNS.Controls.Dialogs.TipOfTheDay
+{
+    public class TipOfTheDayViewModel
+    {
+        public TipOfTheDayViewModel(string imageSource, string titleKey, string messageKey, string featureId, IEnumerable<string> relatedFeatures)
+        {
+            ImageSource = imageSource;
+            TitleKey = titleKey;
+            MessageKey = messageKey;
+            FeatureId = featureId;
+            RelatedFeatures = relatedFeatures;
+        }
+
+        public string ImageSource { get; }
+        public string TitleKey { get; }
+        public string MessageKey { get; }
+        public string FeatureId { get; }
+        public IEnumerable<string> RelatedFeatures { get; }
+    }
+
+    public abstract class TipsOfTheDaysBase
+    {
+        public abstract Dictionary<int, Func<TipOfTheDayViewModel>> Tips { get; }
+    }
+}
+
+namespace MSAppNS.Controls.Dialogs.WelcomeOnboarding
+{
+    public interface IWelcomeDialogData
+    {
+        WelcomeDialogInfo DialogInfo { get; }
+    }
+
+    public class WelcomeDialogInfo
+    {
+        public WelcomeDialogInfo(string titleKey, string imageSource, IEnumerable<PaidFeature> features)
+        {
+            TitleKey = titleKey;
+            ImageSource = imageSource;
+            Features = features.ToList();
+        }
+
+        public string TitleKey { get; }
+        public string ImageSource { get; }
+        public IReadOnlyList<PaidFeature> Features { get; }
+    }
+
+    public class PaidFeature
+    {
+        public PaidFeature(string titleKey, string descriptionKey)
+        {
+            TitleKey = titleKey;
+            DescriptionKey = descriptionKey;
+        }
+
+        public string TitleKey { get; }
+        public string DescriptionKey { get; }
+    }
+}
+
+namespace MSAppNS.NewFeatures
+{
+    public class WhatIsNewResult
+    {
+        public bool Found { get; set; }
+        public string Url { get; set; }
+    }
+
+    /// <summary>No what's-new service is reached: no page is found.</summary>
+    public abstract class WhatIsNewFeatures
+    {
+        public abstract Task<WhatIsNewResult> TryGetUrl(string language, CancellationToken cancellationToken);
+
+        protected Task<WhatIsNewResult> TryGetUrlCore(string feature, string language, CancellationToken cancellationToken)
+            => Task.FromResult(new WhatIsNewResult());
+    }
+}

@@ -1,0 +1,87 @@
+// Stand-in for the host application framework (commonDotNet): shape side-bar editor contracts and their view models.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using DocumentLibrary;
+using MobiSystems.Wpf.Controls;
+
+namespace MSAppNS.Controls
+{
+    public interface IShapeGenericEditBase
+    {
+        ThemeColorsViewModel ThemeColorsViewModel { get; }
+        ColorItem ToColorItem(DrawMLColor drawMLColor);
+        DrawMLColor ToDrawMLColor(ColorItem colorItem);
+        R ChangeShape<R>(Func<R> func);
+        ShapesSheetEditor SheetEditor { get; }
+        void CommitChange();
+        bool CanEditFill { get; }
+    }
+
+    public interface IShapeSheetEdit : IShapeGenericEditBase { }
+
+    public interface IPictureEdit : IShapeGenericEditBase
+    {
+        void ChangePicture();
+    }
+
+    public interface IShapeFillEdit : IShapeGenericEditBase
+    {
+        IShapeEditor IShapeEditor { get; }
+    }
+
+    public interface IShapeStrokeEdit : IShapeGenericEditBase
+    {
+        IShapeLineEditor IShapeEditor { get; }
+    }
+
+    public class ThemeColorsViewModel : INotifyPropertyChanged
+    {
+        IEnumerable<ColorItem> headerPaletteColors, mainPaletteColors;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public IEnumerable<ColorItem> HeaderPaletteColors
+        {
+            get => headerPaletteColors;
+            set { headerPaletteColors = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(HeaderPaletteColors))); }
+        }
+
+        public IEnumerable<ColorItem> MainPaletteColors
+        {
+            get => mainPaletteColors;
+            set { mainPaletteColors = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MainPaletteColors))); }
+        }
+    }
+
+    public class ShapeFillViewModel
+    {
+        public ShapeFillViewModel(IShapeFillEdit editor) => Editor = editor;
+        public IShapeFillEdit Editor { get; }
+        public SolidFillViewModel Solid { get; } = new SolidFillViewModel();
+    }
+
+    public class SolidFillViewModel : INotifyPropertyChanged
+    {
+        ColorItem color;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public ColorItem Color
+        {
+            get => color;
+            set { color = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Color))); }
+        }
+    }
+
+    public class ShapeStrokeViewModel
+    {
+        public ShapeStrokeViewModel(IShapeStrokeEdit editor) => Editor = editor;
+        public IShapeStrokeEdit Editor { get; }
+    }
+
+    public static class AllShapes
+    {
+        public static AutoShapes AutoShapes { get; set; }
+    }
+}
