@@ -2,7 +2,6 @@ namespace Spreadsheet
 {
     using ExcelApp;
     using MobiSystems.Misc.DocHelpers;
-    using DocumentManagement;
     using ExcelLibInterop;
     using global::Spreadsheet.ViewModels;
     using global::Spreadsheet.ViewModels.Ribbon;

@@ -13,10 +13,8 @@ namespace Spreadsheet
     using System.Windows.Input;
     using DocumentLibrary;
     using MSAppNS;
-    using MSAppNS.VMCommandHandler;
     using MSAppNS.Utils;
     using MSAppNS.ResourceManagement;
-    using MSAppNS.ResourceManagement.OfficeResources;
     using Spreadsheet.EventSources;
     using Spreadsheet.ViewModels;
     using Spreadsheet.Views;

@@ -1,7 +1,5 @@
 using MobiSystems.Wpf.Dialogs;
 using MSAppNS;
-using MSAppNS.Model;
-using OfficeSuite.Analytics;
 using Spreadsheet.EventSources;
 using Spreadsheet.Factories;
 using Spreadsheet.ViewModels;

@@ -1,4 +1,3 @@
-using Analytics;
 using ExcelLibInterop;
 using MobiSystems.Wpf.Dialogs;
 using MSAppNS;

@@ -56,7 +56,7 @@ namespace Spreadsheet.Dialogs
             {
                 MSMessageBox.Show(owner ?? Application.Current.MainWindow, LocalizersRegistry.Localize("InvalidReference"),
                         LocalizersRegistry.Localize("SheetsApplicationName"),
-                        MSMessageBoxButton.Ok, MSMessageBoxImage.Error);
+                        MSMessageBoxButton.OK, MSMessageBoxImage.Error);
             }
             else
             {

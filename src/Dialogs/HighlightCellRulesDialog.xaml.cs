@@ -3,7 +3,6 @@ using MobiSystems.Wpf.Controls;
 using MobiSystems.Wpf.Helpers;
 using Spreadsheet.Controls;
 using Spreadsheet.ExcelWrappers;
-using AutomationIds;
 using System;
 using System.Reflection;
 using System.Windows;

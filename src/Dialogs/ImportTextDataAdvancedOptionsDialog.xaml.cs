@@ -6,7 +6,6 @@ using MobiSystems.Wpf.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using MobiSystems.Helpers;
-using AutomationIds;
 
 namespace Spreadsheet.Dialogs
 {

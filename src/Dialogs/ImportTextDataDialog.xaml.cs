@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MobiSystems.Helpers;
 using MSAppNS.Controls.Dialogs;
-using AutomationIds;
 
 namespace Spreadsheet.Dialogs
 {

@@ -6,13 +6,11 @@ using MSAppNS.ResourceManagement;
 using OfficeSuite;
 using System;
 using DocumentStatistics;
-using OfficeUI.RibbonHelpers;
 
 using SS.Protocol.Excel.SnapshotCompression;
 using SS.Protocol.Excel.SnapshotLibrary;
 using MsExcelIo.cs;
 using WorkbookIO = MsExcelIo.WorkbookIO;
-using OfficeSuite.Editors;
 
 namespace ExcelApp
 {

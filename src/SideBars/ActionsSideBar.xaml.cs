@@ -10,7 +10,6 @@ using System.Windows.Controls.Primitives;
 using Spreadsheet.Utils;
 using Spreadsheet.ViewModels;
 using System.ComponentModel;
-using OfficeSuite.Views;
 using Spreadsheet.ContextMenus;
 using MobiSystems;
 using MobiSystems.UI.Helpers;

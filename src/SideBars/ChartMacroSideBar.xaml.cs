@@ -8,7 +8,6 @@ using System.Windows.Controls.Primitives;
 using Spreadsheet.Utils;
 using Spreadsheet.ViewModels;
 using Spreadsheet.ViewSource;
-using OfficeSuite.Views;
 using Spreadsheet.ContextMenus;
 using MobiSystems;
 using MobiSystems.UI.Helpers;

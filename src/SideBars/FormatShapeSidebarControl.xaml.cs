@@ -1,8 +1,6 @@
 using DocumentLibrary;
 using MobiSystems.UI.Helpers;
 using MobiSystems.UI.Interfaces;
-using OfficeSuite.Controls;
-using OfficeSuite.Views.Controller.SidebarSlides;
 using Spreadsheet.ViewModels;
 using Spreadsheet.ViewModels.Chart;
 using Spreadsheet.Views.SidebarSlides.ChartMenu.Views;

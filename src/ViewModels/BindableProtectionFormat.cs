@@ -1,5 +1,4 @@
 using ExcelLibInterop;
-using MSAppNS.ClipboardExtended.Clipboard2;
 using Spreadsheet.Utils;
 using System.ComponentModel;
 

@@ -16,7 +16,6 @@ using MobiSystems.Telemetry;
 using MSAppNS;
 using MSAppNS.Controls;
 using MSAppNS.MSConnect;
-using MSAppNS.Dialogs;
 using Spreadsheet.UI.Table.SortFilter;
 using Spreadsheet.Dialogs;
 using MSApplication = MSAppNS.MSApplication;

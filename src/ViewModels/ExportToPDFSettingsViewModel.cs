@@ -5,7 +5,6 @@ using System.Windows.Input;
 using ExcelLibInterop;
 using MSAppNS;
 using MSAppNS.Commands;
-using MSAppNS.SaveFile;
 using MSAppNS.Utils;
 using Spreadsheet.LibAsyncs;
 using Spreadsheet.ViewModels.Ribbon;

@@ -1,6 +1,5 @@
 using ExcelLibInterop;
 using MSAppNS;
-using MSAppNS.MarkupExtensions;
 using MSAppNS.Utils;
 using MSAppNS.ViewModels;
 using OfficeSuite.Localization;

@@ -508,7 +508,7 @@ namespace Spreadsheet.ViewModels
 
         internal void ShowFormulaDeps(object sender, ExecutedRoutedEventArgs e)
         {
-            SideBarsService.ShowSideBar("FormulaDeps", SideBarPosition.LEFT);
+            SideBarsService.ShowSideBar("FormulaDeps", SideBarPosition.Left);
         }
 
         internal void ShowHtmlPasteBar(object sender, ExecutedRoutedEventArgs e)
@@ -519,22 +519,22 @@ namespace Spreadsheet.ViewModels
 
         internal void ShowLiveLibLog(object sender, ExecutedRoutedEventArgs e)
         {
-            SideBarsService.ShowSideBar("LiveLogSideBar", SideBarPosition.LEFT);
+            SideBarsService.ShowSideBar("LiveLogSideBar", SideBarPosition.Left);
         }
 
         internal void ShowDevFileStats(object sender, ExecutedRoutedEventArgs e)
         {
-            SideBarsService.ShowSideBar("DevFileStatsSideBar", SideBarPosition.LEFT);
+            SideBarsService.ShowSideBar("DevFileStatsSideBar", SideBarPosition.Left);
         }
 
         internal void ShowMacroWindow(object sender, ExecutedRoutedEventArgs e)
         {
-            SideBarsService.ShowSideBar("MacroSideBar", SideBarPosition.LEFT);
+            SideBarsService.ShowSideBar("MacroSideBar", SideBarPosition.Left);
         }
 
         internal void ShowUndoWindow(object sender, ExecutedRoutedEventArgs e)
         {
-            SideBarsService.ShowSideBar("UndoSidebarControl", SideBarPosition.LEFT);
+            SideBarsService.ShowSideBar("UndoSidebarControl", SideBarPosition.Left);
         }
 
 

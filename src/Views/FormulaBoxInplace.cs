@@ -1,6 +1,5 @@
 using ExcelLibInterop;
 using MSAppNS.Utils;
-using MSAppNS.Views;
 using Spreadsheet.Dialogs;
 using Spreadsheet.EventSources;
 using Spreadsheet.ViewModels;

@@ -10,9 +10,6 @@ namespace Spreadsheet.Views
     using Spreadsheet.ViewModels;
     using System.Windows.Interop;
     using MSAppNS;
-    using OfficeSuite.XLIntf.Factories;
-    using OfficeSuite.XLIntf.XLObjects;
-    using OfficeSuite.XLIntf.XLEnums;
     using MobiSystems.Wpf.Controls.MenuItems;
 
     /// <summary>

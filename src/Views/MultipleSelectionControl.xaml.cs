@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using ExcelLibInterop;
 using MobiSystems.Wpf;
-using OfficeSuite.Localization.Core;
 using Spreadsheet.EventSources;
 using Spreadsheet.ViewModels;
 using AppLocalStorage = MobiSystems.LocalStorage.LocalStorage;

@@ -9,7 +9,6 @@ using Spreadsheet.EventSources;
 using Spreadsheet.Controls;
 using ExcelLibInterop;
 using Spreadsheet.Views.FormulaBoxImpl;
-using OfficeSuite.Localization.Core;
 using ExcelApp;
 using Spreadsheet.Controls.CustomControls.Picture;
 

@@ -7,7 +7,6 @@ using Spreadsheet.Utils;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Spreadsheet.DependencyInjection;
-using OfficeSuite.Models;
 using ExcelLibInterop;
 
 namespace Spreadsheet.Controls.Chart

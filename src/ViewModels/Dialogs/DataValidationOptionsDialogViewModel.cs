@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using ExcelLibInterop;
 using MobiSystems;
-using MSAppNS = MobiSystems.Office.Application;
 using OfficeSuite.Localization;
 using Spreadsheet.EventSources;
 

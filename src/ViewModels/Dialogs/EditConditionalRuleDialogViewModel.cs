@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using MSAppNS = MobiSystems.Office;
 using OfficeSuite.Localization;
 
 namespace Spreadsheet.ViewModels.Dialogs

@@ -1,6 +1,6 @@
 using ExcelLibInterop;
 using OfficeSuite.Localization;
-using MobiSystems.Office;
+using MSAppNS;
 using System.Windows;
 
 namespace Spreadsheet.ViewModels.Dialogs
@@ -62,7 +62,7 @@ namespace Spreadsheet.ViewModels.Dialogs
             {
                 MSMessageBox.Show(LocalizersRegistry.Localize("ErrFormula_NotAFormulaString"),
                               LocalizersRegistry.Localize("SheetsApplicationName"),
-                              MSMessageBoxButton.Button_OK);
+                              MSMessageBoxButton.OK);
             }
 
             return res;

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows.Media;
-using MobiSystems.Office;
+using MSAppNS;
 using ExcelLibInterop;
 
 namespace Spreadsheet.ViewModels.Dialogs

@@ -2,7 +2,6 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 
-using MSAppNS = MobiSystems.Office;
 using ExcelLibInterop;
 using OfficeSuite.Localization;
 

@@ -1,7 +1,6 @@
 using ExcelLibInterop;
 using MSAppNS;
 using MSAppNS.Commands;
-using MSAppNS.Misc;
 using OfficeSuite.Localization;
 using Spreadsheet.CustomControls;
 using Spreadsheet.Models;

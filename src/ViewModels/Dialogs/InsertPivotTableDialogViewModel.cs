@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Input;
 using ExcelLibInterop;
 using MSAppNS;
-using OfficeSuite.UI.Spreadsheet;
 using Spreadsheet.EventSources;
 using Spreadsheet.ViewModels.Sheets;
 using Spreadsheet.Services;

@@ -2,7 +2,6 @@ using ExcelLibInterop;
 using ExcelLibInterop.Helpers;
 using MSAppNS;
 using MSAppNS.Utils.AttachedBehaviors;
-using OfficeSuite.HelpersNamespace;
 using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;
 using Spreadsheet.EventSources;

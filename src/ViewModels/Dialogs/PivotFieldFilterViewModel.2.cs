@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
-using MSApp;
 using MSAppNS;
 using OfficeSuite.Localization;
 

@@ -8,7 +8,6 @@ using ExcelLibInterop;
 using Spreadsheet.Services;
 using Spreadsheet.Dialogs;
 using ExcelLibInterop.Helpers;
-using OfficeSuite.HelpersNamespace;
 using System.Windows;
 using ExcelLibMobile;
 

@@ -1,4 +1,3 @@
-using MSApp;
 using MSAppNS;
 using OfficeSuite.Localization;
 using System;

@@ -1,5 +1,4 @@
 using ExcelLibInterop;
-using MSApp;
 using MSAppNS;
 using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;

@@ -2,7 +2,6 @@ using ExcelLibInterop;
 using ExcelLibInterop.Components.Framework.Utils;
 using MSAppNS;
 using OfficeSuite.Localization;
-using OfficeSuite.Utils;
 using Spreadsheet.Dialogs;
 using Spreadsheet.EventSources;
 using System;

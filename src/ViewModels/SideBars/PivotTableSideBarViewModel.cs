@@ -9,7 +9,6 @@ using Spreadsheet;
 using Spreadsheet.EventSources;
 using MSAppNS;
 using MSAppNS.Banderols.UI;
-using MSAppNS.Banderols.UI.TitleOnlyBanderol;
 using MSAppNS.Banderols.UI.UnsupportedPivotFeaturesBanderol;
 using Spreadsheet.ViewModels.SideBars.PivotTables;
 using Spreadsheet.Dialogs;
