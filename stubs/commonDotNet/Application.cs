@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using MSAppNS.Banderols.UI;
 using MSAppNS.LockedFeatures;
@@ -48,12 +49,13 @@ namespace MSAppNS
         public string FileName { get; set; }
     }
 
-    public enum MSMessageBoxButton { OK, OKCancel, YesNo, YesNoCancel }
+    public enum MSMessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4 }
 
-    public enum MSMessageBoxImage { None, Error, Question, Warning }
+    public enum MSMessageBoxImage { None = 0, Error = 16, Question = 32, Warning = 48 }
 
-    public enum MSMessageBoxResult { None, OK, Cancel, Yes, No }
+    public enum MSMessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
 
+    /// <summary>WPF message boxes; the values match MessageBoxButton, MessageBoxImage and MessageBoxResult.</summary>
     public static class MSMessageBox
     {
         public static MSMessageBoxResult Show(string message, string caption = null, MSMessageBoxButton button = MSMessageBoxButton.OK,
@@ -63,29 +65,9 @@ namespace MSAppNS
         public static MSMessageBoxResult Show(Window owner, string message, string caption, MSMessageBoxButton button, MSMessageBoxImage image)
         {
             caption ??= MSApplication.ApplicationName;
-            var b = button switch
-            {
-                MSMessageBoxButton.OKCancel => MessageBoxButton.OKCancel,
-                MSMessageBoxButton.YesNo => MessageBoxButton.YesNo,
-                MSMessageBoxButton.YesNoCancel => MessageBoxButton.YesNoCancel,
-                _ => MessageBoxButton.OK
-            };
-            var i = image switch
-            {
-                MSMessageBoxImage.Error => MessageBoxImage.Error,
-                MSMessageBoxImage.Question => MessageBoxImage.Question,
-                MSMessageBoxImage.Warning => MessageBoxImage.Warning,
-                _ => MessageBoxImage.None
-            };
-            var r = owner != null ? MessageBox.Show(owner, message, caption, b, i) : MessageBox.Show(message, caption, b, i);
-            return r switch
-            {
-                MessageBoxResult.OK => MSMessageBoxResult.OK,
-                MessageBoxResult.Cancel => MSMessageBoxResult.Cancel,
-                MessageBoxResult.Yes => MSMessageBoxResult.Yes,
-                MessageBoxResult.No => MSMessageBoxResult.No,
-                _ => MSMessageBoxResult.None
-            };
+            return (MSMessageBoxResult)(owner != null
+                ? MessageBox.Show(owner, message, caption, (MessageBoxButton)button, (MessageBoxImage)image)
+                : MessageBox.Show(message, caption, (MessageBoxButton)button, (MessageBoxImage)image));
         }
     }
 
@@ -104,7 +86,7 @@ namespace MSAppNS
 
     public static class ResourceImageExtensions
     {
-        public static ImageSource Image(ResourceDictionary resources, string key) => resources?[key] as ImageSource;
+        public static BitmapImage Image(this ResourceDictionary resources, string key) => resources?[key] as BitmapImage;
     }
 
     public static class MSDispatcher
@@ -177,10 +159,7 @@ namespace MSAppNS.Utils.Analytics
 {
     public enum TriggeredBySource { Ribbon }
 
-    public interface IGA4Analytics
-    {
-        void TrackEvent(Enum eventName, Dictionary<Enum, object> properties);
-    }
+    public interface IGA4Analytics { }
 
     /// <summary>No analytics service is reached; events are written to the trace.</summary>
     public static class MSGA4Analytics
@@ -231,9 +210,8 @@ namespace MSAppNS.MSConnect
         public ConnectUser CurrentUser { get; set; }
     }
 
-    public class ConnectUser : INotifyPropertyChanged
+    public class ConnectUser
     {
-        public event PropertyChangedEventHandler PropertyChanged;
         public string Name { get; set; }
     }
 }
