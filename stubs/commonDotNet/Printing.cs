@@ -353,6 +353,8 @@ namespace MSAppNS
         protected PageSizeItem _current_custom_page_size;
         protected PageSizeItem _last_custom_page_size;
 
+        protected PageSetupPropertiesViewModelBase() => InitPrinterPapers();
+
         public BindingList<PageSizeItem> PrinterPapers => printer_papers;
 
         public bool IsPrintHeadings
