@@ -1,7 +1,6 @@
 namespace Spreadsheet
 {
     using ExcelApp;
-    using DocumentManagement;
     using ExcelLibInterop;
     using global::Spreadsheet.ViewModels;
     using global::Spreadsheet.ViewModels.Ribbon;

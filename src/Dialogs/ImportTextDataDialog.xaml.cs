@@ -6,7 +6,6 @@ using MobiSystems.Wpf.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using MSAppNS.Controls.Dialogs;
-using AutomationIds;
 
 namespace Spreadsheet.Dialogs
 {

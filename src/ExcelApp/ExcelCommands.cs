@@ -4,9 +4,6 @@ using System.Windows;
 using MSAppNS.ResourceManagement;
 using OfficeSuite;
 using System;
-using OfficeUI.RibbonHelpers;
-
-using OfficeSuite.Editors;
 
 namespace ExcelApp
 {

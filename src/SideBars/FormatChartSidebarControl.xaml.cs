@@ -1,6 +1,4 @@
 using DocumentLibrary;
-using OfficeSuite.Controls;
-using OfficeSuite.Views.Controller.SidebarSlides;
 using Spreadsheet.ViewModels;
 using Spreadsheet.ViewModels.Chart;
 using Spreadsheet.Views.SidebarSlides.ChartMenu.Views;

@@ -1,7 +1,6 @@
 using ExcelLibInterop;
 using MSAppNS;
 using MSAppNS.Utils.AttachedBehaviors;
-using OfficeSuite.HelpersNamespace;
 using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;
 using Spreadsheet.EventSources;

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using ExcelLibInterop;
 using Spreadsheet.Services;
 using Spreadsheet.Dialogs;
-using OfficeSuite.HelpersNamespace;
 using System.Windows;
 
 namespace Spreadsheet.ViewModels.Dialogs

@@ -1,7 +1,6 @@
 using ExcelLibInterop;
 using MSAppNS;
 using OfficeSuite.Localization;
-using OfficeSuite.Utils;
 using Spreadsheet.Dialogs;
 using Spreadsheet.EventSources;
 using System;
