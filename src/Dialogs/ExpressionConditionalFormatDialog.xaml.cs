@@ -65,7 +65,7 @@ namespace Spreadsheet.Dialogs
         {
             // If the datacontext has a CanApplyChanges property and it is false, then
             // this should not close the window. 
-            PropertyInfo property = DataContext.GetType().GetProperty(nameof(EditConditionalRuleDialogModel.CanApplyChanges));
+            PropertyInfo property = DataContext.GetType().GetProperty(nameof(ViewModels.Dialogs.EditConditionalRuleDialogViewModel.CanApplyChanges));
             if (property != null)
             {
                 if ((bool)property.GetValue(DataContext) == false)

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Threading;
 using ExcelLibInterop;
 using OfficeSuite.Localization;
-using Spreadsheet.ViewModels.ViewModelsFactory;
+using static Spreadsheet.ViewModels.ViewModelsFactory;
 
 namespace Spreadsheet.ProgressTrackers
 {

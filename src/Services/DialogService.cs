@@ -3,7 +3,6 @@ using MobiSystems.Wpf.Dialogs;
 using Spreadsheet.Dialogs;
 using Spreadsheet.EventSources;
 using Spreadsheet.ViewModels;
-using Spreadsheet.ViewModels.ViewModelsFactory;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Spreadsheet.ViewModels;
-using Spreadsheet.ViewModels.Items;
 
 namespace Spreadsheet.SideBars
 {

@@ -1,5 +1,4 @@
 using Spreadsheet.ViewModels;
-using Spreadsheet.ViewModels.Items;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -1498,7 +1498,7 @@ namespace Spreadsheet.ViewModels
         internal void FormatTable(object sender, ExecutedRoutedEventArgs e)
         {
             SideBarsService.ShowSideBar("FormatTableSideBar", SideBarPosition.Right, null);
-            GlobalControlEvents.OnSelectionDidChanged(this, new SelectionChangedEventArgs(true));
+            GlobalControlEvents.OnSelectionDidChanged(this, new SelectionChangedEventArgs(true, false));
         }
 
         private void OnSelectionDidChange(object sender, SelectionChangedEventArgs e)

@@ -9,7 +9,6 @@ using MSAppNS.SaveFile;
 using MSAppNS.Utils;
 using Spreadsheet.LibAsyncs;
 using Spreadsheet.ViewModels.Ribbon;
-using Spreadsheet.ViewModels.Ribbon.Tabs;
 
 namespace Spreadsheet.ViewModels
 {

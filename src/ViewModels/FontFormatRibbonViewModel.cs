@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using ExcelApp;
 using Spreadsheet.ViewModels;
+using SelectionChangedEventArgs = Spreadsheet.EventSources.SelectionChangedEventArgs;
 
 
 namespace Spreadsheet.ViewModels

@@ -16,6 +16,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Spreadsheet.Views.FormulaBoxImpl;
+using SelectionChangedEventArgs = Spreadsheet.EventSources.SelectionChangedEventArgs;
 
 namespace Spreadsheet.ViewModels
 {

@@ -8,7 +8,6 @@ using System.Text;
 
 using Spreadsheet.EventSources;
 using Spreadsheet.ViewModels.Dialogs;
-using Spreadsheet.ViewModels.Popups;
 using System.Windows.Input;
 using MSAppNS;
 using Spreadsheet.View;
@@ -328,7 +327,7 @@ namespace Spreadsheet.ViewModels
 		public ImportTextDataViewModel(
 			string FileName,
 			TextImportOptions data,
-			bool isForLoadFile)
+			bool isForLoadFile = false)
 		{
             this._isForLoadFile = isForLoadFile;
 

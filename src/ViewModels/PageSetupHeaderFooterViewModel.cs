@@ -6,7 +6,6 @@ using MSAppNS.ViewModels;
 using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;
 using Spreadsheet.ViewModels.Dialogs;
-using Spreadsheet.ViewModels.Editors;
 using Spreadsheet.Views.Controls.PageSetupControls;
 using Spreadsheet.Views.ExcelControls;
 using System;

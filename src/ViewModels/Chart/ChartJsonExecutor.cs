@@ -227,19 +227,19 @@ namespace Spreadsheet.ViewModels.Chart
         }
 
         /// <summary>
-        /// Converts a tick mark position to the integer the axis view model expects: None 0, In 1,
-        /// Out 2, Cross 3, and -1 for anything else.
+        /// Converts a tick mark position to the integer the axis view model expects: Cross 0, In 1,
+        /// Out 2, None 3, and -1 for anything else.
         /// </summary>
         private int TickMarkPosToInt(ChartEditorTickmarkPos tickMarkPos)
         {
             switch (tickMarkPos)
             {                
                 case ChartEditorTickmarkPos.Cross:
-                    return 3;
+                    return 0;
                 case ChartEditorTickmarkPos.In:
                     return 1;
                 case ChartEditorTickmarkPos.None:
-                    return 0;
+                    return 3;
                 case ChartEditorTickmarkPos.Out:
                     return 2;
                 default:

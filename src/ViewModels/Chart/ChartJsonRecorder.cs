@@ -285,5 +285,64 @@ namespace Spreadsheet.ViewModels.Chart
             Record(ChartEditorCall.SetShowSeriesName,
                 ChartEditorParam.On, value);
         }
+
+        /// <summary>
+        /// The axis calls name the axis by type and position, as the replay looks it up; the
+        /// recorded flag of ToggleAxis means "shown". Nothing is recorded without an axis.
+        /// </summary>
+        internal void RemoveAxis(EditorAxisInfo axis, bool removed) => RecordAxis(ChartEditorCall.ToggleAxis, axis, ChartEditorParam.On, !removed);
+
+        internal void HasAxisLine(EditorAxisInfo axis, bool value) => RecordAxis(ChartEditorCall.ShowAxisLine, axis, ChartEditorParam.On, value);
+
+        internal void SetMajorTickMarks(EditorAxisInfo axis, TickMark mark) => RecordAxis(ChartEditorCall.SetMajorTickmarks, axis, ChartEditorParam.TickmarkPos, TickmarkPos(mark));
+
+        internal void SetMinorTickMarks(EditorAxisInfo axis, TickMark mark) => RecordAxis(ChartEditorCall.SetMinorTickmarks, axis, ChartEditorParam.TickmarkPos, TickmarkPos(mark));
+
+        /// <summary>
+        /// The base is kept as the text the axis panel shows for it.
+        /// </summary>
+        internal void SetLogBase(EditorAxisInfo axis, double logBase) => RecordAxis(ChartEditorCall.SetLogBase, axis, ChartEditorParam.Value, logBase.ToString());
+
+        internal void RemoveLogScale(EditorAxisInfo axis)
+        {
+            if (axis != null)
+                Record(ChartEditorCall.RemoveLogBase, ChartEditorParam.AxisType, AxisType(axis), ChartEditorParam.AxisPos, AxisPos(axis));
+        }
+
+        internal void ShowMajorGridlines(EditorAxisInfo axis, bool value) => RecordGridlines(axis, ChartEditorGridlinesKind.Major, value);
+
+        internal void ShowMinorGridlines(EditorAxisInfo axis, bool value) => RecordGridlines(axis, ChartEditorGridlinesKind.Minor, value);
+
+        void RecordAxis(ChartEditorCall call, EditorAxisInfo axis, ChartEditorParam name, object value)
+        {
+            if (axis != null)
+                Record(call, ChartEditorParam.AxisType, AxisType(axis), ChartEditorParam.AxisPos, AxisPos(axis), name, value);
+        }
+
+        void RecordGridlines(EditorAxisInfo axis, ChartEditorGridlinesKind kind, bool value)
+        {
+            if (axis != null)
+                Record(ChartEditorCall.ShowGridlines, ChartEditorParam.AxisType, AxisType(axis), ChartEditorParam.AxisPos, AxisPos(axis),
+                    ChartEditorParam.GridlinesKind, kind, ChartEditorParam.On, value);
+        }
+
+        static ChartEditorAxisType AxisType(EditorAxisInfo axis) => (ChartEditorAxisType)(int)axis._type;
+
+        static ChartEditorAxisPos AxisPos(EditorAxisInfo axis) => (ChartEditorAxisPos)(int)axis._pos;
+
+        static ChartEditorTickmarkPos TickmarkPos(TickMark mark)
+        {
+            switch (mark)
+            {
+                case TickMark.inside:
+                    return ChartEditorTickmarkPos.In;
+                case TickMark.outside:
+                    return ChartEditorTickmarkPos.Out;
+                case TickMark.unknown:
+                    return ChartEditorTickmarkPos.None;
+                default:
+                    return ChartEditorTickmarkPos.Cross;
+            }
+        }
     } 
 }

@@ -142,6 +142,11 @@ namespace Spreadsheet.ViewModels.Dialogs
             data.Rank = rule.Data;
         }
 
+        protected override void FormatChanged()
+        {
+            PreviewImage = null;
+        }
+
         public List<ColorScaleCategoryItem> Categories
         {
             get { return categories; }

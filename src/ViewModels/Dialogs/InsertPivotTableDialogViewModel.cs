@@ -5,7 +5,6 @@ using ExcelLibInterop;
 using MSAppNS;
 using OfficeSuite.UI.Spreadsheet;
 using Spreadsheet.EventSources;
-using Spreadsheet.ViewModels.Sheets;
 using Spreadsheet.Services;
 
 namespace Spreadsheet.ViewModels.Dialogs

@@ -3,7 +3,6 @@ using MSAppNS;
 using OfficeSuite.Localization;
 using Spreadsheet.EventSources;
 using Spreadsheet.Helpers;
-using Spreadsheet.ViewModels.Sheets;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

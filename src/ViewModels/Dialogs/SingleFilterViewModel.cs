@@ -51,7 +51,7 @@ namespace Spreadsheet.ViewModels.Dialogs
             DisplayText = stringId;
         }
 
-        internal MultiChoiceData(SingleFilterViewModel vm, bool? isChecked, string stringId, bool hasChild, double val, int level, MultiChoiceData parent)
+        internal MultiChoiceData(SingleFilterViewModel vm, bool? isChecked, string stringId, bool hasChild, double val, int level = 0, MultiChoiceData parent = null)
         {
             _vm = new WeakReference<SingleFilterViewModel>(vm);
             _isChecked = isChecked;

@@ -639,7 +639,7 @@ namespace Spreadsheet.ViewModels.SideBars
             // run later on the dispatcher, so that the scroll into view will do its job, as the selected styles are re-generated from the previews
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new System.Action(() =>
             {
-                SideBarsService.ShowSideBar("FormatChartSideBar");
+                SideBarsService.ShowSideBar("FormatChartSideBar", MSAppNS.SideBarPosition.Right);
             }));
         }
 

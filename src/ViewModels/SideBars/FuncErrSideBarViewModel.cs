@@ -283,7 +283,7 @@ namespace Spreadsheet.ViewModels.SideBars
                             UIntPtr cfIndex = new UIntPtr(Convert.ToUInt32(ruleIndex));
                             Spreadsheet.ViewModels.Dialogs.CondtionalFormatRule conditionalFormatRuleViewModel = new Spreadsheet.ViewModels.Dialogs.CondtionalFormatRule(cfIndex);
                             dlg = new EditConditionalRuleDialog();
-                            viewModel = new Spreadsheet.ViewModels.Dialogs.EditConditionalRuleDialogViewModel(ExcelLib.GetConditionalFormatData(cfIndex), isNewRule: false);
+                            viewModel = new Spreadsheet.ViewModels.Dialogs.EditConditionalRuleDialogViewModel(ExcelLib.GetConditionalFormatData(cfIndex), is_new: false);
                             dlg.DataContext = viewModel;
                             viewModel.SetupCommandBindings(dlg.CommandBindings);
                             DialogService.ShowDialog(dlg);

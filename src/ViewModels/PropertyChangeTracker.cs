@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+
+namespace Spreadsheet.ViewModels
+{
+    /// <summary>
+    /// Collects the names of the properties that a data update changes, so that the change
+    /// notifications can be raised after the new data is in place. Each name is kept once.
+    /// </summary>
+    internal class PropertyChangeTracker
+    {
+        internal readonly List<string> updatedProperties = new List<string>();
+
+        internal void Track(string propertyName, bool changed)
+        {
+            if (changed && !updatedProperties.Contains(propertyName))
+                updatedProperties.Add(propertyName);
+        }
+    }
+}
