@@ -8,7 +8,6 @@ using MSAppNS.Commands;
 using MSAppNS.Utils;
 using Spreadsheet.LibAsyncs;
 using Spreadsheet.ViewModels.Ribbon;
-using Spreadsheet.ViewModels.Ribbon.Tabs;
 
 namespace Spreadsheet.ViewModels
 {

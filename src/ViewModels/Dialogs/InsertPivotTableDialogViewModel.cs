@@ -4,7 +4,6 @@ using System.Windows.Input;
 using ExcelLibInterop;
 using MSAppNS;
 using Spreadsheet.EventSources;
-using Spreadsheet.ViewModels.Sheets;
 using Spreadsheet.Services;
 
 namespace Spreadsheet.ViewModels.Dialogs
