@@ -87,7 +87,7 @@ namespace Spreadsheet.Controls
         /// </summary>
         private void delimiterEventNotifier(QuickTextToColumsViewModel.DelimitersInputEvent ev)
         {
-            dataContext.CustomInput = xCustomDelimiters.CurrentText;
+            dataContext.CustomInput = xCustomDelimiters.Text;
             dataContext.CustomDelimiterState(ev);
             xCustomSepFocus.Focus();
         }

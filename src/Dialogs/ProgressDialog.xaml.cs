@@ -19,7 +19,7 @@ namespace Spreadsheet.Dialogs
         {
             // Closing before progress reaches 100 runs the cancel command, so the window's close
             // box works like the Cancel button.
-            if (ProgressControl.Progress < 100)
+            if (ProgressControl.Value < 100)
             {
                 CancelButton.Command?.Execute(null);
             }
