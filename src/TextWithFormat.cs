@@ -1,5 +1,6 @@
 #nullable enable
 using ExcelLibInterop;
+using Spreadsheet.Views;
 
 using System;
 using System.Collections.Generic;

@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Windows.Shapes;
-using static Spreadsheet.Helpers.UI;
 using static MobiSystems.Helpers.UIHelper;
 
 namespace Spreadsheet.Controls

@@ -7,7 +7,6 @@ using MobiSystems;
 using Spreadsheet.ViewModels;
 using Spreadsheet.EventSources;
 using System.Windows.Interactivity;
-using Spreadsheet.CSharpAPI;
 
 namespace Spreadsheet.Controls
 {

@@ -7,7 +7,6 @@ using MobiSystems;
 using Spreadsheet.ViewModels;
 using Spreadsheet.EventSources;
 using System.Windows.Input;
-using Spreadsheet.Pages;
 using SpreadsheetControls;
 
 namespace Spreadsheet.Controls

@@ -3,9 +3,6 @@ using System.Windows.Controls;
 using ExcelLibInterop;
 using MobiSystems;
 using Spreadsheet.ViewModels;
-using Spreadsheet.Controls.DynamicGrid;
-using Spreadsheet.Pages;
-using Spreadsheet.CSharpAPI;
 using System.Windows.Input;
 using XLSLib.System;
 

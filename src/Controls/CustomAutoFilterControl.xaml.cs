@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Spreadsheet.CSharpAPI;
 using Spreadsheet.ViewModels;
 
 namespace Spreadsheet.Controls

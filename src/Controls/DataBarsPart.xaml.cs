@@ -3,7 +3,6 @@ using System.Windows;
 using Spreadsheet.ViewModels;
 using MobiSystems;
 using ExcelLibInterop;
-using Spreadsheet.Pages;
 
 namespace Spreadsheet.Controls
 {

@@ -2,8 +2,6 @@ using System.Windows.Controls;
 using ExcelLibInterop;
 using System.Windows;
 using Spreadsheet.ViewModels;
-using Spreadsheet.Controls.DynamicGrid;
-using Spreadsheet.Pages;
 using MobiSystems;
 
 namespace Spreadsheet.Controls

@@ -1,7 +1,5 @@
 using System.Windows.Controls;
 using Spreadsheet.ViewModels;
-using Spreadsheet.CSharpAPI;
-using Spreadsheet.Common.Enums;
 
 namespace Spreadsheet.Controls
 {

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using System.ComponentModel;
-using Spreadsheet.ExcelApp;
+using ExcelApp;
 using System.Windows;
 using System.Windows.Input;
 

@@ -1,6 +1,5 @@
 using MobiSystems.Wpf.Controls;
 using Spreadsheet.EventSources;
-using Spreadsheet.Extensions;
 using Spreadsheet.ViewModels;
 using Spreadsheet.Views;
 using System;

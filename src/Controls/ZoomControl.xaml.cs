@@ -1,5 +1,4 @@
 using MobiSystems.Wpf.Controls;
-using Spreadsheet.Extensions;
 using System.Windows.Controls;
 
 namespace Spreadsheet.Controls

@@ -3,7 +3,6 @@ using MSAppNS;
 using MSAppNS.Model;
 using OfficeSuite.Analytics;
 using Spreadsheet.EventSources;
-using Spreadsheet.Factories;
 using Spreadsheet.ViewModels;
 using System;
 using System.Windows;

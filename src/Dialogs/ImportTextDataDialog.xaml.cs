@@ -1,5 +1,4 @@
 using ExcelLibInterop;
-using Spreadsheet.ExcelWrappers;
 using MobiSystems.Wpf.Controls;
 
 

@@ -2,7 +2,6 @@ using ExcelLibInterop;
 using MobiSystems.Wpf.Controls;
 using MobiSystems.Wpf.Helpers;
 using Spreadsheet.Controls;
-using Spreadsheet.ExcelWrappers;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,7 +1,6 @@
 using MobiSystems.Wpf.Controls;
 using MobiSystems.Wpf.Helpers;
 using Spreadsheet.Controls;
-using Spreadsheet.ExcelWrappers;
 using ExcelLibInterop;
 using System;
 using System.Windows;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MobiSystems.Wpf.Controls;
 using MobiSystems.Wpf.Dialogs;
-using Spreadsheet.Managers;
 using Spreadsheet.Services;
 
 namespace Spreadsheet.Dialogs

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using MobiSystems.Wpf.Controls;
 using MobiSystems.Wpf.Dialogs;
-using Spreadsheet.Managers;
 using Spreadsheet.Services;
 using System;
 using MobiSystems.Wpf.Bindings;

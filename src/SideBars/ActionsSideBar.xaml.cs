@@ -11,7 +11,6 @@ using Spreadsheet.Utils;
 using Spreadsheet.ViewModels;
 using System.ComponentModel;
 using OfficeSuite.Views;
-using Spreadsheet.ContextMenus;
 using MobiSystems;
 using MobiSystems.UI.Helpers;
 using MobiSystems.UI.Interfaces;

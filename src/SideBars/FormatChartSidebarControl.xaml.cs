@@ -5,7 +5,6 @@ using OfficeSuite.Controls;
 using OfficeSuite.Views.Controller.SidebarSlides;
 using Spreadsheet.ViewModels;
 using Spreadsheet.ViewModels.Chart;
-using Spreadsheet.Views.SidebarSlides.ChartMenu.Views;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -2,12 +2,12 @@ using System.Windows;
 
 namespace Spreadsheet.Utils
 {
-    class DragAndDropUtils
+    static class DragAndDropUtils
     {
         /// <summary>
         /// Null for a null data object, a missing format, or a payload that is not a SheetsAppId.
         /// </summary>
-        internal static string GetExternalAppId(IDataObject dataObject)
+        internal static string GetExternalAppId(this IDataObject dataObject)
         {
             if (dataObject != null && dataObject.GetDataPresent(InternalDataFormats.AppId))
             {

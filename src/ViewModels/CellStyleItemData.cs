@@ -8,8 +8,6 @@ using ExcelLibInterop;
 using MSAppNS;
 using MSAppNS.Utils;
 using OfficeSuite.Localization;
-using Spreadsheet.Dispatch;
-using Spreadsheet.Parser;
 
 namespace Spreadsheet.ViewModels;
 

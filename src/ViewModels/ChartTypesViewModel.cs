@@ -4,7 +4,6 @@ using ExcelLibInterop;
 using MSAppNS;
 using OfficeSuite.Localization;
 using Spreadsheet.EventSources;
-using Spreadsheet.Resources.Localization;
 using Spreadsheet.Utils;
 using System;
 using System.Collections.ObjectModel;

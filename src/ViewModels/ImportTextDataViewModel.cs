@@ -11,7 +11,6 @@ using Spreadsheet.ViewModels.Dialogs;
 using Spreadsheet.ViewModels.Popups;
 using System.Windows.Input;
 using MSAppNS;
-using Spreadsheet.View;
 using DialogResult = System.Windows.Forms.DialogResult;
 using System.Windows;
 using ExcelLibInterop;

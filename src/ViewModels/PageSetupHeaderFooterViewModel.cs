@@ -7,8 +7,6 @@ using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;
 using Spreadsheet.ViewModels.Dialogs;
 using Spreadsheet.ViewModels.Editors;
-using Spreadsheet.Views.Controls.PageSetupControls;
-using Spreadsheet.Views.ExcelControls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

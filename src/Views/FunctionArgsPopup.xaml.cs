@@ -1,6 +1,5 @@
 namespace Spreadsheet.Views
 {
-    using Spreadsheet.Helpers;
     using Spreadsheet.ViewModels;
     using System.ComponentModel;
     using System.Runtime.CompilerServices;

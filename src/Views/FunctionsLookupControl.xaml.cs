@@ -6,7 +6,6 @@ namespace Spreadsheet.Views
     using System.Windows.Input;
     using MobiSystems.Wpf.Controls.DragFrameworkElements.DragControlElements;
     using Spreadsheet.EventSources;
-    using Spreadsheet.FunctionsInterface;
     using Spreadsheet.ViewModels;
     using System.Windows.Interop;
     using MSAppNS;

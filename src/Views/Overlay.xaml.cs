@@ -11,7 +11,6 @@ using ExcelLibInterop;
 using Spreadsheet.Views.FormulaBoxImpl;
 using OfficeSuite.Localization.Core;
 using ExcelApp;
-using Spreadsheet.Controls.CustomControls.Picture;
 
 namespace Spreadsheet.Views
 {

@@ -21,7 +21,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using static Spreadsheet.Utils.VisualTreeHelpers;
 using static Spreadsheet.Utils.InternalDataFormats;
 
 namespace Spreadsheet.Views

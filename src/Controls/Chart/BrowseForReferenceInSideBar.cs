@@ -6,7 +6,6 @@ using Spreadsheet.ViewModels;
 using Spreadsheet.Utils;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Spreadsheet.DependencyInjection;
 using OfficeSuite.Models;
 using ExcelLibInterop;
 

@@ -7,8 +7,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
 using Spreadsheet.Dialogs;
-using Spreadsheet.Interfaces.ViewModels;
-using Spreadsheet.Services.Interfaces;
 using Spreadsheet.Utils;
 using Spreadsheet.ViewModels.Interfaces;
 using ExcelLibInterop;

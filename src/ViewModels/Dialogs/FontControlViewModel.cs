@@ -1,7 +1,5 @@
 using ExcelLibInterop;
 using MSAppNS;
-using Spreadsheet.Models;
-using Spreadsheet.Models.Services;
 using Spreadsheet.Utils;
 using System;
 using System.Collections.Generic;

@@ -3,8 +3,6 @@ using MSAppNS;
 using MSAppNS.Commands;
 using MSAppNS.Misc;
 using OfficeSuite.Localization;
-using Spreadsheet.CustomControls;
-using Spreadsheet.Models;
 using Spreadsheet.ViewModels.Dialogs;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using ExcelLibInterop;
 using MSAppNS;
 using OfficeSuite.Localization;
 using Spreadsheet.EventSources;
-using Spreadsheet.Helpers;
 using Spreadsheet.ViewModels.Sheets;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Windows.Threading;
 using DocumentLibrary;
 using ExcelLibInterop;
 using Spreadsheet.EventSources;
-using Spreadsheet.Operations;
 using Spreadsheet.Services;
 using Spreadsheet.Utils;
 using Spreadsheet.ViewModels.Chart;

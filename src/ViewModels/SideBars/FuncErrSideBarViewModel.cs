@@ -1,7 +1,6 @@
 using ExcelLibInterop;
 using Spreadsheet.Dialogs;
 using Spreadsheet.EventSources;
-using Spreadsheet.ExcelApp;
 using Spreadsheet.Services;
 using MSAppNS.Banderols.UI;
 using MSAppNS.Utils.AttachedBehaviors;

@@ -1,4 +1,3 @@
-using Spreadsheet.Utility;
 using System;
 
 using MobiSystems.Wpf.Controls;
