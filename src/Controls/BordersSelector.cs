@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Windows.Shapes;
-using static Spreadsheet.Helpers.UI;
 
 namespace Spreadsheet.Controls
 {

@@ -1,7 +1,6 @@
 using MobiSystems.Wpf.Dialogs;
 using MSAppNS;
 using Spreadsheet.EventSources;
-using Spreadsheet.Factories;
 using Spreadsheet.ViewModels;
 using System;
 using System.Windows;

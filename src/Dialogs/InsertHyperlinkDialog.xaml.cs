@@ -1,7 +1,6 @@
 using ExcelLibInterop;
 using MobiSystems.Wpf.Controls;
 using Spreadsheet.Controls;
-using Spreadsheet.ExcelWrappers;
 using System;
 using System.Collections.Generic;
 using System.Windows;

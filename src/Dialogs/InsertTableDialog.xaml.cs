@@ -1,6 +1,5 @@
 using MobiSystems.Wpf.Controls;
 using Spreadsheet.Controls;
-using Spreadsheet.ExcelWrappers;
 using ExcelLibInterop;
 using System;
 using System.Windows;

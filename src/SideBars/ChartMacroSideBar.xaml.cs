@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Spreadsheet.Utils;
 using Spreadsheet.ViewModels;
-using Spreadsheet.ViewSource;
-using Spreadsheet.ContextMenus;
 using MobiSystems;
 
 namespace Spreadsheet.SideBars

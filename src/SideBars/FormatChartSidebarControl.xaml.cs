@@ -1,7 +1,6 @@
 using DocumentLibrary;
 using Spreadsheet.ViewModels;
 using Spreadsheet.ViewModels.Chart;
-using Spreadsheet.Views.SidebarSlides.ChartMenu.Views;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -10,7 +10,6 @@ using Spreadsheet.EventSources;
 using Spreadsheet.ViewModels.Dialogs;
 using System.Windows.Input;
 using MSAppNS;
-using Spreadsheet.View;
 using DialogResult = System.Windows.Forms.DialogResult;
 using System.Windows;
 using ExcelLibInterop;

@@ -5,8 +5,6 @@ using MSAppNS.ViewModels;
 using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;
 using Spreadsheet.ViewModels.Dialogs;
-using Spreadsheet.Views.Controls.PageSetupControls;
-using Spreadsheet.Views.ExcelControls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -5,7 +5,6 @@ namespace Spreadsheet.Views
     using System.Windows.Controls;
     using System.Windows.Input;
     using Spreadsheet.EventSources;
-    using Spreadsheet.FunctionsInterface;
     using Spreadsheet.ViewModels;
     using System.Windows.Interop;
     using MSAppNS;

@@ -9,7 +9,6 @@ using Spreadsheet.Controls;
 using ExcelLibInterop;
 using Spreadsheet.Views.FormulaBoxImpl;
 using ExcelApp;
-using Spreadsheet.Controls.CustomControls.Picture;
 
 namespace Spreadsheet.Views
 {

@@ -2,8 +2,6 @@ using ExcelLibInterop;
 using MSAppNS;
 using MSAppNS.Commands;
 using OfficeSuite.Localization;
-using Spreadsheet.CustomControls;
-using Spreadsheet.Models;
 using Spreadsheet.ViewModels.Dialogs;
 using System;
 using System.Collections.Generic;

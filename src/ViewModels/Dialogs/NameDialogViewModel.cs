@@ -2,7 +2,6 @@ using ExcelLibInterop;
 using MSAppNS;
 using OfficeSuite.Localization;
 using Spreadsheet.EventSources;
-using Spreadsheet.Helpers;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
