@@ -45,7 +45,7 @@ namespace Spreadsheet
         /// Splits text into runs that each start at their FontRun Pos and end at the next run's
         /// Pos.
         /// </summary>
-        internal static TextWithFormat Create(string formulaText, List<FontRun>? runs)
+        internal static TextWithFormat Create(string formulaText, List<FontRun>? runs = null)
         {
 
             TextWithFormat result = new TextWithFormat();

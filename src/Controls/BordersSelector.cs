@@ -14,6 +14,8 @@ using System.Windows.Media;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Windows.Shapes;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
 
 namespace Spreadsheet.Controls
 {

@@ -10,6 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using ListBox = System.Windows.Controls.ListBox;
+using Point = System.Windows.Point;
 
 namespace Spreadsheet.Controls
 {

@@ -90,54 +90,54 @@ namespace Spreadsheet.Controls
         private void OnMouseDownOnBottomRightBorder(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ExcelLibInterop.ExcelLib.SetActiveReference(this.Index);
-            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs(ReferernceBorderClickedEventArgs.BorderArea.bottomRight, this.BoundingBox));
+            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs((int)Spreadsheet.ViewModels.ReferenceProperties.Sides.BottomRight, this.BoundingBox));
             e.Handled = true;
         }
 
         private void OnMouseDownOnBottomLeftBorder(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ExcelLibInterop.ExcelLib.SetActiveReference(this.Index);
-            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs(ReferernceBorderClickedEventArgs.BorderArea.bottomLeft, this.BoundingBox));
+            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs((int)Spreadsheet.ViewModels.ReferenceProperties.Sides.BottomLeft, this.BoundingBox));
             e.Handled = true;
         }
         private void OnMouseDownOnTopRightBorder(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ExcelLibInterop.ExcelLib.SetActiveReference(this.Index);
-            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs(ReferernceBorderClickedEventArgs.BorderArea.topRight, this.BoundingBox));
+            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs((int)Spreadsheet.ViewModels.ReferenceProperties.Sides.TopRight, this.BoundingBox));
             e.Handled = true;
         }
 
         private void OnMouseDownOnTopLeftBorder(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ExcelLibInterop.ExcelLib.SetActiveReference(this.Index);
-            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs(ReferernceBorderClickedEventArgs.BorderArea.topLeft, this.BoundingBox));
+            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs((int)Spreadsheet.ViewModels.ReferenceProperties.Sides.TopLeft, this.BoundingBox));
             e.Handled = true;
         }
 
         private void OnMouseDownOnRightBorder(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ExcelLibInterop.ExcelLib.SetActiveReference(this.Index);
-            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs(ReferernceBorderClickedEventArgs.BorderArea.right, this.BoundingBox));
+            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs((int)Spreadsheet.ViewModels.ReferenceProperties.Sides.Right, this.BoundingBox));
             e.Handled = true;
         }
 
         private void OnMouseDownOnLeftBorder(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ExcelLibInterop.ExcelLib.SetActiveReference(this.Index);
-            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs(ReferernceBorderClickedEventArgs.BorderArea.left, this.BoundingBox));
+            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs((int)Spreadsheet.ViewModels.ReferenceProperties.Sides.Left, this.BoundingBox));
             e.Handled = true;
         }
 
         private void OnMouseDownOnBottomBorder(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ExcelLibInterop.ExcelLib.SetActiveReference(this.Index);
-            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs(ReferernceBorderClickedEventArgs.BorderArea.bottom, this.BoundingBox));
+            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs((int)Spreadsheet.ViewModels.ReferenceProperties.Sides.Bottom, this.BoundingBox));
             e.Handled = true;
         }
         private void OnMouseDownOnTopBorder(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             ExcelLibInterop.ExcelLib.SetActiveReference(this.Index);
-            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs(ReferernceBorderClickedEventArgs.BorderArea.top, this.BoundingBox));
+            GlobalControlEvents.OnReferenceBorderClicked(this, new ReferernceBorderClickedEventArgs((int)Spreadsheet.ViewModels.ReferenceProperties.Sides.Top, this.BoundingBox));
             e.Handled = true;
         }
 

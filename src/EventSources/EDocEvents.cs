@@ -59,5 +59,7 @@ namespace Spreadsheet.EventSources
 		 /// Last member; adding a new one after it keeps every existing value unchanged.
 		 /// </summary>
 		 evtFiltersChanged,
+		 evtSaveDocLoading,
+		 evtSaveDocSaving,
 	} //EDOCEvents
 }

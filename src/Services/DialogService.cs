@@ -34,6 +34,11 @@ namespace Spreadsheet.Services
 
         internal static int BrowseForArgsMode { get; set; }
 
+        internal static class RangeEditorMode
+        {
+            internal const int SpreadsheetDataValidationAllMixed = 0;
+        }
+
         /// <summary>
         /// True while a range pick is in progress, so closing a dialog then does not pop and reopen
         /// a stored dialog.
@@ -46,7 +51,7 @@ namespace Spreadsheet.Services
         /// sender has none. After it closes, it either starts a range pick or reopens the dialog on
         /// top of the stack.
         /// </summary>
-        internal static bool? ShowDialog(Window dialog, object sender)
+        internal static bool? ShowDialog(Window dialog, object sender = null)
         {
             // Cleared before showing, so only a request made by this dialog while open counts.
             WantsBrowseForArgs = false;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MobiSystems.Configuration.LocalStorageSettings;
-using MobiSystems.LocalStorage;
 
 namespace Spreadsheet.Settings
 {

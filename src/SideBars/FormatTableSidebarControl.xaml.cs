@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using ExcelLibInterop;
 using System;
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 
 namespace Spreadsheet.SideBars
 {

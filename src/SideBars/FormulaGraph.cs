@@ -8,6 +8,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using ExcelLibInterop;
+using Border = System.Windows.Controls.Border;
 
 namespace Spreadsheet.SideBars
 {

@@ -8,6 +8,7 @@ using ExcelLibInterop;
 using Spreadsheet.Controls;
 using Spreadsheet.EventSources;
 using Spreadsheet.ViewModels;
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 
 namespace Spreadsheet.SideBars
 {

@@ -8,6 +8,7 @@ using ExcelLibInterop;
 using MSAppNS;
 using MSAppNS.Utils;
 using OfficeSuite.Localization;
+using Size = System.Windows.Size;
 
 namespace Spreadsheet.ViewModels;
 

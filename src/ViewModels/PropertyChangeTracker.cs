@@ -8,11 +8,11 @@ namespace Spreadsheet.ViewModels
     /// </summary>
     internal class PropertyChangeTracker
     {
-        internal readonly List<string> updatedProperties = new List<string>();
+        internal readonly SortedSet<string> updatedProperties = new SortedSet<string>();
 
         internal void Track(string propertyName, bool changed)
         {
-            if (changed && !updatedProperties.Contains(propertyName))
+            if (changed)
                 updatedProperties.Add(propertyName);
         }
     }

@@ -1,6 +1,7 @@
 using ExcelLibInterop;
 using System.ComponentModel;
 using System.Windows;
+using Size = System.Windows.Size;
 using System.Windows.Media;
 
 namespace Spreadsheet.ViewModels
@@ -11,6 +12,9 @@ namespace Spreadsheet.ViewModels
     /// </summary>
     public class ReferenceProperties : INotifyPropertyChanged
     {
+        /// <summary>The border part of a reference box that was grabbed.</summary>
+        public enum Sides { Left, Top, Right, Bottom, TopLeft, TopRight, BottomLeft, BottomRight }
+
         private int _index;
         private Brush _color;
         private Rect _rect;

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using ExcelApp;
 using ExcelLibInterop;
+using ExcelLibInterop.WpfPort;
 using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;
 using Spreadsheet.EventSources;

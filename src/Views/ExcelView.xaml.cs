@@ -2281,7 +2281,7 @@ namespace Spreadsheet.Views
         /// Hover tooltips start a 500 ms timer rather than showing at once. The text is recomputed
         /// only when the cell or shape under the pointer changes, or when no tooltip is open.
         /// </summary>
-        public void DisplayHyperlink(bool visible, Point pt, bool for_cell)
+        public void DisplayHyperlink(bool visible, Point pt, bool for_cell = false)
         {
             if (!visible || excelView == null)
             {

@@ -16,6 +16,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using MobiSystems.Telemetry;
+using Size = System.Windows.Size;
 
 namespace Spreadsheet.Views
 {

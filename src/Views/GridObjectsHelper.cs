@@ -1,5 +1,6 @@
 using ExcelLibInterop;
 using System.Windows;
+using Point = System.Windows.Point;
 
 namespace Spreadsheet.Views
 {

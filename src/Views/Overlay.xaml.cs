@@ -9,6 +9,7 @@ using Spreadsheet.Controls;
 using ExcelLibInterop;
 using Spreadsheet.Views.FormulaBoxImpl;
 using ExcelApp;
+using Point = System.Windows.Point;
 
 namespace Spreadsheet.Views
 {

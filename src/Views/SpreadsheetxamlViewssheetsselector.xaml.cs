@@ -12,13 +12,14 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Tools;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
+using Point = System.Windows.Point;
 
 using static Spreadsheet.Utils.InternalDataFormats;
 

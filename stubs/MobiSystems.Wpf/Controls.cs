@@ -48,7 +48,13 @@ namespace MobiSystems.Wpf.Controls.MenuItems
 
 namespace MobiSystems.AppResources
 {
-    public class RichTextBoxWithTap : RichTextBox { }
+    /// <summary>A rich text box for touch input; the stand-in draws no selection handles.</summary>
+    public class RichTextBoxWithTap : RichTextBox
+    {
+        public bool SelectionHandlesVisible { get; set; }
+
+        public void UpdateSelectionPositions() { }
+    }
 }
 
 namespace MobiSystems.Wpf.Enums
@@ -59,5 +65,8 @@ namespace MobiSystems.Wpf.Enums
 namespace MobiSystems.MeasureTypes
 {
     /// <summary>A length in inches.</summary>
-    public readonly record struct Inches(double Value);
+    public readonly record struct Inches(double Value)
+    {
+        public static explicit operator double(Inches inches) => inches.Value;
+    }
 }

@@ -1,47 +1,15 @@
 // Stand-in for the control and infrastructure library (MobiSystems.Wpf): settings storage, kept in memory and optionally in a JSON file.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Dynamic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading;
-using MobiSystems.LocalStorage;
-
-namespace MobiSystems.LocalStorage
-{
-    public enum DataLoadingMode { Lazy, Eager }
-}
-
-namespace MobiSystems.Configuration
-{
-    /// <summary>Settings of the older dynamic store; a value never stored reads as null.</summary>
-    public static class DynamicSettings
-    {
-        public static dynamic Excel { get; } = new Section();
-
-        sealed class Section : DynamicObject
-        {
-            readonly ConcurrentDictionary<string, object> values = new ConcurrentDictionary<string, object>();
-
-            public override bool TryGetMember(GetMemberBinder binder, out object result)
-            {
-                values.TryGetValue(binder.Name, out result);
-                return true;
-            }
-
-            public override bool TrySetMember(SetMemberBinder binder, object value)
-            {
-                values[binder.Name] = value;
-                return true;
-            }
-        }
-    }
-}
 
 namespace MobiSystems.Configuration.LocalStorageSettings
 {
+    public enum DataLoadingMode { Lazy, Eager }
+
     public sealed record Key(string Name, string Category);
 
     /// <summary>Marks a settings interface; the argument names the category its values are stored under.</summary>

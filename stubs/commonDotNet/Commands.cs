@@ -196,9 +196,9 @@ namespace MSAppNS
     public class DelegateCommand : ICommand
     {
         readonly Action<object> execute;
-        readonly Func<object, bool> canExecute;
+        readonly Predicate<object> canExecute;
 
-        public DelegateCommand(Action<object> execute, Func<object, bool> canExecute = null)
+        public DelegateCommand(Action<object> execute, Predicate<object> canExecute = null)
         {
             this.execute = execute;
             this.canExecute = canExecute;

@@ -41,18 +41,4 @@ namespace OfficeSuite.Localization
         public static FourLetterLanguageProvider Instance { get; } = new FourLetterLanguageProvider();
         public string Code => CultureInfo.CurrentUICulture.Name;
     }
-
-    public static class DateTimeFromTemplateInString
-    {
-        public static string Localize(string templateStr, long dateTime, string localeCode)
-        {
-            var culture = string.IsNullOrEmpty(localeCode) ? CultureInfo.CurrentCulture : CultureInfo.GetCultureInfo(localeCode);
-            var time = DateTimeOffset.FromUnixTimeMilliseconds(dateTime).LocalDateTime;
-            var t = templateStr ?? string.Empty;
-            bool hasDate = t.IndexOfAny(new[] { 'd', 'y' }) >= 0 || t.Contains("mmm");
-            bool hasTime = t.IndexOfAny(new[] { 'h', 's' }) >= 0;
-            string format = hasDate && hasTime ? "g" : hasTime ? "T" : "d";
-            return time.ToString(format, culture);
-        }
-    }
 }

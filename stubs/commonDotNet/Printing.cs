@@ -58,7 +58,7 @@ namespace MSAppNS
         public Inches Height { get; set; }
 
         public bool Equals(Inches width, Inches height)
-            => Math.Abs((double)Width - (double)width) < 0.01 && Math.Abs((double)Height - (double)height) < 0.01;
+            => Math.Abs(Width.Value - width.Value) < 0.01 && Math.Abs(Height.Value - height.Value) < 0.01;
 
         public override string ToString() => PaperName;
 

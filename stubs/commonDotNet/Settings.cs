@@ -133,28 +133,6 @@ namespace MSAppNS.Settings
     {
         public bool IsFormulaBoxExpanded { get; set; }
     }
-
-    public interface IInfoPopupSettings
-    {
-        string InfoPopups { get; set; }
-    }
-
-    public static class IInfoPopupSettingsExtensions
-    {
-        public static T Read<T>(this ISettingsRepository repository) where T : class, IInfoPopupSettings => repository.Load<Impl>() as T;
-
-        public static void Write(this ISettingsRepository repository, IInfoPopupSettings settings) => repository.Store(settings as Impl);
-
-        class Impl : MobiSystems.Configuration.LocalStorageSettings.Settings, IInfoPopupSettings
-        {
-            const string Name = nameof(InfoPopups);
-            static readonly Key key = new Key(Name, "InfoPopupSettings");
-            public string InfoPopups { get => GetProperty<string>(Name); set => SetProperty(value, Name); }
-            protected override T GetDefaultValue<T>(string propertyName) => default;
-            protected override IReadOnlyCollection<Key> GetKeys() => new[] { key };
-            protected override Key GetKey(string propertyName) => key;
-        }
-    }
 }
 
 namespace MSAppNS.Settings.Migrations
@@ -207,16 +185,5 @@ namespace MSAppNS.Settings.Migrations
             }
             return fromVersion;
         }
-    }
-}
-
-namespace MSAppNS.Serialization
-{
-    public class JsonSourceGenerationContext
-    {
-        public static JsonSourceGenerationContext Default { get; } = new JsonSourceGenerationContext();
-
-        public JsonTypeInfo<Dictionary<string, InfoPopupState>> DictionaryStringInfoPopupState
-            => (JsonTypeInfo<Dictionary<string, InfoPopupState>>)JsonSerializerOptions.Default.GetTypeInfo(typeof(Dictionary<string, InfoPopupState>));
     }
 }

@@ -2,7 +2,6 @@ using Spreadsheet.Utils;
 using MobiSystems.Configuration.LocalStorageSettings;
 using MobiSystems.Serialization;
 using MobiSystems.Wpf.Controls.Popups.Helpers;
-using MSAppNS.Serialization;
 using MSAppNS.Settings;
 using MSAppNS.Settings.Migrations;
 using System;

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using MSAppNS.Utils;
+using Size = System.Windows.Size;
 
 namespace Spreadsheet.ViewModels.Dialogs
 {

@@ -2,7 +2,6 @@ using ExcelLibInterop;
 using MSAppNS;
 using OfficeSuite.Localization;
 using System.Collections.Generic;
-using System.Ext;
 using System.Linq;
 using System.Windows.Input;
 using MSWindowsMedia = System.Windows.Media;

@@ -11,6 +11,7 @@ using OfficeSuite.Localization;
 using Spreadsheet.Dialogs;
 using Spreadsheet.Services;
 using Spreadsheet.Utils;
+using Size = System.Windows.Size;
 
 namespace Spreadsheet.ViewModels.Dialogs
 {

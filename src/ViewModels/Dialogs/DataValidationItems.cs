@@ -30,7 +30,7 @@ namespace Spreadsheet.ViewModels.Dialogs
     /// </summary>
     internal class DataValidationOperator
     {
-        public OperatorType OperatorType { get; set; }
+        public ExcelLibInterop.OperatorType OperatorType { get; set; }
         public string DisplayText { get; set; }
         public bool IsUsingValue { get; set; }
         public bool IsUsingValue1 { get; set; } = true;

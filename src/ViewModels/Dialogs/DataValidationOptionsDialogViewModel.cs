@@ -541,17 +541,17 @@ namespace Spreadsheet.ViewModels.Dialogs
 
             operator_items.Add(new DataValidationOperator()
             {
-                OperatorType = OperatorType.Between,
+                OperatorType = ExcelLibInterop.OperatorType.Between,
                 DisplayText = LocalizersRegistry.Localize("Excel_CF_Between"),
             });
             operator_items.Add(new DataValidationOperator()
             {
-                OperatorType = OperatorType.NotBetween,
+                OperatorType = ExcelLibInterop.OperatorType.NotBetween,
                 DisplayText = LocalizersRegistry.Localize("Excel_CF_NotBetween"),
             });
             operator_items.Add(new DataValidationOperator()
             {
-                OperatorType = OperatorType.Equal,
+                OperatorType = ExcelLibInterop.OperatorType.Equal,
                 DisplayText = LocalizersRegistry.Localize("Excel_CF_EqualTo"),
                 IsUsingValue1 = false,
                 IsUsingValue2 = false,
@@ -559,7 +559,7 @@ namespace Spreadsheet.ViewModels.Dialogs
             });
             operator_items.Add(new DataValidationOperator()
             {
-                OperatorType = OperatorType.NotEqual,
+                OperatorType = ExcelLibInterop.OperatorType.NotEqual,
                 DisplayText = LocalizersRegistry.Localize("Excel_CF_NotEqualTo"),
                 IsUsingValue1 = false,
                 IsUsingValue2 = false,
@@ -567,14 +567,14 @@ namespace Spreadsheet.ViewModels.Dialogs
             });
             operator_items.Add(new DataValidationOperator()
             {
-                OperatorType = OperatorType.GreaterThan,
+                OperatorType = ExcelLibInterop.OperatorType.GreaterThan,
                 DisplayText = LocalizersRegistry.Localize("Excel_CF_GreaterThan"),
                 IsUsingValue1 = true,
                 IsUsingValue2 = false
             });
             operator_items.Add(new DataValidationOperator()
             {
-                OperatorType = OperatorType.LessThan,
+                OperatorType = ExcelLibInterop.OperatorType.LessThan,
                 DisplayText = LocalizersRegistry.Localize("Excel_CF_LessThan"),
                 IsUsingValue1 = false,
                 IsUsingValue2 = true
@@ -582,7 +582,7 @@ namespace Spreadsheet.ViewModels.Dialogs
 
             operator_items.Add(new DataValidationOperator()
             {
-                OperatorType = OperatorType.GreaterOrEqual,
+                OperatorType = ExcelLibInterop.OperatorType.GreaterOrEqual,
                 DisplayText = LocalizersRegistry.Localize("Excel_CF_GreaterEqual"),
                 IsUsingValue1 = true,
                 IsUsingValue2 = false
@@ -590,7 +590,7 @@ namespace Spreadsheet.ViewModels.Dialogs
 
             operator_items.Add(new DataValidationOperator()
             {
-                OperatorType = OperatorType.LessOrEqual,
+                OperatorType = ExcelLibInterop.OperatorType.LessOrEqual,
                 DisplayText = LocalizersRegistry.Localize("Excel_CF_LessEqual"),
                 IsUsingValue1 = false,
                 IsUsingValue2 = true

@@ -18,7 +18,6 @@ namespace ExcelLibInterop
         None, Today, Yesterday, Tomorrow, ThisWeek, LastWeek, NextWeek, ThisMonth, LastMonth, NextMonth, ThisQuarter, LastQuarter, NextQuarter,
         ThisYear, LastYear, NextYear, YearToDate, Q1, Q2, Q3, Q4, Jan, Feb, Mar, Apr, May, Jun, Jul, Aug, Sep, Oct, Nov, Dec
     }
-    public enum SortState { None, Unsorted = 0, Sorted, Ascending = 1, Descending }
     public enum SubtotalType
     {
         Sum, sum = 0, SumFunction = 0, xlSum = 0, expSubtotalSum = 0, Count, count = 1, CountFunction = 1, xlCount = 1, expSubtotalCount = 1,
@@ -189,6 +188,14 @@ namespace ExcelLibInterop
         public FilterAverageData AverageData { get; set; } = new FilterAverageData();
         public FilterMultiChoiceData MultiChoiceData { get; set; } = new FilterMultiChoiceData();
         public PredefinedDateData PredefinedDateData { get; set; } = new PredefinedDateData();
+        public FilterTopData TopData { get; set; } = new FilterTopData();
+    }
+
+    public class FilterTopData
+    {
+        public bool IsTop { get; set; } = true;
+        public bool IsPercent { get; set; }
+        public double Value { get; set; } = 10;
     }
 
     public class MultiChoiceNodeNet

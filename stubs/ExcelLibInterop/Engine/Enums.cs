@@ -64,7 +64,6 @@ namespace ExcelLibInterop
     public enum SetPrintAreaResult { OK, InfoSingleCell, InvalidArea }
     public enum SearchScope { SearchInSheet }
     public enum AsyncOperationType { }
-    public enum FormulaStatus { FS_ok }
     public enum SCROLLTIP_VIS { }
     public enum BuiltInStyle
     {

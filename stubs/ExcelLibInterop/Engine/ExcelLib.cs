@@ -39,6 +39,9 @@ namespace ExcelLibInterop
             public readonly List<(ExcelRange Range, Format Format)> Formats = new();
             public readonly Dictionary<(int, int), (string Author, string Text)> Comments = new();
             public readonly Dictionary<(int, int), HyperlinkProperties> Links = new();
+            public readonly HashSet<(int, int, int, int)> Merged = new();
+            public readonly Dictionary<int, double> RowHeights = new(), ColumnWidths = new();
+            public bool AutoFilter;
         }
 
         // Event codes of the document events the front end listens to.

@@ -215,7 +215,7 @@ namespace ExcelLibInterop
         public static string[] PredefinedFractionFormats() => Array.Empty<string>();
         public static string[] PredefinedSpecialFormats(int lcid) => Array.Empty<string>();
         public static string[] CustomFormats() => Array.Empty<string>();
-        public static List<int> SupportedLocales() => new List<int> { CultureInfo.CurrentCulture.LCID };
+        public List<int> SupportedLocales() => new List<int> { CultureInfo.CurrentCulture.LCID };
 
         // Formats with .NET's own rules: no Excel format code is interpreted.
         public static string FormatNumber(double value, NumberFormat f)

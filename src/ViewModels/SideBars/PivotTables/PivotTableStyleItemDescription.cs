@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using MSAppNS.Utils;
+using Size = System.Windows.Size;
 
 namespace Spreadsheet.ViewModels.SideBars.PivotTables
 {

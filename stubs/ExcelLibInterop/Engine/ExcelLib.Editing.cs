@@ -1,0 +1,184 @@
+// Stand-in for the spreadsheet engine interop (ExcelLibInterop): editing commands on the in-memory sheet; no undo history is kept.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ExcelLibInterop.WpfPort;
+
+namespace ExcelLibInterop
+{
+    public static partial class ExcelLib
+    {
+        static (int, int, int, int) SelKey => (ActiveRange.TopLeft.Row, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Row, ActiveRange.BottomRight.Col);
+        static IEnumerable<(int, int)> SelectedKeys<T>(Dictionary<(int, int), T> map) => map.Keys.Where(k => ActiveRange.Contains(k.Item1, k.Item2)).ToList();
+        static Format painterFormat;
+
+        public static bool CanUndo() => false;
+        public static bool CanRedo() => false;
+        public static void Redo() { }
+        public static bool CanRepeat() => false;
+        public static void Repeat() { }
+        public static void RemoveSubtotals() { }
+
+        public static bool IsSelectionMerged() => Act.Merged.Contains(SelKey);
+        public static void MergeCells(bool merge)
+        {
+            if (merge) Act.Merged.Add(SelKey); else Act.Merged.Remove(SelKey);
+            Modified();
+        }
+        public static void AutoFitColumns() { }
+        public static void AutoFitRows() { }
+        public static void HideRows(bool hide) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, hide ? 0 : (double?)null);
+        public static void HideColumns(bool hide) => SetSizes(Act.ColumnWidths, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, hide ? 0 : (double?)null);
+        public static double GetSelectionRowHeight() => Act.RowHeights.TryGetValue(ActiveRange.TopLeft.Row, out var h) ? h : 15;
+        public static void SetSelectionRowHeight(double height) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, height);
+        public static double GetSelectionColumnWidth() => Act.ColumnWidths.TryGetValue(ActiveRange.TopLeft.Col, out var w) ? w : 8.43;
+        public static void SetSelectionColumnWidth(double width) => SetSizes(Act.ColumnWidths, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, width);
+        static void SetSizes(Dictionary<int, double> sizes, int from, int to, double? size)
+        {
+            for (int i = from; i <= to; i++)
+                if (size.HasValue) sizes[i] = size.Value; else sizes.Remove(i);
+            Modified();
+        }
+
+        // Inserting moves the cells at and after the selection away by its size; deleting drops the selected cells and moves the rest back.
+        public static void InsertRows() => Shift(true, true, true);
+        public static void InsertColumns() => Shift(false, true, true);
+        public static void DeleteRows() => Shift(true, false, true);
+        public static void DeleteColumns() => Shift(false, false, true);
+        public static void InsertCells(bool shiftDown) => Shift(shiftDown, true, false);
+        public static void DeleteCells(bool shiftUp) => Shift(shiftUp, false, false);
+        static void Shift(bool rows, bool insert, bool whole)
+        {
+            var r = ActiveRange;
+            int start = rows ? r.TopLeft.Row : r.TopLeft.Col, count = rows ? r.RowsCount : r.ColumnsCount;
+            var moved = new Dictionary<(int, int), string>();
+            foreach (var (key, value) in Act.Cells)
+            {
+                int along = rows ? key.Item1 : key.Item2, across = rows ? key.Item2 : key.Item1;
+                bool inBand = whole || (rows ? r.TopLeft.Col <= across && across <= r.BottomRight.Col : r.TopLeft.Row <= across && across <= r.BottomRight.Row);
+                if (inBand && along >= start)
+                {
+                    if (!insert && along < start + count) continue;
+                    along += insert ? count : -count;
+                }
+                moved[rows ? (along, across) : (across, along)] = value;
+            }
+            Act.Cells.Clear();
+            foreach (var kv in moved) Act.Cells[kv.Key] = kv.Value;
+            Modified();
+        }
+
+        public static void ClearContents() { foreach (var k in SelectedKeys(Act.Cells)) Act.Cells.Remove(k); Modified(); }
+        public static void ClearFormats() { Act.Formats.RemoveAll(f => ActiveRange.Contains(f.Range.TopLeft.Row, f.Range.TopLeft.Col) && ActiveRange.Contains(f.Range.BottomRight.Row, f.Range.BottomRight.Col)); Modified(); }
+        public static void ClearHyperlinks() { foreach (var k in SelectedKeys(Act.Links)) Act.Links.Remove(k); Modified(); }
+        public static void ClearComments() { foreach (var k in SelectedKeys(Act.Comments)) Act.Comments.Remove(k); Modified(); }
+
+        public static void Paste(PasteOptions options) { }
+        // Plain text data is pasted from the active cell on: one row a line, one cell a tab-separated field.
+        public static void PasteData(string format, string data)
+        {
+            var at = ActiveRange.ActiveCell;
+            var lines = (data ?? "").Replace("\r\n", "\n").TrimEnd('\n').Split('\n');
+            for (int i = 0; i < lines.Length; i++)
+            {
+                var fields = lines[i].Split('\t');
+                for (int j = 0; j < fields.Length; j++)
+                    SetCellText(new CellAddress(at.Row + i, at.Col + j), fields[j]);
+            }
+        }
+
+        public static void ToggleAutoFilter() { Act.AutoFilter = !Act.AutoFilter; Modified(); }
+
+        // Sorts the rows (or columns) of the selection by the text of the criteria's columns (or rows); numbers compare as numbers.
+        public static void Sort(SortStoreOptionsNET options)
+        {
+            var r = options.Selection ?? ActiveRange;
+            bool byRows = options.IsRow;
+            int first = (byRows ? r.TopLeft.Col : r.TopLeft.Row) + (options.HasHeaders ? 1 : 0), last = byRows ? r.BottomRight.Col : r.BottomRight.Row;
+            int from = byRows ? r.TopLeft.Row : r.TopLeft.Col, to = byRows ? r.BottomRight.Row : r.BottomRight.Col;
+            string Get(int line, int key) => Act.Cells.TryGetValue(byRows ? (key, line) : (line, key), out var t) ? t : null;
+            var lines = Enumerable.Range(first, Math.Max(0, last - first + 1)).Select(l => Enumerable.Range(from, to - from + 1).ToDictionary(k => k, k => Get(l, k))).ToList();
+            var cmp = options.CaseSensitive ? StringComparer.Ordinal : StringComparer.OrdinalIgnoreCase;
+            int Compare(string a, string b) => a == null ? (b == null ? 0 : 1) : b == null ? -1
+                : double.TryParse(a, out var x) && double.TryParse(b, out var y) ? x.CompareTo(y) : cmp.Compare(a, b);
+            lines.Sort((a, b) =>
+            {
+                foreach (var c in options.criteria)
+                {
+                    int d = Compare(a.GetValueOrDefault(c.Index), b.GetValueOrDefault(c.Index));
+                    if (d != 0) return c.IsAscending ? d : -d;
+                }
+                return 0;
+            });
+            for (int i = 0; i < lines.Count; i++)
+                foreach (var (key, text) in lines[i])
+                {
+                    var cell = byRows ? (key, first + i) : (first + i, key);
+                    if (text == null) Act.Cells.Remove(cell); else Act.Cells[cell] = text;
+                }
+            Modified();
+        }
+
+        // Drops the rows of the selection whose texts in the given columns repeat an earlier row's, moving the rest up.
+        public static void RemoveDuplicates(List<int> columns, bool hasHeaders)
+        {
+            var r = ActiveRange;
+            var seen = new HashSet<string>();
+            int write = r.TopLeft.Row + (hasHeaders ? 1 : 0);
+            for (int row = write; row <= r.BottomRight.Row; row++)
+            {
+                var line = Enumerable.Range(r.TopLeft.Col, r.ColumnsCount).Select(c => Act.Cells.GetValueOrDefault((row, c))).ToList();
+                if (!seen.Add(string.Join("\u0001", columns.Select(c => line.ElementAtOrDefault(c - r.TopLeft.Col)))))
+                    continue;
+                for (int c = 0; c < line.Count; c++)
+                    if (line[c] == null) Act.Cells.Remove((write, r.TopLeft.Col + c)); else Act.Cells[(write, r.TopLeft.Col + c)] = line[c];
+                write++;
+            }
+            for (int row = write; row <= r.BottomRight.Row; row++)
+                for (int c = r.TopLeft.Col; c <= r.BottomRight.Col; c++) Act.Cells.Remove((row, c));
+            Modified();
+        }
+
+        public static void StartFormatPainter() => painterFormat = CellFormat(ActiveRange.ActiveCell);
+        public static void ApplyFormatPainter()
+        {
+            if (painterFormat == null) return;
+            Act.Formats.Add((ActiveRange, painterFormat));
+            Modified();
+        }
+        public static void StopFormatPainter() => painterFormat = null;
+
+        static IEnumerable<(int, int)> CommentsInOrder => Act.Comments.Keys.OrderBy(k => k.Item1).ThenBy(k => k.Item2);
+        static (int, int)? NextComment(bool next)
+        {
+            var at = (ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col);
+            var found = next ? CommentsInOrder.Where(k => k.CompareTo(at) > 0).Cast<(int, int)?>().FirstOrDefault()
+                             : CommentsInOrder.Where(k => k.CompareTo(at) < 0).Cast<(int, int)?>().LastOrDefault();
+            return found ?? (next ? CommentsInOrder.Cast<(int, int)?>().FirstOrDefault() : CommentsInOrder.Cast<(int, int)?>().LastOrDefault());
+        }
+        public static bool CanGotoComment(bool next) => Act.Comments.Count > 0;
+        public static void GotoComment(bool next)
+        {
+            if (NextComment(next) is (int row, int col)) ActiveRange = new ExcelRange(new CellAddress(row, col));
+        }
+
+        // Selects the block of filled cells around the active cell that empty rows and columns enclose.
+        public static void SelectCurrentRegion()
+        {
+            var at = ActiveRange.ActiveCell;
+            int top = at.Row, left = at.Col, bottom = at.Row, right = at.Col;
+            bool grown = true;
+            while (grown)
+            {
+                grown = false;
+                foreach (var (row, col) in Act.Cells.Keys)
+                    if (row >= top - 1 && row <= bottom + 1 && col >= left - 1 && col <= right + 1 && (row < top || row > bottom || col < left || col > right))
+                    {
+                        top = Math.Min(top, row); bottom = Math.Max(bottom, row); left = Math.Min(left, col); right = Math.Max(right, col);
+                        grown = true;
+                    }
+            }
+            ActiveRange = new ExcelRange(top, left, bottom, right) { ActiveCell = at.Copy() };
+        }
+    }
+}
