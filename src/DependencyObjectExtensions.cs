@@ -66,6 +66,14 @@ namespace Spreadsheet
             return null;
         }
 
+        /// <summary>
+        /// The scroll viewer inside an items control's template, or null before it is applied.
+        /// </summary>
+        public static System.Windows.Controls.ScrollViewer GetScrollViewer(this System.Windows.Controls.ItemsControl control)
+        {
+            return control.FindChildByType<System.Windows.Controls.ScrollViewer>();
+        }
+
         private static DependencyObject GetParent(DependencyObject child)
         {
             if (child == null)

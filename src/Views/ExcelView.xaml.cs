@@ -1006,6 +1006,17 @@ namespace Spreadsheet.Views
         }
 
         internal bool BlockUpdateOfScrollSizes { get; set; } = false;
+
+        /// <summary>
+        /// Masks for UpdateScrollBars naming the scroll bars whose extents are recomputed: the
+        /// bit of the other bar is set, so that bar keeps the view's own size.
+        /// </summary>
+        internal static class ScrollBarUpdate
+        {
+            internal const int All = 0;
+            internal const int Horizontal = (int)ExcelLibInterop.ScrollOrientation.SBT_VERT;
+            internal const int Vertical = (int)ExcelLibInterop.ScrollOrientation.SBT_HORZ;
+        }
         /// <summary>
         /// which is a mask of ScrollOrientation bits. A dimension is recomputed from the library
         /// sizes only when its bit is clear in the mask. Otherwise the view's own visible size is
@@ -1221,7 +1232,7 @@ namespace Spreadsheet.Views
                         }
                         var control = new GridControl(
                             ExcelLib.ActiveRange,
-                            AnchorSide.CenterBottom,
+                            AnchorSide.BottomCenter,
                             new Point(0, 0)
                             );
                         control.Content = new QuickTextToColumnsControl();

@@ -2972,5 +2972,38 @@ namespace Spreadsheet.Views
         CellAddress _currentEditedCell = null;
 
         FormulaBoxEditingBehavior _editingBehavior;
+
+        /// <summary>
+        /// The bottom-left corner of the first and of the last selected character, where the touch
+        /// handles sit; null while the text is not laid out.
+        /// </summary>
+        internal System.Windows.Point? SelectionStartPosition => EdgePosition(Selection.Start);
+
+        internal System.Windows.Point? SelectionEndPosition => EdgePosition(Selection.End);
+
+        static System.Windows.Point? EdgePosition(TextPointer position)
+        {
+            Rect rect = position.GetCharacterRect(LogicalDirection.Forward);
+            return rect.IsEmpty ? null : rect.BottomLeft;
+        }
+
+        /// <summary>
+        /// Moves the dragged end of the selection by the handle's move; the other end stays.
+        /// </summary>
+        internal void MoveSelection(Vector direction, bool isStartEdge, bool completed)
+        {
+            System.Windows.Point? edge = isStartEdge ? SelectionStartPosition : SelectionEndPosition;
+            TextPointer moved = edge.HasValue ? GetPositionFromPoint(edge.Value + direction + new Vector(0, -1), true) : null;
+            if (moved != null)
+            {
+                if (isStartEdge)
+                    Selection.Select(moved, Selection.End);
+                else
+                    Selection.Select(Selection.Start, moved);
+            }
+
+            if (completed)
+                UpdateSelectionPositions();
+        }
     }
 }

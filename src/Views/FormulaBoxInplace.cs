@@ -223,9 +223,9 @@ namespace Spreadsheet.Views
 
 					var decorationsCollectionU = new TextDecorationCollection();
 					if (font.UnderlineKind == EFontUnderline.eUnderlineSingle)
-						decorationsCollectionU.Add(TextDecorations.Underline);
+						decorationsCollectionU.Add(System.Windows.TextDecorations.Underline);
 					if (font.Strikethrough == true)
-						decorationsCollectionU.Add(TextDecorations.Strikethrough);
+						decorationsCollectionU.Add(System.Windows.TextDecorations.Strikethrough);
 					textRange.ApplyPropertyValue(Inline.TextDecorationsProperty, decorationsCollectionU);
 					break;
 				case FormulaBoxFontUpdateEventArgs.FontUpdateOperation.ToggleDoubleUnderline:
@@ -236,11 +236,11 @@ namespace Spreadsheet.Views
 					var decorationsCollectionDU = new TextDecorationCollection();
 					if (font.UnderlineKind == EFontUnderline.eUnderlineDouble)
 					{
-						decorationsCollectionDU.Add(TextDecorations.Underline);
-						decorationsCollectionDU.Add(TextDecorations.Baseline);
+						decorationsCollectionDU.Add(System.Windows.TextDecorations.Underline);
+						decorationsCollectionDU.Add(System.Windows.TextDecorations.Baseline);
 					}
 					if (font.Strikethrough == true)
-						decorationsCollectionDU.Add(TextDecorations.Strikethrough);
+						decorationsCollectionDU.Add(System.Windows.TextDecorations.Strikethrough);
 					textRange.ApplyPropertyValue(Inline.TextDecorationsProperty, decorationsCollectionDU);
 					break;
 				case FormulaBoxFontUpdateEventArgs.FontUpdateOperation.ToggleStrikethrough:
@@ -251,17 +251,17 @@ namespace Spreadsheet.Views
 					{
 						case EFontUnderline.eUnderlineSingle:
 						case EFontUnderline.eUnderlineSingleAccounting:
-							decorationsCollection.Add(TextDecorations.Underline);
+							decorationsCollection.Add(System.Windows.TextDecorations.Underline);
 							break;
 						case EFontUnderline.eUnderlineDouble:
 						case EFontUnderline.eUnderlineDoubleAccounting:
-							decorationsCollection.Add(TextDecorations.Underline);
-							decorationsCollection.Add(TextDecorations.Baseline);
+							decorationsCollection.Add(System.Windows.TextDecorations.Underline);
+							decorationsCollection.Add(System.Windows.TextDecorations.Baseline);
 							break;
 					}
 					font.Strikethrough = !(font.Strikethrough ?? false);
 					if ((bool)font.Strikethrough)
-						decorationsCollection.Add(TextDecorations.Strikethrough);
+						decorationsCollection.Add(System.Windows.TextDecorations.Strikethrough);
 
 					textRange.ApplyPropertyValue(Inline.TextDecorationsProperty, decorationsCollection);
 					break;

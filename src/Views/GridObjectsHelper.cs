@@ -67,6 +67,14 @@ namespace Spreadsheet.Views
         /// Anchors the grid anchored object to the bottom Center of the range. Used as HACK to define if range is in settings or turned off.
         /// </summary>
         BottomCenter = 0x400,
+        /// <summary>
+        /// Inside the range, at its right side.
+        /// </summary>
+        SideAndIn = Right | HInside,
+        /// <summary>
+        /// Outside the range, beside its right side.
+        /// </summary>
+        SideAndOut = Right,
     }
 
     /// <summary>

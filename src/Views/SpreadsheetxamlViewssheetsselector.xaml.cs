@@ -218,7 +218,7 @@ namespace Spreadsheet.Views
             if (dataObject == null || !dataObject.GetDataPresent(AppId))
                 return;
 
-            if (dataObject == null || !dataObject.GetDataPresent(Sheet) && !dataObject.GetDataPresent(PivotField))
+            if (dataObject == null || !dataObject.GetDataPresent(Sheet) && !dataObject.GetDataPresent(Utils.InternalDataFormats.PivotField))
                 return;
 
             Utils.SheetsAppId appId = (dataObject.GetData(AppId) as Utils.SheetsAppId)!;
@@ -326,11 +326,11 @@ namespace Spreadsheet.Views
             {
                 // Dropping a pivot field here removes the field from its pivot table. The side bar
                 // is refreshed only if a field was actually deleted.
-                if (e.Data.GetDataPresent(PivotField))
+                if (e.Data.GetDataPresent(Utils.InternalDataFormats.PivotField))
                 {
                     var moveHandled = false;
 
-                    if (e.Data.GetData(PivotField) is Utils.ListBoxDragSourceInfo data &&
+                    if (e.Data.GetData(Utils.InternalDataFormats.PivotField) is Utils.ListBoxDragSourceInfo data &&
                         data.SourceItem.DataContext is AxisField field &&
                         field.Owner is { } pivotTable)
                     {

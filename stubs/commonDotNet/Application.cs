@@ -147,6 +147,28 @@ namespace MSAppNS.Utils
     {
         /// <summary>The stand-in engine draws nothing, so there is no picture to convert.</summary>
         public static ImageSource ToImageSource(this DocumentLibrary.SkBitmapWrapper bitmap, Size? size = null) => null;
+
+        /// <summary>The stand-in shape gallery maps each shape to itself, with plain line ends.</summary>
+        public static (DocumentLibrary.ShapeType, DocumentLibrary.LineEndType, DocumentLibrary.LineEndType) ToLibraryShapeType(this DocumentLibrary.ShapeType type)
+            => (type, DocumentLibrary.LineEndType.None, DocumentLibrary.LineEndType.None);
+
+        public static DocumentLibrary.Color ToLibraryColor(this Color color) => new DocumentLibrary.Color(color.A, color.R, color.G, color.B);
+
+        /// <summary>Writes the picture in the format its file extension names (PNG otherwise).</summary>
+        public static void SaveAsPicture(this BitmapSource image, string fileName)
+        {
+            BitmapEncoder encoder = System.IO.Path.GetExtension(fileName).ToLowerInvariant() switch
+            {
+                ".jpg" or ".jpeg" => new JpegBitmapEncoder(),
+                ".bmp" => new BmpBitmapEncoder(),
+                ".gif" => new GifBitmapEncoder(),
+                ".tif" or ".tiff" => new TiffBitmapEncoder(),
+                _ => new PngBitmapEncoder(),
+            };
+            encoder.Frames.Add(BitmapFrame.Create(image));
+            using var stream = System.IO.File.Create(fileName);
+            encoder.Save(stream);
+        }
     }
 }
 

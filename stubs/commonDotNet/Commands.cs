@@ -193,6 +193,12 @@ namespace MSAppNS.ResourceManagement
 
 namespace MSAppNS
 {
+    public static class CommandExtensions
+    {
+        /// <summary>Runs a routed command on the element that has the keyboard focus.</summary>
+        public static void Execute(this RoutedCommand command, object parameter) => ((ICommand)command).Execute(parameter);
+    }
+
     public class DelegateCommand : ICommand
     {
         readonly Action<object> execute;

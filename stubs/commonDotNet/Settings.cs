@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 using MobiSystems.Configuration.LocalStorageSettings;
-using MobiSystems.LocalStorage;
 using MobiSystems.Wpf.Controls.Popups.Helpers;
 using MSAppNS.Settings.Migrations;
 

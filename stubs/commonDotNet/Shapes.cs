@@ -61,17 +61,27 @@ namespace MSAppNS.Controls
         public SolidFillViewModel Solid { get; } = new SolidFillViewModel();
     }
 
+    /// <summary>The solid fill colour picked last; it is also the one offered next.</summary>
     public class SolidFillViewModel : INotifyPropertyChanged
     {
         ColorItem color;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public ColorItem Color
+        public ColorItem FillColor
         {
             get => color;
-            set { color = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Color))); }
+            set { color = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(LastShapeFillColor))); }
         }
+
+        public ColorItem LastShapeFillColor => color;
+    }
+
+    /// <summary>A palette colour that keeps the drawing colour it came from.</summary>
+    public class DrawMLColorItem : ColorItem
+    {
+        public DrawMLColorItem(DrawMLColor drawMLColor, System.Windows.Media.Color color, string toolTip) : base(color, toolTip) => DrawMLColor = drawMLColor;
+        public DrawMLColor DrawMLColor { get; }
     }
 
     public class ShapeStrokeViewModel

@@ -1017,8 +1017,9 @@ namespace Spreadsheet.ViewModels.Dialogs
         }
 
         // sets the comparison operator and updates the UI
-        internal void SetCalcOperator(int oper, int oper2)
+        internal void SetCalcOperator(Operators calcOperator, Filter10Type calcOperator2 = 0)
         {
+            int oper = (int)calcOperator, oper2 = (int)calcOperator2;
             // Non-zero arguments overwrite the stored filter's type with Comparison, which changes
             // what every Is...Filter property reports afterwards. With both arguments zero, the
             // operators and the And/Or choice come from the existing text or comparison filter.

@@ -6,7 +6,7 @@ namespace ExcelLibInterop
     public enum EAlignTextDir { }
     public enum EBorderStyle { None, eBorderNone = 0, Continuous, eBorderContinuous = 1, Thin, Dash, Dot, DashDot, DashDotDot, Hair, Medium, MediumDashed, MediumDashDot, SlantDashDot, Thick }
     public enum EBorderWeight { xlHairline, xlThin, Thin = 1, eWeightThin = 1, xlMedium, xlThick, Thick = 3, eWeightThick = 3 }
-    public enum EFontUnderline { eUnderlineNone, eFontNone = 0, eufuNone = 0, eUnderlineSingle, eMSUnderlineSingle = 1, eUnderlineDouble, eMSUnderlineDouble = 2, eUnderlineSingleAccounting, eUnderlineDoubleAccounting }
+    public enum EFontUnderline { eUnderlineNone, eFontNone = 0, eufuNone = 0, eUnderlineSingle, eUnderlineDouble, eUnderlineSingleAccounting, eUnderlineDoubleAccounting, eMSUnderlineSingle, eMSUnderlineDouble }
     public enum EFontVertAlign { eVertAlignBaseline, VertAlignBaseline = 0, evaNone = 0, eVertAlignSuper, VertAlignSuperscript = 1, eVertAlignSub, VertAlignSubscript = 2 }
     public enum EPatternType { ePatternNone, eNone = 0, ePatternSolid, eSolid = 1, PTSolid = 1 }
     public enum EFormatTypes
@@ -28,7 +28,7 @@ namespace ExcelLibInterop
     }
     [System.Flags]
     public enum KeyboardFlags { KeyboardFlag_None, KeyboardFlag_Shift = 1, KeyboardFlag_Ctrl = 2, KeyboardFlag_Alt = 4, KeyboardFlag_Win = 8 }
-    public enum ScrollOrientation { SBT_HORZ, SBT_VERT, SBT_BOTH }
+    public enum ScrollOrientation { SBT_HORZ = 1, SBT_VERT = 2, SBT_BOTH = SBT_HORZ | SBT_VERT }
     public static class DrawingType { public const int IMAGE = 0, CHART = 1, INVALIDCHART = 2; }
     public enum EMessageBoxResult { OK, Cancel, Yes, No }
     public enum EQuestionButtons { Ok, OkCancel, YesNo, YesNoCancel }
