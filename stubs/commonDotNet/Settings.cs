@@ -17,6 +17,18 @@ namespace OfficeSuite.Settings
 
     public interface ISharedSettingsRepository : ISettingsRepository { }
 
+    /// <summary>The application's own settings, in memory or in the JSON file given.</summary>
+    public class ApplicationSettingsRepository : SettingsRepository, IApplicationSettingsRepository
+    {
+        public ApplicationSettingsRepository(string filePath = null) : base(filePath) { }
+    }
+
+    /// <summary>Settings shared by the suite's applications, in memory or in the JSON file given.</summary>
+    public class SharedSettingsRepository : SettingsRepository, ISharedSettingsRepository
+    {
+        public SharedSettingsRepository(string filePath = null) : base(filePath) { }
+    }
+
     public interface IFileAssociationSettings
     {
         bool SuppressFileAssociationsPrompt { get; set; }
