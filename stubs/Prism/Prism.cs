@@ -47,4 +47,8 @@ namespace Prism.Events
     public interface IEventAggregator
     {
     }
+
+    public class EventAggregator : IEventAggregator
+    {
+    }
 }

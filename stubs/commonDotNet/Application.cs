@@ -183,6 +183,8 @@ namespace MSAppNS.Utils.Analytics
 
     public interface IGA4Analytics { }
 
+    public class GA4Analytics : IGA4Analytics { }
+
     /// <summary>No analytics service is reached; events are written to the trace.</summary>
     public static class MSGA4Analytics
     {

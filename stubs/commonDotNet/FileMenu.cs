@@ -12,6 +12,8 @@ namespace MSAppNS
 {
     public interface IRecoveryFilesManager { }
 
+    public class RecoveryFilesManager : IRecoveryFilesManager { }
+
     /// <summary>The back-stage: the page shown and how it is left.</summary>
     public class FileMenuWindowViewModel : INotifyPropertyChanged
     {
@@ -74,11 +76,15 @@ namespace MSAppNS
 namespace MSAppNS.AutoUpdate
 {
     public interface IUpdateChannelStore { }
+
+    public class UpdateChannelStore : IUpdateChannelStore { }
 }
 
 namespace MSAppNS.OfficeSuiteUrl
 {
     public interface IOfficeSuiteUrlBuilder { }
+
+    public class OfficeSuiteUrlBuilder : IOfficeSuiteUrlBuilder { }
 }
 
 namespace MSAppNS.Services
@@ -126,6 +132,8 @@ namespace MSAppNS.Controls.FileMenuWindow
 namespace MSAppNS.Controls.FileMenuWindow.FileNew
 {
     public interface IPaidTemplates { }
+
+    public class PaidTemplates : IPaidTemplates { }
 }
 
 namespace MSAppNS.Controls.FileMenuWindow.About
@@ -136,6 +144,8 @@ namespace MSAppNS.Controls.FileMenuWindow.About
 namespace MSAppNS.Controls.FileMenuWindow.Account.ViewModels
 {
     public interface IBetaChannelViewModel { }
+
+    public class BetaChannelViewModel : IBetaChannelViewModel { }
 }
 
 namespace MSAppNS.Controls.FileMenuWindow.SaveAs.ViewModels
