@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows;
+using System.Windows.Controls;
 using CommonServiceLocator;
 using Microsoft.Extensions.DependencyInjection;
 using MSAppNS;
@@ -38,14 +40,20 @@ namespace SpreadsheetStart
             var locator = new ServiceProviderLocator(provider);
             ServiceLocator.SetLocatorProvider(() => locator);
 
+            // The command set registers its manual commands (the Paste, Find, data bar, ... aliases)
+            // before any view reads a command.
+            new ExcelApp.ExcelCommands().Initialize();
+
             string path = args.Length > 0 ? Path.GetFullPath(args[0]) : null;
             var app = new MSApplication();
+            app.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Spreadsheet;component/SideBars/SideBars.xaml") });
             var window = new OfficeWindowBase { Title = MSApplication.ApplicationName, Width = 1200, Height = 800 };
             window.DataContext = new OfficeWindowViewModel { Document = new OfficeDocumentViewModel { CurrentFile = new OfficeFile { FilePath = path, FileName = Path.GetFileName(path) } } };
             // The control's views hook the main window while they are built.
             app.MainWindow = window;
             var control = new ExcelControl();
-            window.Content = control;
+            // Side bars dock themselves into this panel when they first open; the control fills the rest.
+            window.Content = new DockPanel { Children = { control } };
 
             string tempDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "Spreadsheet")).FullName;
             if (path != null)
