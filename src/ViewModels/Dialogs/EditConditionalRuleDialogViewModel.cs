@@ -342,6 +342,7 @@ namespace Spreadsheet.ViewModels.Dialogs
 
         internal void SetupCommandBindings(CommandBindingCollection commandBindings)
         {
+            commandBindings.Add(new CommandBinding(ExcelApp.ExcelCommands.ConditionalFormatCellsDialog, OnConditionalFormatCellsDialog, CanExecuteConditionalFormatCellsDialog));
         }
 
 
