@@ -47,6 +47,7 @@ namespace SpreadsheetStart
             string path = args.Length > 0 ? Path.GetFullPath(args[0]) : null;
             var app = new MSApplication();
             app.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Spreadsheet;component/SideBars/SideBars.xaml") });
+            app.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Spreadsheet;component/Views/ApplicationResources.xaml") });
             var window = new OfficeWindowBase { Title = MSApplication.ApplicationName, Width = 1200, Height = 800 };
             window.DataContext = new OfficeWindowViewModel { Document = new OfficeDocumentViewModel { CurrentFile = new OfficeFile { FilePath = path, FileName = Path.GetFileName(path) } } };
             // The control's views hook the main window while they are built.

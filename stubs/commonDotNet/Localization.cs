@@ -30,8 +30,9 @@ namespace OfficeSuite.Localization
 
     public class LString
     {
+        public LString() { }
         public LString(string key) => Key = key;
-        public string Key { get; }
+        public string Key { get; set; }
         public string Value => LocalizersRegistry.Localize(Key);
         public override string ToString() => Value;
     }
