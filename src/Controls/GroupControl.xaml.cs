@@ -8,7 +8,7 @@ namespace Spreadsheet.Controls
     public partial class GroupControl : UserControl
     {
         /// <summary>
-        /// Its markup holds an empty Grid.
+        /// The rows/columns choice of the group dialog, bound to the dialog view model's IsRow.
         /// </summary>
         public GroupControl()
         {

@@ -9,7 +9,8 @@ namespace Spreadsheet.Controls
     public partial class SelectMultipleSheets : UserControl
     {
         /// <summary>
-        /// Empty panel; the constructor only loads the XAML.
+        /// The sheet check list of the print and unhide dialogs; it shows the SheetEntries of the
+        /// dialog's view model, and the constructor only loads the XAML.
         /// </summary>
         public SelectMultipleSheets()
         {
