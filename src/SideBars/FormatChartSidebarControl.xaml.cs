@@ -10,8 +10,7 @@ namespace Spreadsheet.SideBars
     public partial class FormatChartSidebarControl : UserControl
     {
         /// <summary>
-        /// The markup holds only an empty Grid, so this control shows nothing beyond its own
-        /// surface.
+        /// The markup holds the chart sections (layout and style, data, elements) in tabs.
         /// </summary>
         public FormatChartSidebarControl()
         {
