@@ -1,8 +1,14 @@
 using System.Collections.Generic;
+using System.Text.Json;
 using ExcelLibInterop;
+using MobiSystems.Configuration.LocalStorageSettings;
+using MobiSystems.Serialization;
+using MobiSystems.Wpf.Controls.Popups.Helpers;
 using MSAppNS.Settings;
+using MSAppNS.Settings.Migrations;
 using OfficeSuite.Settings;
 using Spreadsheet.Services;
+using Spreadsheet.Settings;
 using Spreadsheet.Settings.Migrations;
 using Spreadsheet.Utils;
 using Xunit;
@@ -12,6 +18,7 @@ namespace Spreadsheet.Tests
     public class SettingsMigrationTests
     {
         static dynamic OldSettings => ModuleSettings.AppSettings.Excel;
+        static dynamic OldSharedSettings => DynamicSettings.Excel;
 
         static ApplicationSettingsRepository Migrate()
         {
@@ -39,6 +46,101 @@ namespace Spreadsheet.Tests
                 OldSettings.LastUserMargins = null;
                 OldSettings.KeyEnterDirection = null;
                 OldSettings.AutoComplete = null;
+            }
+        }
+
+        [Fact]
+        public void MissingOldPreferencesMigrateAsTheirDefaults()
+        {
+            var repository = Migrate();
+            var service = new ExcelSettingsService(repository);
+
+            Assert.Null(service.LastUserMargins);
+            Assert.Null(service.InsertPasteSettings);
+            Assert.Equal(KeyDirection.Down, service.KeyEnterDirection.Key);
+            Assert.True(service.AutoComplete.AutoComplete);
+            Assert.True(service.UseLocalizedFunctions.UseLocalizedFunctions);
+            Assert.True(service.ShowLocalizationSettingsBanderol.Show);
+            Assert.Null(repository.Read<IInfoPopupSettings>().InfoPopups);
+        }
+
+        [Fact]
+        public void AStepThatFailsLeavesTheOtherStepsRunning()
+        {
+            OldSettings.LastUserMargins = "not margins";
+            OldSettings.AutoComplete = new AutoCompleteSettings { AutoComplete = false };
+            try
+            {
+                var service = new ExcelSettingsService(Migrate());
+
+                Assert.Null(service.LastUserMargins);
+                Assert.False(service.AutoComplete.AutoComplete);
+            }
+            finally
+            {
+                OldSettings.LastUserMargins = null;
+                OldSettings.AutoComplete = null;
+            }
+        }
+
+        [Fact]
+        public void InfoPopupStatesKeepOnlyDefinedStates()
+        {
+            OldSettings.InfoPopups = new Dictionary<string, string> { ["shown"] = "1", ["text"] = "x", ["unknown"] = "99" };
+            try
+            {
+                string json = Migrate().Read<IInfoPopupSettings>().InfoPopups;
+                var states = JsonSerializer.Deserialize(json, JsonSourceGenerationContext.Default.DictionaryStringInfoPopupState);
+
+                Assert.Equal(new Dictionary<string, InfoPopupState> { ["shown"] = InfoPopupState.Shown }, states);
+            }
+            finally
+            {
+                OldSettings.InfoPopups = null;
+            }
+        }
+
+        [Fact]
+        public void FirstMigrationCopiesClipboardTypeAndFileAssociationPrompt()
+        {
+            OldSharedSettings.ShowClipboardCopyType = "Values";
+            OldSharedSettings.SuppressFileAssociationsPrompt = true;
+            try
+            {
+                var repository = new ApplicationSettingsRepository();
+                new SheetsSettingsMigration_1().Execute(repository);
+
+                Assert.Equal("Values", repository.Read<IApplicationSettings>().ShowClipboardCopyType);
+                Assert.True(repository.Read<IFileAssociationSettings>(DataLoadingMode.Eager).SuppressFileAssociationsPrompt);
+            }
+            finally
+            {
+                OldSharedSettings.ShowClipboardCopyType = null;
+                OldSharedSettings.SuppressFileAssociationsPrompt = null;
+            }
+        }
+
+        [Fact]
+        public void MigratorRunsOnlyTheMigrationsAfterTheStoredVersion()
+        {
+            OldSharedSettings.ShowClipboardCopyType = "Values";
+            try
+            {
+                var migrator = new SheetsSettingsMigrator(null, null);
+                var fromStart = new ApplicationSettingsRepository();
+                var fromFirst = new ApplicationSettingsRepository();
+
+                Assert.Equal(2, migrator.Migrate(fromStart, 0));
+                Assert.Equal(2, migrator.Migrate(fromFirst, 1));
+
+                Assert.Equal("Values", fromStart.Read<IApplicationSettings>().ShowClipboardCopyType);
+                Assert.NotNull(fromStart.Read<IApplicationSettings>().KeyEnterDirection);
+                Assert.Null(fromFirst.Read<IApplicationSettings>().ShowClipboardCopyType);
+                Assert.NotNull(fromFirst.Read<IApplicationSettings>().KeyEnterDirection);
+            }
+            finally
+            {
+                OldSharedSettings.ShowClipboardCopyType = null;
             }
         }
     }
