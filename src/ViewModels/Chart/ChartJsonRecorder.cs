@@ -166,7 +166,7 @@ namespace Spreadsheet.ViewModels.Chart
                 }
                 rows.Add(string.Join("|", cols));
             }
-            Record(ChartEditorCall.InsertChart, ChartEditorParam.ChartType, chartType, 
+            Record(ChartEditorCall.InsertChart, ChartEditorParam.ChartType, (ChartEditorInsertType)chartType, 
                 ChartEditorParam.DataRange, dataRange, 
                 ChartEditorParam.DataRangeValues, string.Join("~", rows));
         }
@@ -174,7 +174,7 @@ namespace Spreadsheet.ViewModels.Chart
         internal void ChangeChartType(InsertType chartType)
         {
             Record(ChartEditorCall.ChangeChartType, 
-                ChartEditorParam.ChartType, chartType);
+                ChartEditorParam.ChartType, (ChartEditorInsertType)chartType);
         }
 
         internal void RemoveTitle()
