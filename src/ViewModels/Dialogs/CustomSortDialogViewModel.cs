@@ -452,7 +452,7 @@ namespace Spreadsheet.ViewModels.Dialogs
             if (currentIndex == -1)
             {
                 Items.Add(newItem);
-                SelectedCriterionItem = Items[currentIndex + 1];
+                SelectedCriterionItem = newItem;
             }
             else
             {
