@@ -17,11 +17,7 @@ namespace MobiSystems.Wpf.Controls.Behaviors
         /// <summary>Caps the height of the drop-down of a menu item's submenu.</summary>
         public static readonly DependencyProperty SubMenuDropDownMaxHeightProperty = DependencyProperty.RegisterAttached(
             "SubMenuDropDownMaxHeight", typeof(double), typeof(MenuItemBehavior), new PropertyMetadata(double.PositiveInfinity, OnSubMenuDropDownMaxHeightChanged));
-
-        public static double GetIconColumnWidth(DependencyObject obj) => (double)obj.GetValue(IconColumnWidthProperty);
-        public static void SetIconColumnWidth(DependencyObject obj, double value) => obj.SetValue(IconColumnWidthProperty, value);
         public static double GetSubMenuDropDownMaxHeight(DependencyObject obj) => (double)obj.GetValue(SubMenuDropDownMaxHeightProperty);
-        public static void SetSubMenuDropDownMaxHeight(DependencyObject obj, double value) => obj.SetValue(SubMenuDropDownMaxHeightProperty, value);
 
         static void OnSubMenuDropDownMaxHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -83,12 +79,6 @@ namespace MobiSystems
     {
         public static readonly DependencyProperty CollapseIdentifierProperty =
             DependencyProperty.Register("CollapseIdentifier", typeof(object), typeof(CollapsibleBehavior));
-
-        public object CollapseIdentifier
-        {
-            get => GetValue(CollapseIdentifierProperty);
-            set => SetValue(CollapseIdentifierProperty, value);
-        }
 
         public ScrollViewer Parent { get; set; }
 

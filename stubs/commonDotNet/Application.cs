@@ -24,12 +24,6 @@ namespace MSAppNS
         public LockedFeaturesDialogService LockedFeaturesDialogService => LockedFeaturesDialogService.Default;
     }
 
-    public abstract class ViewModelBase : INotifyPropertyChanged
-    {
-        public event PropertyChangedEventHandler PropertyChanged;
-        protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-    }
-
     public class MSWindow : Window
     {
         public OfficeWindowViewModel ViewModel => DataContext as OfficeWindowViewModel;
@@ -91,7 +85,6 @@ namespace MSAppNS
 
     public static class MSDispatcher
     {
-        public static Dispatcher Dispatcher => Application.Current?.Dispatcher ?? System.Windows.Threading.Dispatcher.CurrentDispatcher;
     }
 }
 
@@ -199,9 +192,6 @@ namespace MSAppNS.AppMode
 
     public interface IApplicationMode : INotifyPropertyChanged
     {
-        bool IsViewMode { get; }
-        bool IsPremium { get; }
-        event EventHandler<ApplicationModeChangedEventArgs> ModeChanged;
     }
 
     /// <summary>Not premium and not view-only unless a test sets it.</summary>

@@ -109,8 +109,6 @@ namespace MSAppNS.ResourceManagement
     public static class RibbonControl
     {
         public static readonly DependencyProperty IdProperty = DependencyProperty.RegisterAttached("Id", typeof(string), typeof(RibbonControl));
-        public static string GetId(DependencyObject d) => (string)d.GetValue(IdProperty);
-        public static void SetId(DependencyObject d, string value) => d.SetValue(IdProperty, value);
     }
 
     public enum DMSAppIDs

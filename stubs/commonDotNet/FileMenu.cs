@@ -187,7 +187,6 @@ namespace MSAppNS.Controls.FileMenuWindow.Settings.ViewModels
     /// <summary>The settings page: the option pages it lists.</summary>
     public class FileMenuSettingsViewModel : SettingsViewModelBase
     {
-        ObservableCollection<SettingsViewModelBase> options;
 
         public FileMenuSettingsViewModel(bool enableUpdateOptions, bool enableReceiveNotificationsOption)
         {
@@ -197,7 +196,6 @@ namespace MSAppNS.Controls.FileMenuWindow.Settings.ViewModels
 
         public bool EnableUpdateOptions { get; }
         public bool EnableReceiveNotificationsOption { get; }
-        public ObservableCollection<SettingsViewModelBase> Options => options ??= GenerateOptions();
 
         protected virtual ObservableCollection<SettingsViewModelBase> GenerateOptions() => new ObservableCollection<SettingsViewModelBase>();
     }

@@ -1,31 +1,12 @@
 // Stand-in for the host application framework (commonDotNet): localization registry; no translations are shipped.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace OfficeSuite.Localization
 {
-    public interface ILocalizer
-    {
-        string Localize(string key);
-    }
-
     public static class LocalizersRegistry
     {
-        static readonly List<ILocalizer> localizers = new List<ILocalizer>();
-
-        public static void Register(ILocalizer localizer) => localizers.Add(localizer);
-
-        public static string Localize(string key)
-        {
-            foreach (var localizer in localizers)
-            {
-                var text = localizer.Localize(key);
-                if (text != null)
-                    return text;
-            }
-            return key;
-        }
+        public static string Localize(string key) => key;
     }
 
     public class LString

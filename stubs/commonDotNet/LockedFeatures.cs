@@ -20,39 +20,11 @@ namespace MSAppNS.LockedFeatures
         public abstract IEnumerable<string> GetRelatedFeatures(string featureId);
     }
 
-    public class LockedFeature
-    {
-        public string Id { get; set; }
-        public string TitleKey { get; set; }
-        public string MessageKey { get; set; }
-        public string ImageSource { get; set; }
-        public IEnumerable<string> RelatedFeatures { get; set; }
-        public bool ShowWatermarkOption { get; set; }
-    }
-
     public abstract class LockedFeaturesBase
     {
-        readonly Dictionary<string, LockedFeature> features = new Dictionary<string, LockedFeature>();
-
         protected abstract void RegisterFeatures();
 
-        /// <summary>The registered features, by id; registration runs on first use.</summary>
-        public IReadOnlyDictionary<string, LockedFeature> Features
-        {
-            get
-            {
-                if (features.Count == 0)
-                    RegisterFeatures();
-                return features;
-            }
-        }
-
-        protected void AddFeature(string featureId, string titleKey, string messageKey, string imageSource, IEnumerable<string> relatedFeatures, bool showWatermarkOption = false)
-            => features[featureId] = new LockedFeature
-            {
-                Id = featureId, TitleKey = titleKey, MessageKey = messageKey, ImageSource = imageSource,
-                RelatedFeatures = relatedFeatures, ShowWatermarkOption = showWatermarkOption
-            };
+        protected void AddFeature(string featureId, string titleKey, string messageKey, string imageSource, IEnumerable<string> relatedFeatures, bool showWatermarkOption = false) { }
 
         protected IEnumerable<string> GetConvertAppleiWorkFilesRelatedFeatures()
             => Array.Empty<string>();
@@ -141,8 +113,6 @@ namespace MSAppNS.NewFeatures
 {
     public class WhatIsNewResult
     {
-        public bool Found { get; set; }
-        public string Url { get; set; }
     }
 
     /// <summary>No what's-new service is reached: no page is found.</summary>

@@ -78,16 +78,6 @@ namespace MSAppNS
 
         public static event EventHandler MeasureUnitChanged;
 
-        public static bool IsMetric
-        {
-            get => isMetric;
-            set
-            {
-                isMetric = value;
-                MeasureUnitChanged?.Invoke(null, EventArgs.Empty);
-            }
-        }
-
         /// <summary>Formats a length given in inches in the current unit.</summary>
         public static string Format(double inches) => isMetric ? $"{inches * 2.54:0.##} cm" : $"{inches:0.##}\"";
     }
@@ -176,13 +166,6 @@ namespace MSAppNS
 
         /// <summary>No document exporter is part of the host stand-in.</summary>
         protected virtual Task Export() => Task.CompletedTask;
-
-        /// <summary>Shows the page and lets the subclass load its state.</summary>
-        public void Activate()
-        {
-            Initialize();
-            Activated?.Invoke(this, EventArgs.Empty);
-        }
 
         public virtual void BeginInitialization() => IsInitializing = true;
 

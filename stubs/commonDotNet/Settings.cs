@@ -57,15 +57,12 @@ namespace OfficeSuite.Settings.Migrations
 {
     public interface IMigrationDefinition
     {
-        int Version { get; }
-        void Run(ISettingsRepository settingsRepository);
     }
 
     public class MigrationDefinition<T> : IMigrationDefinition where T : DynamicSettingsMigration, new()
     {
         public MigrationDefinition(int version) => Version = version;
         public int Version { get; }
-        public void Run(ISettingsRepository settingsRepository) => new T().Execute(settingsRepository);
     }
 }
 
@@ -185,16 +182,5 @@ namespace MSAppNS.Settings.Migrations
 
         public string SharedSettingsFilePath { get; }
         public string ModuleSettingsFilePath { get; }
-
-        /// <summary>Runs, in version order, every migration newer than fromVersion; returns the version reached.</summary>
-        public int Migrate(ISettingsRepository settingsRepository, int fromVersion)
-        {
-            foreach (var migration in migrations.Where(m => m.Version > fromVersion).OrderBy(m => m.Version))
-            {
-                migration.Run(settingsRepository);
-                fromVersion = migration.Version;
-            }
-            return fromVersion;
-        }
     }
 }

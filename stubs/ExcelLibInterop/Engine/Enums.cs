@@ -49,7 +49,7 @@ namespace ExcelLibInterop
     public enum EFormatCriteriaOperator
     {
         xl3ColorGreenYellowRed, xl3ColorRedYellowGreen, xl3ColorGreenWhiteRed, xl3ColorRedWhiteGreen, xl3ColorBlueWhiteRed, xl3ColorRedWhiteBlue,
-        xl3ColorWhiteRed, xl3ColorRedWhite, xl2ColorRedWhite = 7, xl3ColorWhiteGreen, xl3ColorGreenWhite, xl2ColorGreenYellow, xl3ColorYellowGreen
+        xl3ColorWhiteRed, xl2ColorRedWhite = 7, xl3ColorWhiteGreen, xl3ColorGreenWhite, xl2ColorGreenYellow, xl3ColorYellowGreen
     }
     public enum EWrongFormulaType { WFT_FORMULA, WFT_CFRULE, WFT_DATAVAL }
     public enum Orientation { Portrait, Landscape }

@@ -135,21 +135,6 @@ namespace ExcelLibInterop
         public List<string> ExportPreview { get; set; } = new List<string>();
     }
 
-    // The choices the text import/export dialogs offer, with the character each one stands for.
-    public class TextDataSeparators
-    {
-        static readonly (string Name, string Value)[] Columns = { ("Tab", "\t"), ("Comma", ","), ("Semicolon", ";"), ("Colon", ":"), ("Space", " ") };
-        static readonly (string Name, string Value)[] Eols = { ("CRLF", "\r\n"), ("LF", "\n"), ("CR", "\r") };
-        public List<string> DecimalSeparators { get; } = new List<string> { ".", "," };
-        public List<string> ThousandSeparators { get; } = new List<string> { ",", ".", " ", "'" };
-        public List<string> TextQualifiers { get; } = new List<string> { "\"", "'" };
-        public List<string> ColumnSeparators { get; } = Columns.Select(c => c.Name).ToList();
-        public List<string> EOLs { get; } = Eols.Select(c => c.Name).ToList();
-        public string SeparatorCharToString(char c) => Columns.FirstOrDefault(x => x.Value == c.ToString()).Name ?? c.ToString();
-        public string StringToSeparator(string s) => Columns.FirstOrDefault(x => x.Name == s).Value ?? s;
-        public string StringToLineEnding(string s) => Eols.FirstOrDefault(x => x.Name == s).Value ?? s;
-    }
-
     public class QuickTextToColumnsOptions
     {
         public string Delimiters { get; set; }
