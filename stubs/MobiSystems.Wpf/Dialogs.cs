@@ -1,5 +1,4 @@
 // Stand-in for the control and infrastructure library (MobiSystems.Wpf): dialog windows.
-using System;
 using System.ComponentModel;
 using System.Windows;
 

@@ -16,9 +16,7 @@ namespace MobiSystems.Configuration.LocalStorageSettings
     [AttributeUsage(AttributeTargets.Interface)]
     public sealed class GenerateSettingsRepositoryExtensionMethodsAttribute : Attribute
     {
-        public GenerateSettingsRepositoryExtensionMethodsAttribute(string categoryName) => CategoryName = categoryName;
-
-        public string CategoryName { get; }
+        public GenerateSettingsRepositoryExtensionMethodsAttribute(string categoryName) { }
     }
 
     public interface ISettingsRepository

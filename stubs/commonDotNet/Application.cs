@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.Windows.Threading;
 using MSAppNS.Banderols.UI;
 using MSAppNS.LockedFeatures;
 using MSAppNS.ViewModels;

@@ -62,27 +62,11 @@ namespace MSAppNS.ResourceManagement
             string smallIcon, string largeIcon, string accessKey, bool isShortcut = false)
         {
             Id = id;
-            ToolTipKey = toolTipKey;
-            DescriptionKey = descriptionKey;
-            ButtonTextKey = buttonTextKey;
-            MenuTextKey = menuTextKey;
             SmallIcon = smallIcon;
-            LargeIcon = largeIcon;
-            AccessKey = accessKey;
-            IsShortcut = isShortcut;
-            IsManual = ControlsManager.DescriptorsManualByDefault;
         }
 
         public string Id { get; }
-        public string ToolTipKey { get; }
-        public string DescriptionKey { get; }
-        public string ButtonTextKey { get; }
-        public string MenuTextKey { get; }
         public string SmallIcon { get; }
-        public string LargeIcon { get; }
-        public string AccessKey { get; }
-        public bool IsShortcut { get; }
-        public bool IsManual { get; }
     }
 
     public static class ControlsManager

@@ -21,24 +21,18 @@ namespace MSAppNS
 
         public FileMenuWindowViewModel(CommonFileMenuItemsFactory itemsFactory, bool showBackButton)
         {
-            ItemsFactory = itemsFactory;
-            ShowBackButton = showBackButton;
             BackCommand = new DelegateCommand(p => CloseRequested?.Invoke(this, EventArgs.Empty), p => !backDisabled);
         }
 
         public event EventHandler CloseRequested;
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public CommonFileMenuItemsFactory ItemsFactory { get; }
-        public bool ShowBackButton { get; }
         public ICommand BackCommand { get; }
         public string SelectedMenu { get; private set; }
-        public IFileMenuItemParameters Parameters { get; private set; }
 
         public void ActivateFileMenu(string selectedMenu, bool disableBackCommand, IFileMenuItemParameters parameters)
         {
             SelectedMenu = selectedMenu;
-            Parameters = parameters;
             backDisabled = disableBackCommand;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedMenu)));
             CommandManager.InvalidateRequerySuggested();
@@ -47,7 +41,6 @@ namespace MSAppNS
         public void OnFileMenuDeactivated()
         {
             SelectedMenu = null;
-            Parameters = null;
             backDisabled = false;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedMenu)));
         }
@@ -56,20 +49,7 @@ namespace MSAppNS
     public class FileMenuAboutViewModel
     {
         public FileMenuAboutViewModel(AutoUpdate.IUpdateChannelStore updateChannelStore, Func<IBetaChannelViewModel> betaChannelViewModelFactory,
-            NewFeatures.WhatIsNewFeatures whatIsNew, OfficeSuiteLibrariesUsedProvider librariesUsedProvider, string languageCode)
-        {
-            UpdateChannelStore = updateChannelStore;
-            BetaChannelViewModelFactory = betaChannelViewModelFactory;
-            WhatIsNew = whatIsNew;
-            LibrariesUsedProvider = librariesUsedProvider;
-            LanguageCode = languageCode;
-        }
-
-        public AutoUpdate.IUpdateChannelStore UpdateChannelStore { get; }
-        public Func<IBetaChannelViewModel> BetaChannelViewModelFactory { get; }
-        public NewFeatures.WhatIsNewFeatures WhatIsNew { get; }
-        public OfficeSuiteLibrariesUsedProvider LibrariesUsedProvider { get; }
-        public string LanguageCode { get; }
+            NewFeatures.WhatIsNewFeatures whatIsNew, OfficeSuiteLibrariesUsedProvider librariesUsedProvider, string languageCode) { }
     }
 }
 
@@ -102,30 +82,7 @@ namespace MSAppNS.Controls.FileMenuWindow
         public CommonFileMenuItemsFactory(FileMenuAboutViewModel aboutViewModel, ISaveExtensionKey saveExtensionKey, OfficeSuiteUrl.IOfficeSuiteUrlBuilder urlBuilder,
             Prism.Events.IEventAggregator eventAggregator, IRecoveryFilesManager recoveryFilesManager, AppMode.IApplicationMode applicationMode,
             FileNew.IPaidTemplates paidTemplates, Utils.Analytics.IGA4Analytics analytics, Services.ProfileImages profileImages,
-            OfficeSuite.Settings.ISharedSettingsRepository sharedSettingsRepository)
-        {
-            AboutViewModel = aboutViewModel;
-            SaveExtensionKey = saveExtensionKey;
-            UrlBuilder = urlBuilder;
-            EventAggregator = eventAggregator;
-            RecoveryFilesManager = recoveryFilesManager;
-            ApplicationMode = applicationMode;
-            PaidTemplates = paidTemplates;
-            Analytics = analytics;
-            ProfileImages = profileImages;
-            SharedSettingsRepository = sharedSettingsRepository;
-        }
-
-        public FileMenuAboutViewModel AboutViewModel { get; }
-        public ISaveExtensionKey SaveExtensionKey { get; }
-        public OfficeSuiteUrl.IOfficeSuiteUrlBuilder UrlBuilder { get; }
-        public Prism.Events.IEventAggregator EventAggregator { get; }
-        public IRecoveryFilesManager RecoveryFilesManager { get; }
-        public AppMode.IApplicationMode ApplicationMode { get; }
-        public FileNew.IPaidTemplates PaidTemplates { get; }
-        public Utils.Analytics.IGA4Analytics Analytics { get; }
-        public Services.ProfileImages ProfileImages { get; }
-        public OfficeSuite.Settings.ISharedSettingsRepository SharedSettingsRepository { get; }
+            OfficeSuite.Settings.ISharedSettingsRepository sharedSettingsRepository) { }
     }
 }
 
@@ -188,14 +145,7 @@ namespace MSAppNS.Controls.FileMenuWindow.Settings.ViewModels
     public class FileMenuSettingsViewModel : SettingsViewModelBase
     {
 
-        public FileMenuSettingsViewModel(bool enableUpdateOptions, bool enableReceiveNotificationsOption)
-        {
-            EnableUpdateOptions = enableUpdateOptions;
-            EnableReceiveNotificationsOption = enableReceiveNotificationsOption;
-        }
-
-        public bool EnableUpdateOptions { get; }
-        public bool EnableReceiveNotificationsOption { get; }
+        public FileMenuSettingsViewModel(bool enableUpdateOptions, bool enableReceiveNotificationsOption) { }
 
         protected virtual ObservableCollection<SettingsViewModelBase> GenerateOptions() => new ObservableCollection<SettingsViewModelBase>();
     }

@@ -1,5 +1,4 @@
 // Stand-in for the host application framework (commonDotNet): localization registry; no translations are shipped.
-using System;
 using System.Globalization;
 
 namespace OfficeSuite.Localization

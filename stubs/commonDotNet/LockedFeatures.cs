@@ -1,11 +1,9 @@
 // Stand-in for the host application framework (commonDotNet): premium/locked features. Nothing is purchased here: every premium feature stays locked unless a test unlocks the app mode.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using MSAppNS.LockedFeatures;
 using MSAppNS.Utils.Analytics;
 
 namespace MSAppNS.LockedFeatures
@@ -53,20 +51,7 @@ namespace MSAppNS.Controls.Dialogs.TipOfTheDay
 {
     public class TipOfTheDayViewModel
     {
-        public TipOfTheDayViewModel(string imageSource, string titleKey, string messageKey, string featureId, IEnumerable<string> relatedFeatures)
-        {
-            ImageSource = imageSource;
-            TitleKey = titleKey;
-            MessageKey = messageKey;
-            FeatureId = featureId;
-            RelatedFeatures = relatedFeatures;
-        }
-
-        public string ImageSource { get; }
-        public string TitleKey { get; }
-        public string MessageKey { get; }
-        public string FeatureId { get; }
-        public IEnumerable<string> RelatedFeatures { get; }
+        public TipOfTheDayViewModel(string imageSource, string titleKey, string messageKey, string featureId, IEnumerable<string> relatedFeatures) { }
     }
 
     public abstract class TipsOfTheDaysBase
@@ -84,28 +69,12 @@ namespace MSAppNS.Controls.Dialogs.WelcomeOnboarding
 
     public class WelcomeDialogInfo
     {
-        public WelcomeDialogInfo(string titleKey, string imageSource, IEnumerable<PaidFeature> features)
-        {
-            TitleKey = titleKey;
-            ImageSource = imageSource;
-            Features = features.ToList();
-        }
-
-        public string TitleKey { get; }
-        public string ImageSource { get; }
-        public IReadOnlyList<PaidFeature> Features { get; }
+        public WelcomeDialogInfo(string titleKey, string imageSource, IEnumerable<PaidFeature> features) { }
     }
 
     public class PaidFeature
     {
-        public PaidFeature(string titleKey, string descriptionKey)
-        {
-            TitleKey = titleKey;
-            DescriptionKey = descriptionKey;
-        }
-
-        public string TitleKey { get; }
-        public string DescriptionKey { get; }
+        public PaidFeature(string titleKey, string descriptionKey) { }
     }
 }
 

@@ -114,7 +114,6 @@ namespace MSAppNS
         public PrintWhatEnum PrintWhat { get; set; }
         public string PageRangeText { get; set; }
         public List<int> Pages { get; private set; } = new List<int>();
-        protected bool IsInitializing { get; private set; }
 
         public PrinterPageSizes PageSize
         {
@@ -167,9 +166,9 @@ namespace MSAppNS
         /// <summary>No document exporter is part of the host stand-in.</summary>
         protected virtual Task Export() => Task.CompletedTask;
 
-        public virtual void BeginInitialization() => IsInitializing = true;
+        public virtual void BeginInitialization() { }
 
-        public virtual void EndInitialization() => IsInitializing = false;
+        public virtual void EndInitialization() { }
 
         protected virtual void Initialize()
         {

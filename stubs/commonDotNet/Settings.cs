@@ -3,12 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Dynamic;
-using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text.Json;
-using System.Text.Json.Serialization.Metadata;
 using MobiSystems.Configuration.LocalStorageSettings;
-using MobiSystems.Wpf.Controls.Popups.Helpers;
 using MSAppNS.Settings.Migrations;
 
 namespace OfficeSuite.Settings
@@ -61,8 +57,7 @@ namespace OfficeSuite.Settings.Migrations
 
     public class MigrationDefinition<T> : IMigrationDefinition where T : DynamicSettingsMigration, new()
     {
-        public MigrationDefinition(int version) => Version = version;
-        public int Version { get; }
+        public MigrationDefinition(int version) { }
     }
 }
 
@@ -171,16 +166,6 @@ namespace MSAppNS.Settings.Migrations
 
     public class DynamicSettingsMigrator
     {
-        readonly OfficeSuite.Settings.Migrations.IMigrationDefinition[] migrations;
-
-        public DynamicSettingsMigrator(string sharedSettingsFilePath, string moduleSettingsFilePath, OfficeSuite.Settings.Migrations.IMigrationDefinition[] migrations)
-        {
-            SharedSettingsFilePath = sharedSettingsFilePath;
-            ModuleSettingsFilePath = moduleSettingsFilePath;
-            this.migrations = migrations;
-        }
-
-        public string SharedSettingsFilePath { get; }
-        public string ModuleSettingsFilePath { get; }
+        public DynamicSettingsMigrator(string sharedSettingsFilePath, string moduleSettingsFilePath, OfficeSuite.Settings.Migrations.IMigrationDefinition[] migrations) { }
     }
 }

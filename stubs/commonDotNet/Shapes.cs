@@ -56,8 +56,7 @@ namespace MSAppNS.Controls
 
     public class ShapeFillViewModel
     {
-        public ShapeFillViewModel(IShapeFillEdit editor) => Editor = editor;
-        public IShapeFillEdit Editor { get; }
+        public ShapeFillViewModel(IShapeFillEdit editor) { }
         public SolidFillViewModel Solid { get; } = new SolidFillViewModel();
     }
 
@@ -86,8 +85,7 @@ namespace MSAppNS.Controls
 
     public class ShapeStrokeViewModel
     {
-        public ShapeStrokeViewModel(IShapeStrokeEdit editor) => Editor = editor;
-        public IShapeStrokeEdit Editor { get; }
+        public ShapeStrokeViewModel(IShapeStrokeEdit editor) { }
     }
 
     public static class AllShapes

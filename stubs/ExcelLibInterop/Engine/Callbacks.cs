@@ -1,6 +1,5 @@
 // Stand-in for the spreadsheet engine interop (ExcelLibInterop): the callback types through which the engine reports back to the front end.
 using System.Collections.Generic;
-using System.Windows.Media.Imaging;
 
 namespace ExcelLibInterop
 {
@@ -34,20 +33,17 @@ namespace ExcelLibInterop
 
     public class NBBoolAsyncResult
     {
-        internal bool? Result { get; private set; }
-        public void SetResult(bool value) => Result = value;
+        public void SetResult(bool value) { }
     }
 
     public class NBIntAsyncResult
     {
-        internal EMessageBoxResult? Result { get; private set; }
-        public void SetResult(EMessageBoxResult value) => Result = value;
+        public void SetResult(EMessageBoxResult value) { }
     }
 
     public class NBStringAsyncResult
     {
-        internal string Result { get; private set; }
-        public void SetResult(string value) => Result = value;
+        public void SetResult(string value) { }
     }
 
     public class DocEventData
