@@ -1,6 +1,4 @@
-// Stand-in for the spreadsheet engine interop (ExcelLibInterop): names, rules, filters, tables, pivots, charts, drawings,
-// printing and clipboard. Names, conditional-format rules, validation and page setup are kept and read back; the other
-// collections stay empty, so their queries answer empty/false/null and their commands change nothing.
+// Stand-in for the spreadsheet engine interop (ExcelLibInterop): names, rules, validation and page setup are kept and read back; other collections stay empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;

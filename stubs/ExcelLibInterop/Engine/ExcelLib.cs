@@ -1,6 +1,4 @@
-// Stand-in for the spreadsheet engine interop (ExcelLibInterop): one in-memory workbook. New/Open give one empty sheet;
-// values, formats, names and sheet settings that are set are read back. No file format is read or written (Save writes
-// nothing), no formula is evaluated, nothing is drawn; asynchronous calls complete at once through their callback.
+// Stand-in for the spreadsheet engine interop (ExcelLibInterop): one in-memory workbook, New/Open give one empty sheet, what is set is read back; no file format, no formula evaluation, no drawing.
 using System;
 using System.Collections.Generic;
 using System.IO;
