@@ -99,7 +99,6 @@ namespace ExcelLibInterop
         public int NumDeviations { get; set; }
         public List<string> RangesToApplyTo { get; set; } = new List<string>();
         public Format Format { get; set; }
-        public string GenerateRuleName() => ((RuleType)RuleType).ToString().Substring(3) + (string.IsNullOrEmpty(Value1) ? "" : " " + Value1) + (string.IsNullOrEmpty(Value2) ? "" : " " + Value2);
         public ConditionalFormatData Clone()
         {
             var c = (ConditionalFormatData)MemberwiseClone();

@@ -33,11 +33,7 @@ namespace ExcelLibInterop
     public enum EMessageBoxResult { OK, Cancel, Yes, No }
     public enum EQuestionButtons { Ok, OkCancel, YesNo, YesNoCancel }
     public enum FuncCategory { FUNCCAT_ALL, FUNCCAT_FINANCIAL, FUNCCAT_DATETIME, FUNCCAT_MATH, FUNCCAT_REFERENCE, FUNCCAT_TEXT, FUNCCAT_LOGICAL }
-    public enum RuleType
-    {
-        RT_CellIs, RT_Expression, RT_ColorScale, RT_DataBar, RT_TopN, RT_UniqueValues, RT_DuplicateValues, RT_ContainsText, RT_NotContainsText,
-        RT_BeginsWith, RT_EndsWith, RT_ContainsBlanks, RT_NotContainsBlanks, RT_ContainsErrors, RT_NotContainsErrors, RT_TimePeriod, RT_Average, RT_SpecificText
-    }
+    public enum RuleType { RT_ColorScale = 12, RT_DataBar, RT_Average, RT_TopN, RT_Expression = 17 }
     public enum ERuleEntryOpType { BetweenOp, NotBetweenOp, EqualsOp, NotEqualsOp, GreaterThenOp, LessThenOp, GreaterEqOp, LessEqOp }
     public enum ERuleEntryType
     {
@@ -45,7 +41,7 @@ namespace ExcelLibInterop
         YesterdayTest, TodayTest, TomorrowTest, LastSevenDaysTest, LastWeekTest, ThisWeekTest, NextWeekTest, LastMonthTest, ThisMonthTest, NextMonthTest,
         Blanks, NoBlanks, Errors, NoErrors, Duplicate, Unique
     }
-    public enum EFormatCriteriaType { xlColorScaleRule }
+    public enum EFormatCriteriaType { xlColorScaleRule = 12 }
     public enum EFormatCriteriaOperator
     {
         xl3ColorGreenYellowRed, xl3ColorRedYellowGreen, xl3ColorGreenWhiteRed, xl3ColorRedWhiteGreen, xl3ColorBlueWhiteRed, xl3ColorRedWhiteBlue,
