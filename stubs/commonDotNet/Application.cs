@@ -203,13 +203,13 @@ namespace MSAppNS.AppMode
         public bool IsViewMode
         {
             get => isViewMode;
-            set { isViewMode = value; ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
+            set { SetProperty(ref isViewMode, value); ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
         }
 
         public bool IsPremium
         {
             get => isPremium;
-            set { isPremium = value; ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
+            set { SetProperty(ref isPremium, value); ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
         }
     }
 }
