@@ -59,7 +59,7 @@ namespace MobiSystems.AppResources
 
 namespace MobiSystems.Wpf.Enums
 {
-    public enum AutomationMode { Disabled, Enabled, Full, MsOffice }
+    public enum AutomationMode { Enabled = 1, Full, MsOffice }
 }
 
 namespace MobiSystems.MeasureTypes

@@ -46,7 +46,7 @@ namespace MSAppNS
 
     public enum MSMessageBoxImage { None = 0, Error = 16, Question = 32, Warning = 48 }
 
-    public enum MSMessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
+    public enum MSMessageBoxResult { OK = 1, Cancel = 2, Yes = 6, No = 7 }
 
     /// <summary>WPF message boxes; the values match MessageBoxButton, MessageBoxImage and MessageBoxResult.</summary>
     public static class MSMessageBox
