@@ -209,14 +209,16 @@ namespace MSAppNS.Commands
     public class PremiumFeatureCommand : ICommand
     {
         readonly ICommand command;
+        readonly string featureId;
 
         public PremiumFeatureCommand(ICommand command, string featureId)
         {
             this.command = command;
-            FeatureId = featureId;
+            this.featureId = featureId;
         }
 
-        public string FeatureId { get; }
+        internal static bool Unlocked(string featureId)
+            => LockedFeaturesDialogService.Default.ShowLockedFeatureDialogIfNeeded(featureId, null, MSAppNS.Utils.Analytics.TriggeredBySource.Ribbon).Continue;
 
         public event EventHandler CanExecuteChanged
         {
@@ -228,7 +230,7 @@ namespace MSAppNS.Commands
 
         public void Execute(object parameter)
         {
-            if (LockedFeaturesDialogService.Default.ShowLockedFeatureDialogIfNeeded(FeatureId, null, MSAppNS.Utils.Analytics.TriggeredBySource.Ribbon).Continue)
+            if (Unlocked(featureId))
                 command.Execute(parameter);
         }
     }
@@ -236,15 +238,6 @@ namespace MSAppNS.Commands
     public class PremiumFeatureCommandBinding : CommandBinding
     {
         public PremiumFeatureCommandBinding(ICommand command, string featureId, ExecutedRoutedEventHandler executed, CanExecuteRoutedEventHandler canExecute = null)
-            : base(command, (s, e) =>
-            {
-                if (LockedFeaturesDialogService.Default.ShowLockedFeatureDialogIfNeeded(featureId, null, MSAppNS.Utils.Analytics.TriggeredBySource.Ribbon).Continue)
-                    executed(s, e);
-            }, canExecute)
-        {
-            FeatureId = featureId;
-        }
-
-        public string FeatureId { get; }
+            : base(command, (s, e) => { if (PremiumFeatureCommand.Unlocked(featureId)) executed(s, e); }, canExecute) { }
     }
 }
