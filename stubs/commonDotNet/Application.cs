@@ -89,11 +89,9 @@ namespace MSAppNS
 
 namespace MSAppNS.ViewModels
 {
-    public class OfficeWindowViewModel : INotifyPropertyChanged
+    public class OfficeWindowViewModel : Prism.Mvvm.BindableBase
     {
         OfficeDocumentViewModel document;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public BanderolsViewModel BanderolsViewModel { get; } = new BanderolsViewModel();
 
@@ -103,8 +101,8 @@ namespace MSAppNS.ViewModels
             set
             {
                 document = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Document)));
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(HasDocument)));
+                RaisePropertyChanged(nameof(Document));
+                RaisePropertyChanged(nameof(HasDocument));
             }
         }
 

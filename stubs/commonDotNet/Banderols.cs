@@ -1,17 +1,12 @@
 // Stand-in for the host application framework (commonDotNet): banners (banderols) shown above the document; plain view models.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 
 namespace MSAppNS.Banderols.UI
 {
-    public abstract class BanderolViewModelBase : INotifyPropertyChanged
-    {
-        public event PropertyChangedEventHandler PropertyChanged;
-        protected void RaisePropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-    }
+    public abstract class BanderolViewModelBase : Prism.Mvvm.BindableBase { }
 
     public class BanderolsViewModel
     {

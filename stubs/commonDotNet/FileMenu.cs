@@ -1,7 +1,6 @@
 // Stand-in for the host application framework (commonDotNet): back-stage (file menu) view models and the services it is built from.
 using System;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Windows.Input;
 using MSAppNS.Controls.FileMenuWindow;
 using MSAppNS.Controls.FileMenuWindow.About;
@@ -15,7 +14,7 @@ namespace MSAppNS
     public class RecoveryFilesManager : IRecoveryFilesManager { }
 
     /// <summary>The back-stage: the page shown and how it is left.</summary>
-    public class FileMenuWindowViewModel : INotifyPropertyChanged
+    public class FileMenuWindowViewModel : Prism.Mvvm.BindableBase
     {
         bool backDisabled;
 
@@ -25,7 +24,6 @@ namespace MSAppNS
         }
 
         public event EventHandler CloseRequested;
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public ICommand BackCommand { get; }
         public string SelectedMenu { get; private set; }
@@ -34,7 +32,7 @@ namespace MSAppNS
         {
             SelectedMenu = selectedMenu;
             backDisabled = disableBackCommand;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedMenu)));
+            RaisePropertyChanged(nameof(SelectedMenu));
             CommandManager.InvalidateRequerySuggested();
         }
 
@@ -42,7 +40,7 @@ namespace MSAppNS
         {
             SelectedMenu = null;
             backDisabled = false;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedMenu)));
+            RaisePropertyChanged(nameof(SelectedMenu));
         }
     }
 
@@ -115,11 +113,7 @@ namespace MSAppNS.Controls.FileMenuWindow.SaveAs.ViewModels
 
 namespace MSAppNS.Controls.FileMenuWindow.Settings.ViewModels
 {
-    public abstract class SettingsViewModelBase : INotifyPropertyChanged
-    {
-        public event PropertyChangedEventHandler PropertyChanged;
-        protected void RaisePropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-    }
+    public abstract class SettingsViewModelBase : Prism.Mvvm.BindableBase { }
 
     public class SelectableItemViewModel : SettingsViewModelBase
     {

@@ -82,11 +82,9 @@ namespace MSAppNS
         public static string Format(double inches) => isMetric ? $"{inches * 2.54:0.##} cm" : $"{inches:0.##}\"";
     }
 
-    public abstract class PrintViewModelBase : INotifyPropertyChanged
+    public abstract class PrintViewModelBase : Prism.Mvvm.BindableBase
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-        protected void NotifyPropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-        protected void RaisePropertyChanged(string name) => NotifyPropertyChanged(name);
+        protected void NotifyPropertyChanged(string name) => RaisePropertyChanged(name);
     }
 
     /// <summary>Back-stage print page: page size, orientation, margins and preview paging.</summary>

@@ -1,7 +1,6 @@
 // Stand-in for the host application framework (commonDotNet): shape side-bar editor contracts and their view models.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using DocumentLibrary;
 using MobiSystems.Wpf.Controls;
 
@@ -35,22 +34,20 @@ namespace MSAppNS.Controls
         IShapeLineEditor IShapeEditor { get; }
     }
 
-    public class ThemeColorsViewModel : INotifyPropertyChanged
+    public class ThemeColorsViewModel : Prism.Mvvm.BindableBase
     {
         IEnumerable<ColorItem> headerPaletteColors, mainPaletteColors;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public IEnumerable<ColorItem> HeaderPaletteColors
         {
             get => headerPaletteColors;
-            set { headerPaletteColors = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(HeaderPaletteColors))); }
+            set { headerPaletteColors = value; RaisePropertyChanged(nameof(HeaderPaletteColors)); }
         }
 
         public IEnumerable<ColorItem> MainPaletteColors
         {
             get => mainPaletteColors;
-            set { mainPaletteColors = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(MainPaletteColors))); }
+            set { mainPaletteColors = value; RaisePropertyChanged(nameof(MainPaletteColors)); }
         }
     }
 
@@ -61,16 +58,14 @@ namespace MSAppNS.Controls
     }
 
     /// <summary>The solid fill colour picked last; it is also the one offered next.</summary>
-    public class SolidFillViewModel : INotifyPropertyChanged
+    public class SolidFillViewModel : Prism.Mvvm.BindableBase
     {
         ColorItem color;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public ColorItem FillColor
         {
             get => color;
-            set { color = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(LastShapeFillColor))); }
+            set { color = value; RaisePropertyChanged(nameof(LastShapeFillColor)); }
         }
 
         public ColorItem LastShapeFillColor => color;
