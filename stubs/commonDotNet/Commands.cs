@@ -59,27 +59,14 @@ namespace MSAppNS.ResourceManagement
     public class RibbonControlDescriptor
     {
         public RibbonControlDescriptor(string id, string toolTipKey, string descriptionKey, string buttonTextKey, string menuTextKey,
-            string smallIcon, string largeIcon, string accessKey, bool isShortcut = false)
-        {
-            Id = id;
-            SmallIcon = smallIcon;
-        }
-
-        public string Id { get; }
-        public string SmallIcon { get; }
+            string smallIcon, string largeIcon, string accessKey, bool isShortcut = false) { }
     }
 
     public static class ControlsManager
     {
-        static readonly Dictionary<string, RibbonControlDescriptor> descriptors = new Dictionary<string, RibbonControlDescriptor>();
-
         public static bool DescriptorsManualByDefault { get; private set; } = true;
 
-        public static void AddDescriptor(string id, RibbonControlDescriptor descriptor, bool isOverridable = false)
-        {
-            descriptors[id] = descriptor;
-        }
-
+        public static void AddDescriptor(string id, RibbonControlDescriptor descriptor, bool isOverridable = false) { }
 
         /// <summary>Sets the mode new descriptors are created in and returns the previous one.</summary>
         public static bool SetDescriptorsManualByDefault(bool value)
