@@ -17,6 +17,7 @@ namespace MobiSystems.Wpf.Controls.Behaviors
         /// <summary>Caps the height of the drop-down of a menu item's submenu.</summary>
         public static readonly DependencyProperty SubMenuDropDownMaxHeightProperty = DependencyProperty.RegisterAttached(
             "SubMenuDropDownMaxHeight", typeof(double), typeof(MenuItemBehavior), new PropertyMetadata(double.PositiveInfinity, OnSubMenuDropDownMaxHeightChanged));
+
         public static double GetSubMenuDropDownMaxHeight(DependencyObject obj) => (double)obj.GetValue(SubMenuDropDownMaxHeightProperty);
 
         static void OnSubMenuDropDownMaxHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

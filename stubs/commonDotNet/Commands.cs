@@ -68,7 +68,7 @@ namespace MSAppNS.ResourceManagement
 
         public static void AddDescriptor(string id, RibbonControlDescriptor descriptor, bool isOverridable = false) { }
 
-        /// <summary>Sets the mode new descriptors are created in and returns the previous one.</summary>
+        /// <summary>Sets the manual-by-default mode and returns the previous one.</summary>
         public static bool SetDescriptorsManualByDefault(bool value)
         {
             bool old = DescriptorsManualByDefault;

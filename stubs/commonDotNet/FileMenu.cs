@@ -135,10 +135,9 @@ namespace MSAppNS.Controls.FileMenuWindow.Settings.ViewModels
         }
     }
 
-    /// <summary>The settings page: the option pages it lists.</summary>
+    /// <summary>The settings page; the host asks it for its option pages.</summary>
     public class FileMenuSettingsViewModel : SettingsViewModelBase
     {
-
         public FileMenuSettingsViewModel(bool enableUpdateOptions, bool enableReceiveNotificationsOption) { }
 
         protected virtual ObservableCollection<SettingsViewModelBase> GenerateOptions() => new ObservableCollection<SettingsViewModelBase>();
