@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.Windows.Threading;
 using MSAppNS.Banderols.UI;
 using MSAppNS.LockedFeatures;
 using MSAppNS.ViewModels;
@@ -22,12 +21,6 @@ namespace MSAppNS
         public OfficeWindowViewModel WindowViewModel => MainWindow?.DataContext as OfficeWindowViewModel;
         public FileDialogs.LastOpenedLocationStore LastOpenedPictureStore { get; } = new FileDialogs.LastOpenedLocationStore();
         public LockedFeaturesDialogService LockedFeaturesDialogService => LockedFeaturesDialogService.Default;
-    }
-
-    public abstract class ViewModelBase : INotifyPropertyChanged
-    {
-        public event PropertyChangedEventHandler PropertyChanged;
-        protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 
     public class MSWindow : Window
@@ -53,7 +46,7 @@ namespace MSAppNS
 
     public enum MSMessageBoxImage { None = 0, Error = 16, Question = 32, Warning = 48 }
 
-    public enum MSMessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
+    public enum MSMessageBoxResult { OK = 1, Cancel = 2, Yes = 6, No = 7 }
 
     /// <summary>WPF message boxes; the values match MessageBoxButton, MessageBoxImage and MessageBoxResult.</summary>
     public static class MSMessageBox
@@ -91,17 +84,14 @@ namespace MSAppNS
 
     public static class MSDispatcher
     {
-        public static Dispatcher Dispatcher => Application.Current?.Dispatcher ?? System.Windows.Threading.Dispatcher.CurrentDispatcher;
     }
 }
 
 namespace MSAppNS.ViewModels
 {
-    public class OfficeWindowViewModel : INotifyPropertyChanged
+    public class OfficeWindowViewModel : Prism.Mvvm.BindableBase
     {
         OfficeDocumentViewModel document;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public BanderolsViewModel BanderolsViewModel { get; } = new BanderolsViewModel();
 
@@ -111,8 +101,8 @@ namespace MSAppNS.ViewModels
             set
             {
                 document = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Document)));
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(HasDocument)));
+                RaisePropertyChanged(nameof(Document));
+                RaisePropertyChanged(nameof(HasDocument));
             }
         }
 
@@ -199,9 +189,6 @@ namespace MSAppNS.AppMode
 
     public interface IApplicationMode : INotifyPropertyChanged
     {
-        bool IsViewMode { get; }
-        bool IsPremium { get; }
-        event EventHandler<ApplicationModeChangedEventArgs> ModeChanged;
     }
 
     /// <summary>Not premium and not view-only unless a test sets it.</summary>
@@ -214,13 +201,13 @@ namespace MSAppNS.AppMode
         public bool IsViewMode
         {
             get => isViewMode;
-            set { isViewMode = value; ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
+            set { SetProperty(ref isViewMode, value); ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
         }
 
         public bool IsPremium
         {
             get => isPremium;
-            set { isPremium = value; ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
+            set { SetProperty(ref isPremium, value); ModeChanged?.Invoke(this, new ApplicationModeChangedEventArgs()); }
         }
     }
 }

@@ -59,45 +59,16 @@ namespace MSAppNS.ResourceManagement
     public class RibbonControlDescriptor
     {
         public RibbonControlDescriptor(string id, string toolTipKey, string descriptionKey, string buttonTextKey, string menuTextKey,
-            string smallIcon, string largeIcon, string accessKey, bool isShortcut = false)
-        {
-            Id = id;
-            ToolTipKey = toolTipKey;
-            DescriptionKey = descriptionKey;
-            ButtonTextKey = buttonTextKey;
-            MenuTextKey = menuTextKey;
-            SmallIcon = smallIcon;
-            LargeIcon = largeIcon;
-            AccessKey = accessKey;
-            IsShortcut = isShortcut;
-            IsManual = ControlsManager.DescriptorsManualByDefault;
-        }
-
-        public string Id { get; }
-        public string ToolTipKey { get; }
-        public string DescriptionKey { get; }
-        public string ButtonTextKey { get; }
-        public string MenuTextKey { get; }
-        public string SmallIcon { get; }
-        public string LargeIcon { get; }
-        public string AccessKey { get; }
-        public bool IsShortcut { get; }
-        public bool IsManual { get; }
+            string smallIcon, string largeIcon, string accessKey, bool isShortcut = false) { }
     }
 
     public static class ControlsManager
     {
-        static readonly Dictionary<string, RibbonControlDescriptor> descriptors = new Dictionary<string, RibbonControlDescriptor>();
-
         public static bool DescriptorsManualByDefault { get; private set; } = true;
 
-        public static void AddDescriptor(string id, RibbonControlDescriptor descriptor, bool isOverridable = false)
-        {
-            descriptors[id] = descriptor;
-        }
+        public static void AddDescriptor(string id, RibbonControlDescriptor descriptor, bool isOverridable = false) { }
 
-
-        /// <summary>Sets the mode new descriptors are created in and returns the previous one.</summary>
+        /// <summary>Sets the manual-by-default mode and returns the previous one.</summary>
         public static bool SetDescriptorsManualByDefault(bool value)
         {
             bool old = DescriptorsManualByDefault;
@@ -109,8 +80,6 @@ namespace MSAppNS.ResourceManagement
     public static class RibbonControl
     {
         public static readonly DependencyProperty IdProperty = DependencyProperty.RegisterAttached("Id", typeof(string), typeof(RibbonControl));
-        public static string GetId(DependencyObject d) => (string)d.GetValue(IdProperty);
-        public static void SetId(DependencyObject d, string value) => d.SetValue(IdProperty, value);
     }
 
     public enum DMSAppIDs
@@ -227,14 +196,16 @@ namespace MSAppNS.Commands
     public class PremiumFeatureCommand : ICommand
     {
         readonly ICommand command;
+        readonly string featureId;
 
         public PremiumFeatureCommand(ICommand command, string featureId)
         {
             this.command = command;
-            FeatureId = featureId;
+            this.featureId = featureId;
         }
 
-        public string FeatureId { get; }
+        internal static bool Unlocked(string featureId)
+            => LockedFeaturesDialogService.Default.ShowLockedFeatureDialogIfNeeded(featureId, null, MSAppNS.Utils.Analytics.TriggeredBySource.Ribbon).Continue;
 
         public event EventHandler CanExecuteChanged
         {
@@ -246,7 +217,7 @@ namespace MSAppNS.Commands
 
         public void Execute(object parameter)
         {
-            if (LockedFeaturesDialogService.Default.ShowLockedFeatureDialogIfNeeded(FeatureId, null, MSAppNS.Utils.Analytics.TriggeredBySource.Ribbon).Continue)
+            if (Unlocked(featureId))
                 command.Execute(parameter);
         }
     }
@@ -254,15 +225,6 @@ namespace MSAppNS.Commands
     public class PremiumFeatureCommandBinding : CommandBinding
     {
         public PremiumFeatureCommandBinding(ICommand command, string featureId, ExecutedRoutedEventHandler executed, CanExecuteRoutedEventHandler canExecute = null)
-            : base(command, (s, e) =>
-            {
-                if (LockedFeaturesDialogService.Default.ShowLockedFeatureDialogIfNeeded(featureId, null, MSAppNS.Utils.Analytics.TriggeredBySource.Ribbon).Continue)
-                    executed(s, e);
-            }, canExecute)
-        {
-            FeatureId = featureId;
-        }
-
-        public string FeatureId { get; }
+            : base(command, (s, e) => { if (PremiumFeatureCommand.Unlocked(featureId)) executed(s, e); }, canExecute) { }
     }
 }

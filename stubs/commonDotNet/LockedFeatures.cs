@@ -1,11 +1,9 @@
 // Stand-in for the host application framework (commonDotNet): premium/locked features. Nothing is purchased here: every premium feature stays locked unless a test unlocks the app mode.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using MSAppNS.LockedFeatures;
 using MSAppNS.Utils.Analytics;
 
 namespace MSAppNS.LockedFeatures
@@ -20,39 +18,11 @@ namespace MSAppNS.LockedFeatures
         public abstract IEnumerable<string> GetRelatedFeatures(string featureId);
     }
 
-    public class LockedFeature
-    {
-        public string Id { get; set; }
-        public string TitleKey { get; set; }
-        public string MessageKey { get; set; }
-        public string ImageSource { get; set; }
-        public IEnumerable<string> RelatedFeatures { get; set; }
-        public bool ShowWatermarkOption { get; set; }
-    }
-
     public abstract class LockedFeaturesBase
     {
-        readonly Dictionary<string, LockedFeature> features = new Dictionary<string, LockedFeature>();
-
         protected abstract void RegisterFeatures();
 
-        /// <summary>The registered features, by id; registration runs on first use.</summary>
-        public IReadOnlyDictionary<string, LockedFeature> Features
-        {
-            get
-            {
-                if (features.Count == 0)
-                    RegisterFeatures();
-                return features;
-            }
-        }
-
-        protected void AddFeature(string featureId, string titleKey, string messageKey, string imageSource, IEnumerable<string> relatedFeatures, bool showWatermarkOption = false)
-            => features[featureId] = new LockedFeature
-            {
-                Id = featureId, TitleKey = titleKey, MessageKey = messageKey, ImageSource = imageSource,
-                RelatedFeatures = relatedFeatures, ShowWatermarkOption = showWatermarkOption
-            };
+        protected void AddFeature(string featureId, string titleKey, string messageKey, string imageSource, IEnumerable<string> relatedFeatures, bool showWatermarkOption = false) { }
 
         protected IEnumerable<string> GetConvertAppleiWorkFilesRelatedFeatures()
             => Array.Empty<string>();
@@ -81,20 +51,7 @@ namespace MSAppNS.Controls.Dialogs.TipOfTheDay
 {
     public class TipOfTheDayViewModel
     {
-        public TipOfTheDayViewModel(string imageSource, string titleKey, string messageKey, string featureId, IEnumerable<string> relatedFeatures)
-        {
-            ImageSource = imageSource;
-            TitleKey = titleKey;
-            MessageKey = messageKey;
-            FeatureId = featureId;
-            RelatedFeatures = relatedFeatures;
-        }
-
-        public string ImageSource { get; }
-        public string TitleKey { get; }
-        public string MessageKey { get; }
-        public string FeatureId { get; }
-        public IEnumerable<string> RelatedFeatures { get; }
+        public TipOfTheDayViewModel(string imageSource, string titleKey, string messageKey, string featureId, IEnumerable<string> relatedFeatures) { }
     }
 
     public abstract class TipsOfTheDaysBase
@@ -112,28 +69,12 @@ namespace MSAppNS.Controls.Dialogs.WelcomeOnboarding
 
     public class WelcomeDialogInfo
     {
-        public WelcomeDialogInfo(string titleKey, string imageSource, IEnumerable<PaidFeature> features)
-        {
-            TitleKey = titleKey;
-            ImageSource = imageSource;
-            Features = features.ToList();
-        }
-
-        public string TitleKey { get; }
-        public string ImageSource { get; }
-        public IReadOnlyList<PaidFeature> Features { get; }
+        public WelcomeDialogInfo(string titleKey, string imageSource, IEnumerable<PaidFeature> features) { }
     }
 
     public class PaidFeature
     {
-        public PaidFeature(string titleKey, string descriptionKey)
-        {
-            TitleKey = titleKey;
-            DescriptionKey = descriptionKey;
-        }
-
-        public string TitleKey { get; }
-        public string DescriptionKey { get; }
+        public PaidFeature(string titleKey, string descriptionKey) { }
     }
 }
 
@@ -141,8 +82,6 @@ namespace MSAppNS.NewFeatures
 {
     public class WhatIsNewResult
     {
-        public bool Found { get; set; }
-        public string Url { get; set; }
     }
 
     /// <summary>No what's-new service is reached: no page is found.</summary>

@@ -78,25 +78,13 @@ namespace MSAppNS
 
         public static event EventHandler MeasureUnitChanged;
 
-        public static bool IsMetric
-        {
-            get => isMetric;
-            set
-            {
-                isMetric = value;
-                MeasureUnitChanged?.Invoke(null, EventArgs.Empty);
-            }
-        }
-
         /// <summary>Formats a length given in inches in the current unit.</summary>
         public static string Format(double inches) => isMetric ? $"{inches * 2.54:0.##} cm" : $"{inches:0.##}\"";
     }
 
-    public abstract class PrintViewModelBase : INotifyPropertyChanged
+    public abstract class PrintViewModelBase : Prism.Mvvm.BindableBase
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-        protected void NotifyPropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-        protected void RaisePropertyChanged(string name) => NotifyPropertyChanged(name);
+        protected void NotifyPropertyChanged(string name) => RaisePropertyChanged(name);
     }
 
     /// <summary>Back-stage print page: page size, orientation, margins and preview paging.</summary>
@@ -124,7 +112,6 @@ namespace MSAppNS
         public PrintWhatEnum PrintWhat { get; set; }
         public string PageRangeText { get; set; }
         public List<int> Pages { get; private set; } = new List<int>();
-        protected bool IsInitializing { get; private set; }
 
         public PrinterPageSizes PageSize
         {
@@ -177,16 +164,9 @@ namespace MSAppNS
         /// <summary>No document exporter is part of the host stand-in.</summary>
         protected virtual Task Export() => Task.CompletedTask;
 
-        /// <summary>Shows the page and lets the subclass load its state.</summary>
-        public void Activate()
-        {
-            Initialize();
-            Activated?.Invoke(this, EventArgs.Empty);
-        }
+        public virtual void BeginInitialization() { }
 
-        public virtual void BeginInitialization() => IsInitializing = true;
-
-        public virtual void EndInitialization() => IsInitializing = false;
+        public virtual void EndInitialization() { }
 
         protected virtual void Initialize()
         {

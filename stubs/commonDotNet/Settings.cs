@@ -3,12 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Dynamic;
-using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text.Json;
-using System.Text.Json.Serialization.Metadata;
 using MobiSystems.Configuration.LocalStorageSettings;
-using MobiSystems.Wpf.Controls.Popups.Helpers;
 using MSAppNS.Settings.Migrations;
 
 namespace OfficeSuite.Settings
@@ -57,15 +53,11 @@ namespace OfficeSuite.Settings.Migrations
 {
     public interface IMigrationDefinition
     {
-        int Version { get; }
-        void Run(ISettingsRepository settingsRepository);
     }
 
     public class MigrationDefinition<T> : IMigrationDefinition where T : DynamicSettingsMigration, new()
     {
-        public MigrationDefinition(int version) => Version = version;
-        public int Version { get; }
-        public void Run(ISettingsRepository settingsRepository) => new T().Execute(settingsRepository);
+        public MigrationDefinition(int version) { }
     }
 }
 
@@ -174,27 +166,6 @@ namespace MSAppNS.Settings.Migrations
 
     public class DynamicSettingsMigrator
     {
-        readonly OfficeSuite.Settings.Migrations.IMigrationDefinition[] migrations;
-
-        public DynamicSettingsMigrator(string sharedSettingsFilePath, string moduleSettingsFilePath, OfficeSuite.Settings.Migrations.IMigrationDefinition[] migrations)
-        {
-            SharedSettingsFilePath = sharedSettingsFilePath;
-            ModuleSettingsFilePath = moduleSettingsFilePath;
-            this.migrations = migrations;
-        }
-
-        public string SharedSettingsFilePath { get; }
-        public string ModuleSettingsFilePath { get; }
-
-        /// <summary>Runs, in version order, every migration newer than fromVersion; returns the version reached.</summary>
-        public int Migrate(ISettingsRepository settingsRepository, int fromVersion)
-        {
-            foreach (var migration in migrations.Where(m => m.Version > fromVersion).OrderBy(m => m.Version))
-            {
-                migration.Run(settingsRepository);
-                fromVersion = migration.Version;
-            }
-            return fromVersion;
-        }
+        public DynamicSettingsMigrator(string sharedSettingsFilePath, string moduleSettingsFilePath, OfficeSuite.Settings.Migrations.IMigrationDefinition[] migrations) { }
     }
 }
