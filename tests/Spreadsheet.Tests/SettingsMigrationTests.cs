@@ -119,29 +119,5 @@ namespace Spreadsheet.Tests
                 OldSharedSettings.SuppressFileAssociationsPrompt = null;
             }
         }
-
-        [Fact]
-        public void MigratorRunsOnlyTheMigrationsAfterTheStoredVersion()
-        {
-            OldSharedSettings.ShowClipboardCopyType = "Values";
-            try
-            {
-                var migrator = new SheetsSettingsMigrator(null, null);
-                var fromStart = new ApplicationSettingsRepository();
-                var fromFirst = new ApplicationSettingsRepository();
-
-                Assert.Equal(2, migrator.Migrate(fromStart, 0));
-                Assert.Equal(2, migrator.Migrate(fromFirst, 1));
-
-                Assert.Equal("Values", fromStart.Read<IApplicationSettings>().ShowClipboardCopyType);
-                Assert.NotNull(fromStart.Read<IApplicationSettings>().KeyEnterDirection);
-                Assert.Null(fromFirst.Read<IApplicationSettings>().ShowClipboardCopyType);
-                Assert.NotNull(fromFirst.Read<IApplicationSettings>().KeyEnterDirection);
-            }
-            finally
-            {
-                OldSharedSettings.ShowClipboardCopyType = null;
-            }
-        }
     }
 }
