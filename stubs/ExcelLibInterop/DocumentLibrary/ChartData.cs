@@ -49,7 +49,7 @@ namespace DocumentLibrary
 
     public sealed class EditorAxisInfo
     {
-        public enum Pos { a_none, a_horizontal, a_vertical, posBottom = a_horizontal }
+        public enum Pos { a_horizontal, a_vertical, a_none = -1, posBottom = a_horizontal }
         public enum Type { VAL_AXIS = 1 }
         public Pos _pos;
         public Type _type;
@@ -75,5 +75,6 @@ namespace DocumentLibrary
         public static SerieFormula makeLiteral(string text) => new SerieFormula(text, FormulaStatus.FS_literal);
         public string getValue() => _value;
         public FormulaStatus getStatus() => _status;
+        public override string ToString() => _value;
     }
 }

@@ -137,7 +137,7 @@ namespace DocumentLibrary
         public void setSeparator(string separator) => Set("separator", separator);
 
         public uint getAxesCount() => 0;
-        public EditorAxisInfo getAxisInfo(uint axis) => new EditorAxisInfo();
+        public EditorAxisInfo getAxisInfo(uint axis) => new EditorAxisInfo { _pos = EditorAxisInfo.Pos.a_none };
         public bool axisDeleted(uint axis) => Get<bool>("deleted" + axis);
         public void setAxisDeleted(uint axis, bool deleted) => Set("deleted" + axis, deleted);
         public bool hasAxisLine(uint axis) => Get<bool>("line" + axis);

@@ -298,7 +298,22 @@ namespace ExcelLibInterop
         public static uint GetNumberOfPages() => 0;
         public static bool CanApplyPrintScale(ulong page) => true;
         public static bool CanActiveSheetPrintScale() => true;
-        public static HeaderFooterUISection ConvertHFtoUI(string hf) => new HeaderFooterUISection { Center = hf };
+        // Splits a header/footer code into its &L, &C and &R parts; text before any of them is centred.
+        public static HeaderFooterUISection ConvertHFtoUI(string hf)
+        {
+            var parts = Regex.Split(hf ?? "", "&([lcr])", RegexOptions.IgnoreCase);
+            var section = new HeaderFooterUISection { Center = parts[0].Length > 0 ? parts[0] : null };
+            for (int i = 1; i + 1 < parts.Length; i += 2)
+            {
+                switch (char.ToLowerInvariant(parts[i][0]))
+                {
+                    case 'l': section.Left = parts[i + 1]; break;
+                    case 'c': section.Center = parts[i + 1]; break;
+                    default: section.Right = parts[i + 1]; break;
+                }
+            }
+            return section;
+        }
         public static string GenerateTitleForHFPreset(HeaderFooterUISection s) => string.Join(", ", new[] { s.Left, s.Center, s.Right }.Where(x => !string.IsNullOrEmpty(x)));
         public static SetPrintAreaResult CanSetPrintArea() => ActiveRange.RowsCount * ActiveRange.ColumnsCount == 1 ? SetPrintAreaResult.InfoSingleCell : SetPrintAreaResult.OK;
         public static void SetPrintArea() { }

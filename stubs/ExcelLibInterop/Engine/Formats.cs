@@ -2,18 +2,32 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Media;
 
 namespace ExcelLibInterop
 {
     public class Format
     {
-        public Font Font { get; set; }
-        public Alignment Alignment { get; set; }
-        public Borders Borders { get; set; }
-        public Pattern Pattern { get; set; }
-        public Protection Protection { get; set; }
-        public NumberFormat NumberFormat { get; set; }
+        // The set parts by name, so that comparing formats reads only the parts they have.
+        readonly Dictionary<string, object> parts = new Dictionary<string, object>();
+        T Get<T>([CallerMemberName] string name = null) => parts.TryGetValue(name, out var v) ? (T)v : default;
+        void Set(object value, [CallerMemberName] string name = null) { if (value == null) parts.Remove(name); else parts[name] = value; }
+
+        public Font Font { get => Get<Font>(); set => Set(value); }
+        public Alignment Alignment { get => Get<Alignment>(); set => Set(value); }
+        public Borders Borders { get => Get<Borders>(); set => Set(value); }
+        public Pattern Pattern { get => Get<Pattern>(); set => Set(value); }
+        public Protection Protection { get => Get<Protection>(); set => Set(value); }
+        public NumberFormat NumberFormat { get => Get<NumberFormat>(); set => Set(value); }
+
+        // Formats are data: two are equal when they set the same parts to the same values.
+        public override bool Equals(object obj) => obj is Format f && parts.Count == f.parts.Count && parts.All(p => f.parts.TryGetValue(p.Key, out var v) && Same(p.Value, v));
+        public override int GetHashCode() => parts.Count;
+        static bool Same(object a, object b) => ReferenceEquals(a, b) || a != null && b != null
+            && (a is string || a.GetType().IsValueType ? a.Equals(b)
+                : a.GetType() == b.GetType() && a.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0).All(p => Same(p.GetValue(a), p.GetValue(b))));
 
         public Format Clone() => new Format
         {
