@@ -81,8 +81,8 @@ namespace ExcelLibInterop
         public HitTestKind hitTest(Point p) =>
             p.X < Left && p.Y < Top ? HitTestKind.HitTestKind_InHeadingCorner :
             p.Y < Top ? HitTestKind.HitTestKind_ColumnHeader :
-            p.X < Left ? HitTestKind.HitTestKind_RowHeader : HitTestKind.HitTestKind_InGrid;
-        public HitTestKind selectionHitTestKind() => HitTestKind.HitTestKind_InGrid;
+            p.X < Left ? HitTestKind.HitTestKind_RowHeader : HitTestKind.HitTestKind_InDataArea;
+        public HitTestKind selectionHitTestKind() => HitTestKind.HitTestKind_InDataArea;
 
         public Point screenPtToLogical(double x, double y) => new Point((int)x, (int)y);
         public Point clientPtToScreen(Point p) => p;
@@ -147,7 +147,7 @@ namespace ExcelLibInterop
 
         public bool handleLeftMouseButtonDown(double x, double y, KeyboardFlags flags)
         {
-            if (hitTest(new Point((int)x, (int)y)) != HitTestKind.HitTestKind_InGrid) return false;
+            if (hitTest(new Point((int)x, (int)y)) != HitTestKind.HitTestKind_InDataArea) return false;
             dragging = true;
             Select(CellFromPoint(x, y), flags.HasFlag(KeyboardFlags.KeyboardFlag_Shift));
             return true;
@@ -161,12 +161,13 @@ namespace ExcelLibInterop
         {
             var cell = CellFromPoint(x, y);
             if (!ExcelLib.ActiveRange.Contains(cell.Row, cell.Col)) Select(cell, false);
+            Listener?.showContextControls(new Point((int)x, (int)y), hitTest(new Point((int)x, (int)y)));
         }
         public void handleTouchDown(Point p) => handleLeftMouseButtonDown(p.X, p.Y, KeyboardFlags.KeyboardFlag_None);
         public void handleTouchMove(Point p) => handleMouseMove(p, KeyboardFlags.KeyboardFlag_None);
         public void handleTouchUp(Point start, Point end, ref bool ignoreHyperlink) => dragging = false;
 
-        public int canBeginResizeAtPoint(Point p, ref bool isRow, ref int headerPos, ref int minRc, ref int maxRc, ref int pos) => 0;
+        public int canBeginResizeAtPoint(Point p, ref bool isRow, ref int headerPos, ref int minRc, ref int maxRc, ref int pos) => -1;
         public bool canBeginMoveHPageBreakAtPoint(Point p, CellAddress cell, ref int minSplitter, ref int maxSplitter, ref int pos, ref int minRc, ref int maxRc) => false;
         public bool canBeginMoveVPageBreakAtPoint(Point p, CellAddress cell, ref int minSplitter, ref int maxSplitter, ref int pos, ref int minRc, ref int maxRc) => false;
         public bool canBeginMoveArea(Point p, CellAddress cell, CellAddress minCell, CellAddress maxCell, ref Point start, ref Point min, ref Point max) => false;
