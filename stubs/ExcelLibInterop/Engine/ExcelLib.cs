@@ -169,7 +169,7 @@ namespace ExcelLibInterop
         public static List<string> SheetNames => sheets.Select(s => s.Name).ToList();
         public static int ActiveSheet => active;
         public static SheetInfoNet GetSheetInfo(int i) => new SheetInfoNet { IsHidden = sheets[i].Hidden, IsProtected = sheets[i].Protection != null };
-        public static Color GetSheetTabColor(int i) => Color.FromArgb((byte)(sheets[i].TabColor >> 24), (byte)(sheets[i].TabColor >> 16), (byte)(sheets[i].TabColor >> 8), (byte)sheets[i].TabColor);
+        public static Color GetSheetTabColor(int i) => sheets[i].TabColor >> 24 == 0 ? Colors.Transparent : Color.FromArgb((byte)(sheets[i].TabColor >> 24), (byte)(sheets[i].TabColor >> 16), (byte)(sheets[i].TabColor >> 8), (byte)sheets[i].TabColor);
         public static void SetActiveSheetTabColor(Color c) { Act.TabColor = (uint)(c.A << 24 | c.R << 16 | c.G << 8 | c.B); viewer?.activeSheetTabColorChanged(); }
         public static int GetSheetIndexInDocument(int visualIndex) => Visible().ElementAtOrDefault(visualIndex);
         public static int GetVisualIndexForSheet(int index) => Visible().IndexOf(index);
@@ -327,7 +327,7 @@ namespace ExcelLibInterop
         public static string FormulaTextForEditing => FormulaText;
         public static string GetCellFormulaValue(CellAddress c) => Act.Cells.TryGetValue((c.Row, c.Col), out var t) ? t : "";
         public static string GetCellTextDisplayValue(CellAddress c) => GetCellFormulaValue(c);
-        public static List<FontRun> GetActiveCellTextFormatting() => new List<FontRun>();
+        public static List<FontRun> GetActiveCellTextFormatting() => new List<FontRun> { new FontRun { Font = CellFormat(ActiveRange.ActiveCell).Font ?? new Font() } };
         public static bool CanEditCell() => hasDocument && !ProtectionForbidsSetActiveCellText();
         public static void SetCellText(CellAddress c, string text) => SetCellText(c, text, null);
         public static void SetCellText(CellAddress c, string text, List<FontRun> runs)
@@ -353,7 +353,7 @@ namespace ExcelLibInterop
         // ---- formats: each applied format is kept with its range, a cell's format is all of them applied in order ----
         static Format CellFormat(CellAddress c)
         {
-            var f = new Format();
+            var f = new Format { NumberFormat = NumberFormat.General() };
             foreach (var (r, rf) in Act.Formats) if (r.Contains(c.Row, c.Col)) f.Apply(rf);
             return f;
         }
