@@ -293,10 +293,14 @@ namespace Spreadsheet.ViewModels
             GlobalControlEvents.OnSelectionChanged(this, new SelectionChangedEventArgs(true, true));
         }
 
+        /// <summary>
+        /// The shape editor relies on a view model whenever a document is open, so it is built here
+        /// if it is not yet.
+        /// </summary>
         void HandOnShapeEditorViewModel()
         {
-            if (excelShapeEditor != null && excelShapeEditorViewModel != null)
-                excelShapeEditor.EditorViewModel = excelShapeEditorViewModel;
+            if (excelShapeEditor != null && ExcelShapeEditorViewModel is ExcelShapeEditorViewModel model && excelShapeEditor.EditorViewModel != model)
+                excelShapeEditor.EditorViewModel = model;
         }
 
         void ResetShapes()
@@ -350,6 +354,7 @@ namespace Spreadsheet.ViewModels
         {
             DoClearClipboardObject();
             ResetShapes();
+            HandOnShapeEditorViewModel();
             NotifyAllPropertiesChanged();
         }
 
