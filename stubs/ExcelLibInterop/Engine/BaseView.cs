@@ -1,4 +1,4 @@
-// Stand-in for the spreadsheet engine interop (ExcelLibInterop): the sheet view as a plain grid of equal cells; it draws nothing.
+// Stand-in for the spreadsheet engine interop (ExcelLibInterop): the sheet view as a plain grid of equal cells; it draws no cells, only a blank white page.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -64,7 +64,13 @@ namespace ExcelLibInterop
         public void SetListener(ITableViewListener listener) => Listener = listener;
         public void SetViewSize(System.Windows.Size size) { viewWidth = size.Width; viewHeight = size.Height; }
         public void Dispose() => Listener = null;
-        public void Render(WriteableBitmap target, int width, int height, int dpiX, int dpiY, bool rtl, bool drawSelected) { }
+        // Draws no cells: the sheet shows as a blank white page.
+        public void Render(WriteableBitmap target, int width, int height, int dpiX, int dpiY, bool rtl, bool drawSelected)
+        {
+            var white = new int[target.PixelWidth * target.PixelHeight];
+            Array.Fill(white, -1);
+            target.WritePixels(new Int32Rect(0, 0, target.PixelWidth, target.PixelHeight), white, target.PixelWidth * 4, 0);
+        }
 
         double W => CellWidth * Zoom;
         double H => CellHeight * Zoom;
