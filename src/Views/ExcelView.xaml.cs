@@ -2448,7 +2448,7 @@ namespace Spreadsheet.Views
                 tip = new CommentPopup();
                 addresOfCellWithComment = ca;
                 ExcelLib.GetComment(ca, ref author_name, ref comment_text);
-                CommentEditViewModel comment = new CommentEditViewModel(comment_text, author_name, ViewModelsFactory.SelectionViewModel.ActiveRange.ActiveCell);
+                CommentEditViewModel comment = new CommentEditViewModel(author_name, comment_text, ViewModelsFactory.SelectionViewModel.ActiveRange.ActiveCell);
                 tip.RTB.Document = comment.CommentContent;
                 commentPopup = tip;
             }
