@@ -1484,6 +1484,7 @@ namespace Spreadsheet.ViewModels
 
         internal void FormatTable(object sender, ExecutedRoutedEventArgs e)
         {
+            ViewModelsFactory.FormatTableSideBarViewModel.IsEnabled = true;
             SideBarsService.ShowSideBar("FormatTableSideBar", SideBarPosition.Right, null);
             GlobalControlEvents.OnSelectionDidChanged(this, new SelectionChangedEventArgs(true, false));
         }

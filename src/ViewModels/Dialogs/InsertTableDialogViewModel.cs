@@ -65,6 +65,7 @@ namespace Spreadsheet.ViewModels.Dialogs
             int curr_table = ExcelLib.GetTablePropsAndIndex().index;
             if (curr_table > -1)
             {
+                ViewModelsFactory.FormatTableSideBarViewModel.IsEnabled = true;
                 SideBarsService.ShowSideBar("FormatTableSideBar", MSAppNS.SideBarPosition.Left);
                 GlobalControlEvents.OnSelectionDidChanged(this, new SelectionChangedEventArgs(true, false));
             }
