@@ -19,12 +19,10 @@ namespace Spreadsheet.Dialogs
         }
 
         /// <summary>
-        /// Runs the bound command first, then closes the dialog with a false result.
+        /// Closes the dialog with a false result; the button then runs its bound command.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            (sender as Button).Command.Execute(null);
-
             this.DialogResult = false;
         }
     }
