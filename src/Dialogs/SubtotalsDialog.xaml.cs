@@ -19,10 +19,12 @@ namespace Spreadsheet.Dialogs
         }
 
         /// <summary>
-        /// Closes the dialog with a false result; the button then runs its bound command.
+        /// Runs the bound command first, then closes the dialog with a false result.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
+            (sender as Button).Command.Execute(null);
+
             this.DialogResult = false;
         }
     }
