@@ -120,15 +120,32 @@ namespace Spreadsheet.ViewModels
 
         internal void CanAutoFitRows(object sender, CanExecuteRoutedEventArgs e) => Allow(sender, e, ExcelLib.CanResizeRowColumn);
 
+        /// <summary>
+        /// A double-click on a header border passes that column's index: the column is fitted and
+        /// the selection kept.
+        /// </summary>
         internal void DoAutoFitSelectedColumns(object sender, ExecutedRoutedEventArgs e)
         {
+            var selection = ExcelLib.ActiveRange;
+            if (e.Parameter is int col)
+            {
+                string name = new ExcelRange(new CellAddress(0, col)).Address.TrimEnd('1');
+                ExcelLib.ActiveRange = new ExcelRange(name + ":" + name);
+            }
             ExcelLib.AutoFitColumns();
+            if (e.Parameter is int)
+                ExcelLib.ActiveRange = selection;
             Changed();
         }
 
         internal void DoAutoFitSelectedRows(object sender, ExecutedRoutedEventArgs e)
         {
+            var selection = ExcelLib.ActiveRange;
+            if (e.Parameter is int row)
+                ExcelLib.ActiveRange = new ExcelRange((row + 1) + ":" + (row + 1));
             ExcelLib.AutoFitRows();
+            if (e.Parameter is int)
+                ExcelLib.ActiveRange = selection;
             Changed();
         }
 
