@@ -669,6 +669,7 @@ namespace Spreadsheet
             AddCB(cb, ExcelCommands.CancelEditing, DoCancelChanges, CanCancelChanges);
             AddCB(cb, ExcelCommands.CommitEditing, DoCommitEditing, CanCommitChanges);
             AddCB(cb, ExcelCommands.InserFunction, DoInsertFunction, CanDoInsertFunction);
+            AddCB(cb, ExcelCommands.InsertFunction, DoInsertFunction, CanDoInsertFunction);
             AddCB(cb, ExcelCommands.InsertAutoSumFunction, DoInsertAutoSumFunction, CanInsertAutoSumFunction);
             // These formula-category buttons open menus, so they only need the insert-function
             // enabled state.

@@ -80,6 +80,8 @@ namespace MSAppNS.ResourceManagement
     public static class RibbonControl
     {
         public static readonly DependencyProperty IdProperty = DependencyProperty.RegisterAttached("Id", typeof(string), typeof(RibbonControl));
+        public static string GetId(DependencyObject element) => (string)element.GetValue(IdProperty);
+        public static void SetId(DependencyObject element, string value) => element.SetValue(IdProperty, value);
     }
 
     public enum DMSAppIDs
