@@ -98,8 +98,8 @@ namespace Spreadsheet.ViewModels
         internal void DoFindNextShortcut(object sender, ExecutedRoutedEventArgs e)
         {
             ICommand find = ViewModelsFactory.FindAndReplaceViewModel.FindCommand;
-            if (find.CanExecute(null))
-                find.Execute(null);
+            if (find.CanExecute("true"))
+                find.Execute("true");
         }
 
         internal void CanDoFormatButton(object sender, CanExecuteRoutedEventArgs e) => CommonCanExecute(sender, e);
