@@ -63,6 +63,7 @@ namespace Spreadsheet.Dialogs
                     // returning false because custom mode was set earlier.
                     isCustomZoom = false;
                     IsCustomZoom = (!Is200Zoom && !Is100Zoom && !Is75Zoom && !Is50Zoom && !Is25Zoom);
+                    UpdateAllProperties();
                 }
             }
         }
