@@ -532,6 +532,7 @@ namespace Spreadsheet
             AddCB(cb, ExcelCommands.AddSheet, DoInsertSheet, CanInsertSheet);
             AddCB(cb, ExcelCommands.DuplicateSheet, DoDuplicateSheet, CanDuplicateSheet);
             AddCB(cb, ExcelCommands.HideSheets, DoHideSheet, CanHideSheet);
+            AddCB(cb, ExcelCommands.HideSheet, DoHideSheet, CanHideSheet);
             AddCB(cb, ExcelCommands.UnHideSheets, DoUnHideSheets, CanUnHideSheets);
             AddCB(cb, ExcelCommands.RenameSheet, DoRenameSheet, CanRenameSheet);
         }
@@ -595,6 +596,7 @@ namespace Spreadsheet
             // never runs anything.
             AddCB(cb, ExcelCommands.ChangePictureX, null, CanChangePicture);
             AddCB(cb, ApplicationCommands.Find, DoFind, CanFind);
+            AddCB(cb, ExcelCommands.Find, DoFind, CanFind);
             // SelectCells opens the same find UI as Find.
             AddCB(cb, ExcelCommands.SelectCells, DoFind, CanFind);
             AddCB(cb, ApplicationCommands.Replace, DoReplace, CanReplace);
@@ -648,6 +650,8 @@ namespace Spreadsheet
             AddCB(cb, ExcelCommands.Zoom, DoSetZoom, CanChangeZoom);
             AddCB(cb, ExcelCommands.IncreaseZoom, DoChangeZoom, CanChangeZoom);
             AddCB(cb, ExcelCommands.DecreaseZoom, DoChangeZoom, CanChangeZoom);
+            AddCB(cb, ExcelCommands.ZoomIn, DoChangeZoom, CanChangeZoom);
+            AddCB(cb, ExcelCommands.ZoomOut, DoChangeZoom, CanChangeZoom);
         }
 
         /// <summary>
@@ -765,6 +769,21 @@ namespace Spreadsheet
             AddCB(cb, ExcelCommands.RefreshAllPivotCaches, RefreshAllPivotCaches, CanRefreshAllPivotDataSources);
             AddCB(cb, ExcelCommands.PivotFieldGroupBy, CreatePivotDateGrouping, CanCreatePivotDateGrouping);
             AddCB(cb, ExcelCommands.PivotFieldUngroup, UngroupPivotField, CanUngroupPivotField);
+            // Both sets of subtotal and grand-total commands run the pivot style view model's commands.
+            AddCB(cb, ExcelCommands.PivotTableNoSubtotals, (sender, e) => pivots()?.PivotStyle.HideSubtotalsCommand.Execute(null), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableSubtotalsNone, (sender, e) => pivots()?.PivotStyle.HideSubtotalsCommand.Execute(null), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableAllSubtotalsInTop, (sender, e) => pivots()?.PivotStyle.SetSubtotalsCommand.Execute("true"), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableSubtotalsTop, (sender, e) => pivots()?.PivotStyle.SetSubtotalsCommand.Execute("true"), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableAllSubtotalsInBottom, (sender, e) => pivots()?.PivotStyle.SetSubtotalsCommand.Execute("false"), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableSubtotalsBottom, (sender, e) => pivots()?.PivotStyle.SetSubtotalsCommand.Execute("false"), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableNoGrandTotals, (sender, e) => pivots()?.PivotStyle.HideGrandTotalsCommand.Execute(null), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableGrandTotalsNone, (sender, e) => pivots()?.PivotStyle.HideGrandTotalsCommand.Execute(null), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableAllGrandTotals, (sender, e) => pivots()?.PivotStyle.SetAllGrandTotalsCommand.Execute(null), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableGrandTotals, (sender, e) => pivots()?.PivotStyle.SetAllGrandTotalsCommand.Execute(null), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableGrandTotalsForRows, (sender, e) => pivots()?.PivotStyle.SetGrandTotalsByRowsCommand.Execute(null), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableGrandTotalsRows, (sender, e) => pivots()?.PivotStyle.SetGrandTotalsByRowsCommand.Execute(null), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableGrandTotalsForColumns, (sender, e) => pivots()?.PivotStyle.SetGrandTotalsByColumnsCommand.Execute(null), CanDeletePivotTable);
+            AddCB(cb, ExcelCommands.PivotTableGrandTotalsColumns, (sender, e) => pivots()?.PivotStyle.SetGrandTotalsByColumnsCommand.Execute(null), CanDeletePivotTable);
         }
 
         private void DoMoveReferencePageLeft(object sender, ExecutedRoutedEventArgs e)

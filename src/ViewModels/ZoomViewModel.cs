@@ -36,12 +36,12 @@ namespace Spreadsheet.ViewModels
         }
 
         /// <summary>
-        /// ChangeZoom carries the step as its argument; IncreaseZoom and DecreaseZoom move by one
-        /// fixed step.
+        /// ChangeZoom carries the step as its argument; IncreaseZoom/ZoomIn and DecreaseZoom/ZoomOut
+        /// move by one fixed step.
         /// </summary>
         internal void DoChangeZoom(object sender, ExecutedRoutedEventArgs e)
         {
-            double step = e.Command == ExcelCommands.DecreaseZoom ? -Step : Step;
+            double step = e.Command == ExcelCommands.DecreaseZoom || e.Command == ExcelCommands.ZoomOut ? -Step : Step;
             if (e.Command == ExcelCommands.ChangeZoom && !TryRead(e.Parameter, out step))
                 return;
             Zoom += step;
