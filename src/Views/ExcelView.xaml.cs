@@ -2429,10 +2429,9 @@ namespace Spreadsheet.Views
             CellAddress ca = excelView.CellFromPoint(pt.X, pt.Y);
 
             bool ShowHideComment = addresOfCellWithComment == null;
-            // These lines run even when the address is null. The null case rests on the first
-            // line.
-            ShowHideComment |= !(addresOfCellWithComment.Col == ca.Col);
-            ShowHideComment |= !(addresOfCellWithComment.Row == ca.Row);
+            // A null address (no tip yet, or one just hidden) compares unequal, so a tip is shown.
+            ShowHideComment |= !(addresOfCellWithComment?.Col == ca.Col);
+            ShowHideComment |= !(addresOfCellWithComment?.Row == ca.Row);
 
             string author_name = null;
             string comment_text = null;
