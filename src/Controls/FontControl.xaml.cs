@@ -19,6 +19,9 @@ namespace Spreadsheet.Controls
 
         private void RadRibbonComboBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
+            // The size is taken when the box loses focus; Enter takes it before the default button reads it.
+            if (e.Key == Key.Enter)
+                xSizeComboBox.GetBindingExpression(ComboBox.TextProperty)?.UpdateSource();
         }
     }
 }
