@@ -507,8 +507,7 @@ namespace Spreadsheet.ViewModels
             var model = new HighlightCellRulesDialogViewModel();
             var dialog = new HighlightCellRulesDialog();
             model.SetupCommandBindings(dialog.CommandBindings);
-            if (ShowDialog(dialog, model, sender) == true)
-                model.ApplyChanges.Execute(null);
+            ShowDialog(dialog, model, sender);
         }
 
         internal void OnCustomFormulaRules(object sender, ExecutedRoutedEventArgs e)

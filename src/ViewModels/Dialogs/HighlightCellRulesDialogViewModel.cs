@@ -303,6 +303,21 @@ namespace Spreadsheet.ViewModels.Dialogs
 
         internal void SetupCommandBindings(CommandBindingCollection commandBindings)
         {
+            commandBindings.Add(new CommandBinding(ExcelApp.ExcelCommands.ConditionalFormatCellsDialog, OnConditionalFormatCellsDialog, CanExecuteConditionalFormatCellsDialog));
+        }
+
+        private void OnConditionalFormatCellsDialog(object sender, ExecutedRoutedEventArgs e)
+        {
+            EditFormat.Execute(null);
+        }
+
+        /// <summary>
+        /// The dialog's OK runs this after its click has checked the values and shown any message.
+        /// </summary>
+        protected override void DoApplyChanges()
+        {
+            if (IsValid())
+                base.DoApplyChanges();
         }
 
         protected override void FormatChanged()
