@@ -513,8 +513,7 @@ namespace Spreadsheet.ViewModels
         internal void OnCustomFormulaRules(object sender, ExecutedRoutedEventArgs e)
         {
             var model = new ExpressionConditionalRuleDialogViewModel();
-            if (ShowDialog(new ExpressionConditionalFormatDialog(), model, sender) == true)
-                model.ApplyChanges.Execute(null);
+            ShowDialog(new ExpressionConditionalFormatDialog(), model, sender);
         }
 
         internal void OnTopBottomAverageRules(object sender, ExecutedRoutedEventArgs e)
