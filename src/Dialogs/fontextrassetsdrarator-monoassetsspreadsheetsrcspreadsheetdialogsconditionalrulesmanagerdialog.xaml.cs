@@ -49,6 +49,9 @@ namespace Spreadsheet.Dialogs
 
         void ConditionalRulesManagerDialog_Closed(object sender, EventArgs e)
         {            
+            // A stored state means the dialog only stepped aside and reopens on the same model.
+            if (stored_state == null)
+                (this.DataContext as ConditionalRulesManagerDialogViewModel)?.Shutdown();
         }
 
         #endregion Private Handlers

@@ -599,7 +599,6 @@ namespace Spreadsheet.ViewModels
             model.Init();
             model.SetupCommandBindings(dialog.CommandBindings);
             ShowDialog(dialog, model, sender);
-            model.Shutdown();
         }
 
         #endregion
