@@ -9,7 +9,7 @@ namespace Spreadsheet.Controls
     public partial class TopBottomAverageRulesPart : UserControl
     {
         /// <summary>
-        /// An empty placeholder panel with no behaviour beyond loading its XAML.
+        /// The rule choice and its rank, bound to TopBottomAverageRulesViewModel; no behaviour beyond loading its XAML.
         /// </summary>
         public TopBottomAverageRulesPart()
         {
