@@ -524,15 +524,13 @@ namespace Spreadsheet.ViewModels
             var model = new HighlightCellRulesDialogViewModel();
             var dialog = new HighlightCellRulesDialog();
             model.SetupCommandBindings(dialog.CommandBindings);
-            if (ShowDialog(dialog, model, sender) == true)
-                model.ApplyChanges.Execute(null);
+            ShowDialog(dialog, model, sender);
         }
 
         internal void OnCustomFormulaRules(object sender, ExecutedRoutedEventArgs e)
         {
             var model = new ExpressionConditionalRuleDialogViewModel();
-            if (ShowDialog(new ExpressionConditionalFormatDialog(), model, sender) == true)
-                model.ApplyChanges.Execute(null);
+            ShowDialog(new ExpressionConditionalFormatDialog(), model, sender);
         }
 
         internal void OnTopBottomAverageRules(object sender, ExecutedRoutedEventArgs e)
@@ -618,7 +616,6 @@ namespace Spreadsheet.ViewModels
             model.Init();
             model.SetupCommandBindings(dialog.CommandBindings);
             ShowDialog(dialog, model, sender);
-            model.Shutdown();
         }
 
         #endregion
