@@ -697,6 +697,52 @@ namespace Spreadsheet
         private void InitChartCbs(CommandBindingCollection cb)
         {
             AddCB(cb, ExcelCommands.ChartMoreOptions, DoChartMoreOptions, CanDoChartMoreOptions);
+            // The title, legend, data label, axes and gridlines menu headers run nothing and are
+            // enabled with their section's commands.
+            AddChartCB(cb, ExcelCommands.ChartTitle, c => c.TitleViewModel?.SetChartTitleNone, true);
+            AddChartCB(cb, ExcelCommands.ChartTitleNone, c => c.TitleViewModel?.SetChartTitleNone);
+            AddChartCB(cb, ExcelCommands.ChartTitleAbove, c => c.TitleViewModel?.SetChartTitleAbove);
+            AddChartCB(cb, ExcelCommands.ChartLegend, c => c.LegendViewModel?.SetChartLegendNone, true);
+            AddChartCB(cb, ExcelCommands.ChartLegendNone, c => c.LegendViewModel?.SetChartLegendNone);
+            AddChartCB(cb, ExcelCommands.ChartLegendRight, c => c.LegendViewModel?.SetChartLegendRight);
+            AddChartCB(cb, ExcelCommands.ChartLegendTop, c => c.LegendViewModel?.SetChartLegendTop);
+            AddChartCB(cb, ExcelCommands.ChartLegendTopRight, c => c.LegendViewModel?.SetChartLegendTopRight);
+            AddChartCB(cb, ExcelCommands.ChartLegendLeft, c => c.LegendViewModel?.SetChartLegendLeft);
+            AddChartCB(cb, ExcelCommands.ChartLegendBottom, c => c.LegendViewModel?.SetChartLegendBottom);
+            AddChartCB(cb, ExcelCommands.ChartDatalabels, c => c.ChartDataLabelsViewModel?.SetChartDLabelShow, true);
+            AddChartCB(cb, ExcelCommands.ChartDLabelShow, c => c.ChartDataLabelsViewModel?.SetChartDLabelShow);
+            AddChartCB(cb, ExcelCommands.ChartDLabelPositionCenter, c => c.ChartDataLabelsViewModel?.SetChartDLabelPositionCenter);
+            AddChartCB(cb, ExcelCommands.ChartDLabelPositionLeft, c => c.ChartDataLabelsViewModel?.SetChartDLabelPositionLeft);
+            AddChartCB(cb, ExcelCommands.ChartDLabelPositionRight, c => c.ChartDataLabelsViewModel?.SetChartDLabelPositionRight);
+            AddChartCB(cb, ExcelCommands.ChartDLabelPositionAbove, c => c.ChartDataLabelsViewModel?.SetChartDLabelPositionAbove);
+            AddChartCB(cb, ExcelCommands.ChartDLabelPositionBelow, c => c.ChartDataLabelsViewModel?.SetChartDLabelPositionBelow);
+            AddChartCB(cb, ExcelCommands.ChartDLabelPositionInsideEnd, c => c.ChartDataLabelsViewModel?.SetChartDLabelPositionInsideEnd);
+            AddChartCB(cb, ExcelCommands.ChartDLabelPositionInsideBase, c => c.ChartDataLabelsViewModel?.SetChartDLabelPositionInsideBase);
+            AddChartCB(cb, ExcelCommands.ChartDLabelPositionOutsideEnd, c => c.ChartDataLabelsViewModel?.SetChartDLabelPositionOutsideEnd);
+            AddChartCB(cb, ExcelCommands.ChartDLabelPositionBestFit, c => c.ChartDataLabelsViewModel?.SetChartDLabelPositionBestFit);
+            AddChartCB(cb, ExcelCommands.ChartAxes, c => (c.HorizontalAxisViewModel ?? c.VerticalAxisViewModel)?.ToggleAxisCommand, true);
+            AddChartCB(cb, ExcelCommands.ChartAxesPrimaryHorizontal, c => c.HorizontalAxisViewModel?.ToggleAxisCommand);
+            AddChartCB(cb, ExcelCommands.ChartAxesPrimaryVertical, c => c.VerticalAxisViewModel?.ToggleAxisCommand);
+            AddChartCB(cb, ExcelCommands.ChartGridlines, c => c.GridlinesViewModel?.RemoveAllGridlinesCommand, true);
+            AddChartCB(cb, ExcelCommands.ChartGridlinesHMajor, c => c.HorizontalAxisViewModel?.ToggleMajorGridlinesCommand);
+            AddChartCB(cb, ExcelCommands.ChartGridlinesHMinor, c => c.HorizontalAxisViewModel?.ToggleMinorGridlinesCommand);
+            AddChartCB(cb, ExcelCommands.ChartGridlinesVMajor, c => c.VerticalAxisViewModel?.ToggleMajorGridlinesCommand);
+            AddChartCB(cb, ExcelCommands.ChartGridlinesVMinor, c => c.VerticalAxisViewModel?.ToggleMinorGridlinesCommand);
+            // Switching rows/columns and changing the type need a chart the side bar could format.
+            AddCB(cb, ExcelCommands.ChartSwitchRowsColumns, (sender, e) => chart()?.ChartDataOptionsViewModel.SwitchRowsColumns.Execute(null), CanShowFormatChartSideBar);
+            AddCB(cb, ExcelCommands.ChangeChartType, (sender, e) => global::Spreadsheet.Services.DialogService.ShowDialog(
+                new MobiSystems.Wpf.Dialogs.DialogWindow { Content = new global::Spreadsheet.Dialogs.ChartType(), SizeToContent = SizeToContent.WidthAndHeight }, sender), CanShowFormatChartSideBar);
+        }
+
+        /// <summary>
+        /// Binds a chart command to the command that pick takes from the chart format view model's
+        /// sections; it is disabled while that section is missing. A menu header runs nothing.
+        /// </summary>
+        private void AddChartCB(CommandBindingCollection cb, ICommand cmd, Func<ChartFormatViewModel, ICommand> pick, bool header = false)
+        {
+            ICommand target() => chart() is ChartFormatViewModel c ? pick(c) : null;
+            AddCB(cb, cmd, header ? DoNothing : (sender, e) => target()?.Execute(e.Parameter),
+                (sender, e) => e.CanExecute = target()?.CanExecute(e.Parameter) ?? false);
         }
 
         /// <summary>

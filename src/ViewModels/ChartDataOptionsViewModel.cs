@@ -360,8 +360,8 @@ namespace Spreadsheet.ViewModels
                     if (ChartFormulaValidator?.IsValidChartDataRange(value, true) ?? true)
                     {
                         ChartAnalytics.LogAction(ChartOps.EditDataRange, _chartType);
-                        Recorder?.SetChartDataRange(_chartDataRange);
                         _chartDataRange = value;
+                        Recorder?.SetChartDataRange(_chartDataRange);
                         ExcelLib.SetChartDataRange(_chartDataRange);
                     }
                     GlobalControlEvents.OnChartRefsChanged(this, EventArgs.Empty);

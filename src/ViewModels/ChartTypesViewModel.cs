@@ -152,13 +152,13 @@ namespace Spreadsheet.ViewModels
                             System.Windows.Threading.DispatcherPriority.SystemIdle,
                             new Action(() => {
 								// Give the call of insertChartInNewSheet() some time to finish.
-								ExcelCommands.InsertChartInNewSheet.Execute(type, null);
+								ExcelCommands.InsertChartInNewSheet.Execute(type, ViewModelsFactory.SelectionViewModel.ExcelShapeEditor?.ExcelView);
                             }));
                         
                     }
                     else
                     {
-						ExcelCommands.InsertChart.Execute(this.SelectedChartTypeItem, null);
+						ExcelCommands.InsertChart.Execute(this.SelectedChartTypeItem, ViewModelsFactory.SelectionViewModel.ExcelShapeEditor?.ExcelView);
                     }
                 }
             }

@@ -150,7 +150,7 @@ namespace Spreadsheet.ViewModels.Chart
                     // the chart is inserted with the active range as its source.
                     ExcelLib.Recalculate(null);
                     ExcelLib.ActiveRange = new ExcelRange(range);
-                    ExcelCommands.InsertChart.Execute(new ChartTypeDescription("", chartType), null);
+                    ExcelCommands.InsertChart.Execute(new ChartTypeDescription("", chartType), ViewModelsFactory.SelectionViewModel.ExcelShapeEditor?.ExcelView);
                     break;
                 case ChartEditorCall.ChangeChartType:
                     ViewModelsFactory.ChartTypesViewModel.ApplyCommand.Execute(new ChartTypeDescription("", (DocumentLibrary.InsertType)msg.Item2[0].Item2));
