@@ -16,7 +16,7 @@ using System.Windows.Media;
 
 namespace Spreadsheet.ViewModels
 {
-    class PageSetupHeaderFooterViewModel : INotifyPropertyChanged
+    public class PageSetupHeaderFooterViewModel : INotifyPropertyChanged
     {
         List<string> _hfWhichPages;
 
