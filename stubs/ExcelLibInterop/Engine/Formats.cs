@@ -150,7 +150,7 @@ namespace ExcelLibInterop
         internal NumberFormatUIData Clone() => (NumberFormatUIData)MemberwiseClone();
     }
 
-    public class FormatTypeTraits
+    public struct FormatTypeTraits
     {
         public bool supportsPrecision { get; set; }
         public bool supports1000 { get; set; }
@@ -226,9 +226,13 @@ namespace ExcelLibInterop
         static CultureInfo Culture(int lcid) { try { return new CultureInfo(lcid); } catch (CultureNotFoundException) { return CultureInfo.CurrentCulture; } }
         public static string[] PredefinedDateFormats(int lcid) => Culture(lcid).DateTimeFormat.GetAllDateTimePatterns('d');
         public static string[] PredefinedTimeFormats(int lcid) => Culture(lcid).DateTimeFormat.GetAllDateTimePatterns('t');
-        public static string[] PredefinedFractionFormats() => Array.Empty<string>();
-        public static string[] PredefinedSpecialFormats(int lcid) => Array.Empty<string>();
-        public static string[] CustomFormats() => Array.Empty<string>();
+        public static string[] PredefinedFractionFormats() => new[] { "# ?/?", "# ??/??", "# ???/???", "# ?/2", "# ?/4", "# ?/8", "# ??/16", "# ?/10", "# ??/100" };
+        public static string[] PredefinedSpecialFormats(int lcid) => new[] { "00000", "00000-0000", "[<=9999999]###-####;(###) ###-####", "000-00-0000" };
+        public static string[] CustomFormats() => new[]
+        {
+            "General", "0", "0.00", "#,##0", "#,##0.00", "#,##0_);(#,##0)", "#,##0.00_);[Red](#,##0.00)", "0%", "0.00%", "0.00E+00", "# ?/?", "# ??/??",
+            "m/d/yyyy", "d-mmm-yy", "d-mmm", "mmm-yy", "h:mm AM/PM", "h:mm:ss AM/PM", "h:mm", "h:mm:ss", "m/d/yyyy h:mm", "mm:ss", "[h]:mm:ss", "@"
+        };
         public List<int> SupportedLocales() => new List<int> { CultureInfo.CurrentCulture.LCID };
 
         // Formats with .NET's own rules: no Excel format code is interpreted.
