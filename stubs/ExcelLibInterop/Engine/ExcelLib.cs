@@ -149,7 +149,19 @@ namespace ExcelLibInterop
             _ => EFileFormats.Native,
         };
         public static EFileFormats GetFileFormat(string path, bool checkContent) => RecognizeFormat(path);
-        public static TextImportOptions RecognizeFile(string path) => new TextImportOptions { SplitByCommas = RecognizeFormat(path) == EFileFormats.CSV_OOC };
+        // A text file's encoding is read from its byte order mark (UTF-8 without one); an unreadable file is not recognized.
+        public static TextImportOptions RecognizeFile(string path)
+        {
+            var bom = new byte[2];
+            try { using var f = File.OpenRead(path); f.Read(bom, 0, 2); }
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException or ArgumentException) { return null; }
+            bool csv = RecognizeFormat(path) == EFileFormats.CSV_OOC;
+            return new TextImportOptions
+            {
+                Encoding = bom[0] == 0xFF && bom[1] == 0xFE ? "utf-16le" : bom[0] == 0xFE && bom[1] == 0xFF ? "utf-16be" : "utf-8",
+                SplitByCommas = csv, SplitByTabs = !csv,
+            };
+        }
         public static bool SupportsEncoding(string name) => true;
         public static void GetPreviewData(string path, int start, int count, TextImportOptions options) => options.DelimitedPreview = new List<List<string>>();
         public static void GetPreviewData(int start, int count, TextExportOptions options) => options.ExportPreview = new List<string>();
