@@ -28,7 +28,8 @@ namespace ExcelLibInterop
     }
     [System.Flags]
     public enum KeyboardFlags { KeyboardFlag_None, KeyboardFlag_Shift = 1, KeyboardFlag_Ctrl = 2, KeyboardFlag_Alt = 4, KeyboardFlag_Win = 8 }
-    public enum ScrollOrientation { SBT_HORZ = 1, SBT_VERT = 2, SBT_BOTH = SBT_HORZ | SBT_VERT }
+    // UpdateScrollBars recomputes the axes whose bits are clear: SBT_BOTH sets none.
+    public enum ScrollOrientation { SBT_BOTH, SBT_HORZ = 1, SBT_VERT = 2 }
     public static class DrawingType { public const int IMAGE = 0, CHART = 1, INVALIDCHART = 2; }
     public enum EMessageBoxResult { OK, Cancel, Yes, No }
     public enum EQuestionButtons { Ok, OkCancel, YesNo, YesNoCancel }
@@ -52,7 +53,8 @@ namespace ExcelLibInterop
     public enum SheetProtectionTarget { Worksheet }
     public enum ChartType { ExDefaultChart }
     public enum ESheetViewMode { ESVM_NORMAL, ESVM_LAYOUT }
-    public enum EDocComponent { edcAll, edcFormula, edcValue, edcFormat, edcComment, edcValidationRules, edcColWidth, edcNumberFormat }
+    [System.Flags]
+    public enum EDocComponent { edcAll = 1, edcFormula = 2, edcValue = 4, edcFormat = 8, edcComment = 16, edcValidationRules = 32, edcColWidth = 64, edcNumberFormat = 128 }
     public enum EClipboardFormat { HTML }
     public enum EFileFormats { Native, UNK_TEXT, TXT_OOC, CSV_OOC, CSV_WSU, TAB_OOC, FIXED_LEN_TEXT }
     public enum ClipboardCopyType { anyType, clipText, clipDocx, clipRTF, clipHTML, clipShapes }
