@@ -54,6 +54,7 @@ namespace ExcelLibInterop
         double viewWidth, viewHeight;
         Point offset;
         bool dragging;
+        HitTestKind dragKind;
 
         public double Zoom { get; set; } = 1;
         public List<Rect> AutoFilterRects => new List<Rect>();
@@ -86,8 +87,15 @@ namespace ExcelLibInterop
 
         public HitTestKind hitTest(Point p) =>
             p.X < Left && p.Y < Top ? HitTestKind.HitTestKind_InHeadingCorner :
-            p.Y < Top ? HitTestKind.HitTestKind_ColumnHeader :
-            p.X < Left ? HitTestKind.HitTestKind_RowHeader : HitTestKind.HitTestKind_InDataArea;
+            p.Y < Top ? (Edge(p.X, false) >= 0 ? HitTestKind.HitTestKind_ColumnHeaderSplitter : HitTestKind.HitTestKind_ColumnHeader) :
+            p.X < Left ? (Edge(p.Y, true) >= 0 ? HitTestKind.HitTestKind_RowHeaderSplitter : HitTestKind.HitTestKind_RowHeader) : HitTestKind.HitTestKind_InDataArea;
+        // The row or column whose far edge lies within 3 pixels of a header point, or -1.
+        int Edge(double at, bool rows)
+        {
+            double d = at - (rows ? Top - offset.Y : Left - offset.X), size = rows ? H : W;
+            int n = (int)Math.Round(d / size);
+            return n >= 1 && Math.Abs(d - n * size) <= 3 ? n - 1 : -1;
+        }
         public HitTestKind selectionHitTestKind() => HitTestKind.HitTestKind_InDataArea;
 
         public Point screenPtToLogical(double x, double y) => new Point((int)x, (int)y);
@@ -124,14 +132,17 @@ namespace ExcelLibInterop
             return true;
         }
 
-        void Select(CellAddress cell, bool extend)
+        // A click on the row header takes whole rows, on the column header whole columns, on the corner the sheet.
+        void Select(CellAddress cell, bool extend, HitTestKind kind = HitTestKind.HitTestKind_InDataArea)
         {
             var cur = ExcelLib.ActiveRange;
             var a = extend ? cur.ActiveCell : cell;
-            ExcelLib.ActiveRange = new ExcelRange(a.Row, a.Col, cell.Row, cell.Col) { ActiveCell = a.Copy() };
+            bool allRows = kind is HitTestKind.HitTestKind_ColumnHeader or HitTestKind.HitTestKind_InHeadingCorner;
+            bool allCols = kind is HitTestKind.HitTestKind_RowHeader or HitTestKind.HitTestKind_InHeadingCorner;
+            ExcelLib.ActiveRange = new ExcelRange(allRows ? 0 : a.Row, allCols ? 0 : a.Col, allRows ? ExcelRange.MaxRow : cell.Row, allCols ? ExcelRange.MaxCol : cell.Col) { ActiveCell = a.Copy() };
         }
 
-        // Directions: 0 left, 1 right, 2 up, 3 down; other moves keep the cell.
+        // Directions: 0 left, 1 right, 2 up, 3 down; 8, 9 and 10 widen the selection to entire columns, rows or the sheet; other moves keep the cell.
         static CellAddress Step(CellAddress c, int direction) => direction switch
         {
             0 => new CellAddress(c.Row, Math.Max(0, c.Col - 1)),
@@ -143,9 +154,15 @@ namespace ExcelLibInterop
         public void moveActiveCell(int direction) => Select(Step(ExcelLib.ActiveRange.ActiveCell, direction), false);
         public void moveSelection(int direction, bool expand)
         {
-            if (!expand) { moveActiveCell(direction); return; }
             var r = ExcelLib.ActiveRange;
             var a = r.ActiveCell;
+            if (direction is >= 8 and <= 10)
+            {
+                bool allRows = direction != 9, allCols = direction != 8;
+                ExcelLib.ActiveRange = new ExcelRange(allRows ? 0 : r.TopLeft.Row, allCols ? 0 : r.TopLeft.Col, allRows ? ExcelRange.MaxRow : r.BottomRight.Row, allCols ? ExcelRange.MaxCol : r.BottomRight.Col) { ActiveCell = a.Copy() };
+                return;
+            }
+            if (!expand) { moveActiveCell(direction); return; }
             var far = Step(new CellAddress(a.Row == r.TopLeft.Row ? r.BottomRight.Row : r.TopLeft.Row, a.Col == r.TopLeft.Col ? r.BottomRight.Col : r.TopLeft.Col), direction);
             ExcelLib.ActiveRange = new ExcelRange(a.Row, a.Col, far.Row, far.Col) { ActiveCell = a.Copy() };
         }
@@ -153,14 +170,15 @@ namespace ExcelLibInterop
 
         public bool handleLeftMouseButtonDown(double x, double y, KeyboardFlags flags)
         {
-            if (hitTest(new Point((int)x, (int)y)) != HitTestKind.HitTestKind_InDataArea) return false;
+            dragKind = hitTest(new Point((int)x, (int)y));
+            if (dragKind is not (HitTestKind.HitTestKind_InDataArea or HitTestKind.HitTestKind_RowHeader or HitTestKind.HitTestKind_ColumnHeader or HitTestKind.HitTestKind_InHeadingCorner)) return false;
             dragging = true;
-            Select(CellFromPoint(x, y), flags.HasFlag(KeyboardFlags.KeyboardFlag_Shift));
+            Select(CellFromPoint(x, y), flags.HasFlag(KeyboardFlags.KeyboardFlag_Shift), dragKind);
             return true;
         }
         public void handleMouseMove(Point p, KeyboardFlags flags)
         {
-            if (dragging) Select(CellFromPoint(p.X, p.Y), true);
+            if (dragging) Select(CellFromPoint(p.X, p.Y), true, dragKind);
         }
         public void handleLeftMouseButtonUp(double x, double y, KeyboardFlags flags) => dragging = false;
         public void handleRightMouseButtonUp(double x, double y, KeyboardFlags flags)
@@ -173,7 +191,19 @@ namespace ExcelLibInterop
         public void handleTouchMove(Point p) => handleMouseMove(p, KeyboardFlags.KeyboardFlag_None);
         public void handleTouchUp(Point start, Point end, ref bool ignoreHyperlink) => dragging = false;
 
-        public int canBeginResizeAtPoint(Point p, ref bool isRow, ref int headerPos, ref int minRc, ref int maxRc, ref int pos) => -1;
+        // On a header edge: the row or column before it, the edge's position and the drag's limits.
+        public int canBeginResizeAtPoint(Point p, ref bool isRow, ref int headerPos, ref int minRc, ref int maxRc, ref int pos)
+        {
+            var kind = hitTest(p);
+            isRow = kind == HitTestKind.HitTestKind_RowHeaderSplitter;
+            if (!isRow && kind != HitTestKind.HitTestKind_ColumnHeaderSplitter) return -1;
+            headerPos = Edge(isRow ? p.Y : p.X, isRow);
+            double size = isRow ? H : W;
+            pos = (int)((isRow ? Top - offset.Y : Left - offset.X) + (headerPos + 1) * size);
+            minRc = pos - (int)size;
+            maxRc = (int)(isRow ? viewHeight : viewWidth);
+            return headerPos;
+        }
         public bool canBeginMoveHPageBreakAtPoint(Point p, CellAddress cell, ref int minSplitter, ref int maxSplitter, ref int pos, ref int minRc, ref int maxRc) => false;
         public bool canBeginMoveVPageBreakAtPoint(Point p, CellAddress cell, ref int minSplitter, ref int maxSplitter, ref int pos, ref int minRc, ref int maxRc) => false;
         public bool canBeginMoveArea(Point p, CellAddress cell, CellAddress minCell, CellAddress maxCell, ref Point start, ref Point min, ref Point max) => false;

@@ -25,13 +25,21 @@ namespace ExcelLibInterop
             if (merge) Act.Merged.Add(SelKey); else Act.Merged.Remove(SelKey);
             Modified();
         }
-        public static void AutoFitColumns() { }
-        public static void AutoFitRows() { }
+        // Text is not measured: a column fits its longest text in characters, a row takes the one-line default height.
+        public static void AutoFitColumns()
+        {
+            foreach (var col in Act.Cells.Where(kv => ActiveRange.Contains(kv.Key.Item1, kv.Key.Item2)).GroupBy(kv => kv.Key.Item2))
+                Act.ColumnWidths[col.Key] = col.Max(kv => kv.Value.Length) + 1;
+            Modified();
+        }
+        public static void AutoFitRows() => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, null);
         public static void HideRows(bool hide) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, hide ? 0 : (double?)null);
         public static void HideColumns(bool hide) => SetSizes(Act.ColumnWidths, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, hide ? 0 : (double?)null);
-        public static double GetSelectionRowHeight() => Act.RowHeights.TryGetValue(ActiveRange.TopLeft.Row, out var h) ? h : 15;
+        static double RowHeight(int row) => Act.RowHeights.TryGetValue(row, out var h) ? h : 15;
+        static double ColumnWidth(int col) => Act.ColumnWidths.TryGetValue(col, out var w) ? w : 8.43;
+        public static double GetSelectionRowHeight() => RowHeight(ActiveRange.TopLeft.Row);
         public static void SetSelectionRowHeight(double height) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, height);
-        public static double GetSelectionColumnWidth() => Act.ColumnWidths.TryGetValue(ActiveRange.TopLeft.Col, out var w) ? w : 8.43;
+        public static double GetSelectionColumnWidth() => ColumnWidth(ActiveRange.TopLeft.Col);
         public static void SetSelectionColumnWidth(double width) => SetSizes(Act.ColumnWidths, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, width);
         static void SetSizes(Dictionary<int, double> sizes, int from, int to, double? size)
         {

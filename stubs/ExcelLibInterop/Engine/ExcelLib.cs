@@ -330,9 +330,10 @@ namespace ExcelLibInterop
         public static bool StartAutoFill() => false;
         public static void AutoFill(FillOptions options) { }
         public static void StopAutoFill() { }
-        public static bool CanResizeRowColumn() => false;
-        public static void ResizeRow(int row, double height) { }
-        public static void ResizeColumn(int col, double width) { }
+        public static bool CanResizeRowColumn() => hasDocument && (Act.Protection == null || Act.Protection.FormatRows && Act.Protection.FormatColumns);
+        // The callers pass the distance dragged in unzoomed pixels: 4 pixels make 3 points of height, 7 pixels one character of width.
+        public static void ResizeRow(int row, double height) => SetSizes(Act.RowHeights, row, row, Math.Max(0, RowHeight(row) + height * 0.75));
+        public static void ResizeColumn(int col, double width) => SetSizes(Act.ColumnWidths, col, col, Math.Max(0, ColumnWidth(col) + width / 7));
 
         // ---- cells ----
         public static string FormulaText => Act.Cells.TryGetValue((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col), out var t) ? t : "";
