@@ -99,6 +99,7 @@ namespace ExcelLibInterop
         public int NumDeviations { get; set; }
         public List<string> RangesToApplyTo { get; set; } = new List<string>();
         public Format Format { get; set; }
+        internal nuint Id { get; set; }
         public ConditionalFormatData Clone()
         {
             var c = (ConditionalFormatData)MemberwiseClone();

@@ -35,12 +35,13 @@ namespace ExcelLibInterop
     public enum EQuestionButtons { Ok, OkCancel, YesNo, YesNoCancel }
     public enum FuncCategory { FUNCCAT_ALL, FUNCCAT_FINANCIAL, FUNCCAT_DATETIME, FUNCCAT_MATH, FUNCCAT_REFERENCE, FUNCCAT_TEXT, FUNCCAT_LOGICAL }
     public enum RuleType { RT_ColorScale = 12, RT_DataBar, RT_Average, RT_TopN, RT_Expression = 17 }
-    public enum ERuleEntryOpType { BetweenOp, NotBetweenOp, EqualsOp, NotEqualsOp, GreaterThenOp, LessThenOp, GreaterEqOp, LessEqOp }
+    // Numbered as the front end reads them back: rule kinds as its RuleType, operators as its OperatorType, date tests as its TimePeriodType.
+    public enum ERuleEntryOpType { EqualsOp = 1, NotEqualsOp, LessThenOp, LessEqOp, GreaterEqOp, GreaterThenOp, BetweenOp, NotBetweenOp }
     public enum ERuleEntryType
     {
-        CellIsTest, ContainedInTextTest, NotContainedInTextTest, BeginsWithTest, EndWithTest, SpecificText, DatesOccurring,
-        YesterdayTest, TodayTest, TomorrowTest, LastSevenDaysTest, LastWeekTest, ThisWeekTest, NextWeekTest, LastMonthTest, ThisMonthTest, NextMonthTest,
-        Blanks, NoBlanks, Errors, NoErrors, Duplicate, Unique
+        CellIsTest = 1, ContainedInTextTest, NotContainedInTextTest, BeginsWithTest, EndWithTest, Blanks, NoBlanks, Errors, NoErrors, Unique, Duplicate,
+        DatesOccurring = 16, SpecificText = 18,
+        YesterdayTest = 0, TodayTest, TomorrowTest, LastSevenDaysTest, LastWeekTest, ThisWeekTest, NextWeekTest, LastMonthTest, ThisMonthTest, NextMonthTest
     }
     public enum EFormatCriteriaType { xlColorScaleRule = 12 }
     public enum EFormatCriteriaOperator

@@ -91,25 +91,31 @@ namespace ExcelLibInterop
         {
             var c = d.Clone();
             if (c.RangesToApplyTo.Count == 0) c.RangesToApplyTo.Add(ActiveRange.Address);
-            rules[nextRule++] = c;
+            rules[c.Id = nextRule++] = c;
             modified = true;
             viewer?.cfRulesChanged();
         }
-        public static List<nuint> GetAllConditionalFormatsIds(bool onlySelection) => rules.Keys.ToList();
+        // Ids in ascending order are the rules' priorities; changing a priority swaps two rules between their ids.
+        public static List<nuint> GetAllConditionalFormatsIds(bool onlySelection) => rules.Keys.OrderBy(k => k).ToList();
         public static ConditionalFormatData GetConditionalFormatData(nuint id) => rules.TryGetValue(id, out var d) ? d.Clone() : null;
+        // A rule read from the stand-in carries its id; data the editor built anew for another rule type is matched by its ranges.
         public static void ModifyConditionalFormat(ConditionalFormatData d, ErrorInfo err)
         {
-            var id = rules.FirstOrDefault(kv => kv.Value.RuleType == d.RuleType && kv.Value.RangesToApplyTo.SequenceEqual(d.RangesToApplyTo)).Key;
-            if (id == 0) ApplyConditionalFormatToSelection(d, err);
-            else rules[id] = d.Clone();
+            var id = rules.ContainsKey(d.Id) ? d.Id : GetAllConditionalFormatsIds(false).FirstOrDefault(k => rules[k].RangesToApplyTo.SequenceEqual(d.RangesToApplyTo));
+            if (id == 0) { ApplyConditionalFormatToSelection(d, err); return; }
+            rules[id] = d.Clone();
+            rules[id].Id = id;
+            modified = true;
             viewer?.cfRulesChanged();
         }
         public static void DeleteCFRule(nuint id) { rules.Remove(id); viewer?.cfRulesChanged(); }
         public static void ChangeCFRulePriority(nuint first, nuint second)
         {
             if (!rules.TryGetValue(first, out var a) || !rules.TryGetValue(second, out var b)) return;
-            rules[first] = b;
-            rules[second] = a;
+            (rules[first], rules[second]) = (b, a);
+            (a.Id, b.Id) = (second, first);
+            modified = true;
+            viewer?.cfRulesChanged();
         }
         public static DataValidationUIOptions GetDataValidation() => Act.Validation?.Clone() ?? new DataValidationUIOptions();
         public static DataValidationUIOptions GetDataValidation(ulong formulaId) => GetDataValidation();
