@@ -9,8 +9,9 @@ namespace ExcelLibInterop
     public static partial class ExcelLib
     {
         static (int, int, int, int) SelKey => (ActiveRange.TopLeft.Row, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Row, ActiveRange.BottomRight.Col);
-        static IEnumerable<(int, int)> SelectedKeys<T>(Dictionary<(int, int), T> map) => map.Keys.Where(k => ActiveRange.Contains(k.Item1, k.Item2)).ToList();
+        static IEnumerable<(int, int)> SelectedKeys<T>(Dictionary<(int, int), T> map, ExcelRange r = null) => map.Keys.Where(k => (r ?? ActiveRange).Contains(k.Item1, k.Item2)).ToList();
         static Format painterFormat;
+        static (Sheet, ExcelRange)? copied;
 
         public static bool CanUndo() => false;
         public static bool CanRedo() => false;
@@ -81,7 +82,37 @@ namespace ExcelLibInterop
         public static void ClearHyperlinks() { foreach (var k in SelectedKeys(Act.Links)) Act.Links.Remove(k); Modified(); }
         public static void ClearComments() { foreach (var k in SelectedKeys(Act.Comments)) Act.Comments.Remove(k); Modified(); }
 
-        public static void Paste(PasteOptions options) { }
+        // Pastes the copied range at the active cell: texts, formats, number formats, comments and column widths as the options ask.
+        public static void Paste(PasteOptions o)
+        {
+            if (copied is not (Sheet from, ExcelRange r)) return;
+            var at = ActiveRange.ActiveCell;
+            CellAddress To(int row, int col) => o.transpose ? new CellAddress(at.Row + col - r.TopLeft.Col, at.Col + row - r.TopLeft.Row) : new CellAddress(at.Row + row - r.TopLeft.Row, at.Col + col - r.TopLeft.Col);
+            var end = To(r.BottomRight.Row, r.BottomRight.Col);
+            var target = new ExcelRange(at.Row, at.Col, end.Row, end.Col);
+            bool all = o.component.HasFlag(EDocComponent.edcAll), formats = all || o.component.HasFlag(EDocComponent.edcFormat);
+            var texts = from.Cells.Where(kv => r.Contains(kv.Key.Item1, kv.Key.Item2)).ToList();
+            var notes = from.Comments.Where(kv => r.Contains(kv.Key.Item1, kv.Key.Item2)).ToList();
+            var fmts = from.Formats.Select(f => (f.Format, Top: Math.Max(f.Range.TopLeft.Row, r.TopLeft.Row), Left: Math.Max(f.Range.TopLeft.Col, r.TopLeft.Col),
+                Bottom: Math.Min(f.Range.BottomRight.Row, r.BottomRight.Row), Right: Math.Min(f.Range.BottomRight.Col, r.BottomRight.Col))).Where(f => f.Top <= f.Bottom && f.Left <= f.Right).ToList();
+            if (all || (o.component & (EDocComponent.edcFormula | EDocComponent.edcValue)) != 0)
+            {
+                if (!o.skipBlanks) foreach (var k in SelectedKeys(Act.Cells, target)) Act.Cells.Remove(k);
+                foreach (var (k, v) in texts) { var t = To(k.Item1, k.Item2); Act.Cells[(t.Row, t.Col)] = v; }
+            }
+            if (formats) Act.Formats.RemoveAll(f => target.Contains(f.Range.TopLeft.Row, f.Range.TopLeft.Col) && target.Contains(f.Range.BottomRight.Row, f.Range.BottomRight.Col));
+            if (formats || o.component.HasFlag(EDocComponent.edcNumberFormat))
+                foreach (var f in fmts.Where(f => formats || f.Format.NumberFormat != null))
+                {
+                    CellAddress a = To(f.Top, f.Left), b = To(f.Bottom, f.Right);
+                    Act.Formats.Add((new ExcelRange(a.Row, a.Col, b.Row, b.Col), formats ? f.Format.Clone() : new Format { NumberFormat = f.Format.NumberFormat.Clone() }));
+                }
+            if (all || o.component.HasFlag(EDocComponent.edcComment))
+                foreach (var (k, v) in notes) { var t = To(k.Item1, k.Item2); Act.Comments[(t.Row, t.Col)] = v; }
+            if (o.component.HasFlag(EDocComponent.edcColWidth))
+                foreach (var (col, w) in from.ColumnWidths.Where(kv => kv.Key >= r.TopLeft.Col && kv.Key <= r.BottomRight.Col).ToList()) Act.ColumnWidths[at.Col + col - r.TopLeft.Col] = w;
+            Modified();
+        }
         // Plain text data is pasted from the active cell on: one row a line, one cell a tab-separated field.
         public static void PasteData(string format, string data)
         {

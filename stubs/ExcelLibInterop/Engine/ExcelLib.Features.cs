@@ -335,8 +335,9 @@ namespace ExcelLibInterop
         // ---- clipboard ----
         public static bool isActiveCopy(ClipboardCopyType t) => activeCopies.Contains(t);
         public static void setActiveCopy(ClipboardCopyType t, bool on) { if (on) activeCopies.Add(t); else activeCopies.Remove(t); }
-        public static void setCopyCutRange(bool cut) => copyCut = true;
-        public static bool hasCopyCutRange(bool any) => copyCut;
+        // The selection becomes the copied range, or clear drops it.
+        public static void setCopyCutRange(bool clear) => copied = clear ? null : (Act, new ExcelRange(ActiveRange.TopLeft.Row, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Row, ActiveRange.BottomRight.Col));
+        public static bool hasCopyCutRange(bool any) => copied != null;
         public static SelectionPosAndVisibility getCopyCutRect() => new SelectionPosAndVisibility();
         public static List<string> getCopyFormats() => new List<string>();
         public static string getCopyCutData(string format, bool cut, int dpi, bool skipLarge) => null;

@@ -51,7 +51,7 @@ namespace ExcelLibInterop
         static readonly HashSet<ClipboardCopyType> activeCopies = new();
         static int active;
         static nuint nextRule = 1;
-        static bool modified, hasDocument, copyCut;
+        static bool modified, hasDocument;
         static string docId = Guid.NewGuid().ToString();
         static EventsSubscriber subscriber;
         static Viewer viewer;
