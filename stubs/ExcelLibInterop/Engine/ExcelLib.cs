@@ -186,11 +186,24 @@ namespace ExcelLibInterop
         public static int GetSheetIndexInDocument(int visualIndex) => Visible().ElementAtOrDefault(visualIndex);
         public static int GetVisualIndexForSheet(int index) => Visible().IndexOf(index);
         static List<int> Visible() => Enumerable.Range(0, sheets.Count).Where(i => !sheets[i].Hidden).ToList();
-        public static void ChangeActiveSheet(int i)
+        // The front end names sheets by their tab among the visible ones.
+        public static void ChangeActiveSheet(int tab)
+        {
+            var v = Visible();
+            if (tab >= 0 && tab < v.Count) Activate(v[tab]);
+        }
+        static void Activate(int i)
         {
             if (i < 0 || i >= sheets.Count || i == active) return;
+            bool rtl = Act.Rtl;
             active = i;
+            Activated(rtl);
+        }
+        // The view mirrors itself only on EvtRtlViewChanged, so a new active sheet of the other direction posts it too.
+        static void Activated(bool wasRtl)
+        {
             Post(EvtActiveSheet);
+            if (Act.Rtl != wasRtl) Post(EvtRtlViewChanged);
         }
         public static bool CanPerformSheetAction(bool select, int index) => index >= 0 && index < sheets.Count;
         public static bool CanInsertSheet() => hasDocument;
@@ -198,17 +211,20 @@ namespace ExcelLibInterop
         {
             int n = 1;
             while (sheets.Any(s => s.Name == "Sheet" + n)) n++;
+            bool wasRtl = Act.Rtl;
             sheets.Insert(active + 1, new Sheet { Name = "Sheet" + n, Rtl = rtl });
             active++;
             modified = true;
             Post(EvtSheetInserted, active);
-            Post(EvtActiveSheet);
+            Activated(wasRtl);
         }
         public static bool CanDuplicateSheet() => hasDocument;
         public static void DuplicateSheet(int i)
         {
             var src = sheets[i];
-            var copy = new Sheet { Name = src.Name + " (2)", Rtl = src.Rtl, TabColor = src.TabColor, Gridlines = src.Gridlines, Headings = src.Headings, PageSetup = src.PageSetup.Clone() };
+            int n = 2;
+            while (sheets.Any(s => string.Equals(s.Name, src.Name + " (" + n + ")", StringComparison.OrdinalIgnoreCase))) n++;
+            var copy = new Sheet { Name = src.Name + " (" + n + ")", Rtl = src.Rtl, TabColor = src.TabColor, Gridlines = src.Gridlines, Headings = src.Headings, PageSetup = src.PageSetup.Clone() };
             foreach (var kv in src.Cells) copy.Cells[kv.Key] = kv.Value;
             copy.Formats.AddRange(src.Formats);
             sheets.Insert(i + 1, copy);
@@ -220,11 +236,13 @@ namespace ExcelLibInterop
         {
             if (!CanDeleteActiveSheet()) return;
             int i = active;
+            bool rtl = Act.Rtl;
             sheets.RemoveAt(i);
-            active = Math.Min(i, sheets.Count - 1);
+            var v = Visible();
+            active = v.FirstOrDefault(x => x >= i, v[^1]);
             modified = true;
             Post(EvtSheetDeleted, i);
-            Post(EvtActiveSheet);
+            Activated(rtl);
         }
         public static bool CanRenameSheet() => hasDocument && Act.Protection == null;
         public static bool RenameActiveSheet(string name)
@@ -236,26 +254,30 @@ namespace ExcelLibInterop
             return true;
         }
         public static bool CanHideSheet() => Visible().Count > 1;
-        public static void HideSheet(int i)
+        public static void HideSheet(int tab)
         {
-            if (Visible().Count < 2) return;
-            sheets[i].Hidden = true;
-            if (i == active) ChangeActiveSheet(Visible()[0]);
+            var v = Visible();
+            if (v.Count < 2 || tab < 0 || tab >= v.Count) return;
+            sheets[v[tab]].Hidden = true;
+            if (v[tab] == active) Activate(Visible()[0]);
             Post(EvtSheetVisibilityChanged);
         }
         public static bool CanUnHideSheets() => sheets.Any(s => s.Hidden);
+        // The front end names hidden sheets by their place among the hidden ones.
         public static void UnHideSheets(List<int> list)
         {
-            foreach (var i in list) sheets[i].Hidden = false;
+            var hidden = Enumerable.Range(0, sheets.Count).Where(i => sheets[i].Hidden).ToList();
+            foreach (var i in list.Where(i => i >= 0 && i < hidden.Count)) sheets[hidden[i]].Hidden = false;
             Post(EvtSheetVisibilityChanged);
         }
+        // The position is the tab, among the sheets left once the moved ones are out, that they go before; past the last tab they go last.
         public static void MoveSheets(int position, List<string> sheetNames)
         {
             var moved = sheets.Where(s => sheetNames.Contains(s.Name)).ToList();
             var act = Act;
-            int before = sheets.Take(Math.Min(position, sheets.Count)).Count(s => moved.Contains(s));
             sheets.RemoveAll(moved.Contains);
-            sheets.InsertRange(Math.Clamp(position - before, 0, sheets.Count), moved);
+            var v = Visible();
+            sheets.InsertRange(position >= 0 && position < v.Count ? v[position] : sheets.Count, moved);
             active = sheets.IndexOf(act);
             Post(EvtSheetVisibilityChanged);
         }
@@ -320,7 +342,7 @@ namespace ExcelLibInterop
             r = new ExcelRange(name?.Range ?? reference);
             int i = r.Sheet == null ? active : sheets.FindIndex(s => s.Name == r.Sheet);
             if (i < 0) return false;
-            ChangeActiveSheet(i);
+            Activate(i);
             ActiveRange = r;
             baseView?.makeSelectionVisible();
             return true;
