@@ -158,7 +158,7 @@ namespace ExcelLibInterop
             Modified();
         }
 
-        // Drops the rows of the selection whose texts in the given columns repeat an earlier row's, moving the rest up.
+        // Drops the rows of the selection whose texts in the given columns (positions inside the selection) repeat an earlier row's, moving the rest up.
         public static void RemoveDuplicates(List<int> columns, bool hasHeaders)
         {
             var r = ActiveRange;
@@ -167,7 +167,7 @@ namespace ExcelLibInterop
             for (int row = write; row <= r.BottomRight.Row; row++)
             {
                 var line = Enumerable.Range(r.TopLeft.Col, r.ColumnsCount).Select(c => Act.Cells.GetValueOrDefault((row, c))).ToList();
-                if (!seen.Add(string.Join("\u0001", columns.Select(c => line.ElementAtOrDefault(c - r.TopLeft.Col)))))
+                if (!seen.Add(string.Join("\u0001", columns.Select(c => line.ElementAtOrDefault(c)))))
                     continue;
                 for (int c = 0; c < line.Count; c++)
                     if (line[c] == null) Act.Cells.Remove((write, r.TopLeft.Col + c)); else Act.Cells[(write, r.TopLeft.Col + c)] = line[c];
