@@ -315,7 +315,7 @@ namespace ExcelLibInterop
             viewer?.activeSheetProtectionChanged();
             return true;
         }
-        public static bool ProtectionForbidsSetActiveCellText() => Act.Protection?.Contents == true;
+        public static bool ProtectionForbidsSetActiveCellText() => Act.Protection?.Contents == true && CellFormat(ActiveRange.ActiveCell).Protection.Locked != false;
         public static bool PivotTableForbidsSetActiveCellText() => false;
 
         // ---- selection ----
@@ -388,7 +388,7 @@ namespace ExcelLibInterop
         // ---- formats: each applied format is kept with its range, a cell's format is all of them applied in order ----
         static Format CellFormat(CellAddress c)
         {
-            var f = new Format { NumberFormat = NumberFormat.General() };
+            var f = new Format { NumberFormat = NumberFormat.General(), Protection = new Protection { Locked = true, FormulaHidden = false } };
             foreach (var (r, rf) in Act.Formats) if (r.Contains(c.Row, c.Col)) f.Apply(rf);
             return f;
         }
