@@ -117,10 +117,26 @@ namespace ExcelLibInterop
             modified = true;
             viewer?.cfRulesChanged();
         }
-        public static DataValidationUIOptions GetDataValidation() => Act.Validation?.Clone() ?? new DataValidationUIOptions();
+        // Each validation rule is kept with the range it was set on; over a cell the last one set wins.
+        public static DataValidationUIOptions GetDataValidation()
+        {
+            var r = ActiveRange;
+            var found = Act.Validations.Where(v => v.Range.TopLeft.Row <= r.BottomRight.Row && r.TopLeft.Row <= v.Range.BottomRight.Row
+                && v.Range.TopLeft.Col <= r.BottomRight.Col && r.TopLeft.Col <= v.Range.BottomRight.Col).ToList();
+            var d = found.LastOrDefault().Rule?.Clone() ?? new DataValidationUIOptions();
+            d.IsMultipleRules = found.Count > 1;
+            return d;
+        }
         public static DataValidationUIOptions GetDataValidation(ulong formulaId) => GetDataValidation();
-        public static DataValidationUIOptions GetDataValidation(CellAddress cell) => Act.Validation?.Clone();
-        public static void SetDataValidation(DataValidationUIOptions d) { Act.Validation = d?.Clone(); viewer?.addedDataValidation(); }
+        public static DataValidationUIOptions GetDataValidation(CellAddress cell) => Act.Validations.LastOrDefault(v => v.Range.Contains(cell.Row, cell.Col)).Rule?.Clone();
+        public static void SetDataValidation(DataValidationUIOptions d)
+        {
+            var r = ActiveRange;
+            Act.Validations.RemoveAll(v => r.Contains(v.Range.TopLeft.Row, v.Range.TopLeft.Col) && r.Contains(v.Range.BottomRight.Row, v.Range.BottomRight.Col));
+            if (d != null) Act.Validations.Add((new ExcelRange(r.TopLeft.Row, r.TopLeft.Col, r.BottomRight.Row, r.BottomRight.Col), d.Clone()));
+            modified = true;
+            viewer?.addedDataValidation();
+        }
         public static bool IsCircleInvalidDataOn() => circleInvalid;
         public static bool CanSetCircleInvalidData() => hasDocument;
         public static void SetCircleInvalidDataOn(bool on) => circleInvalid = on;

@@ -30,7 +30,7 @@ namespace ExcelLibInterop
             public ESheetViewMode ViewMode;
             public ExcelRange Selection = new ExcelRange(0, 0, 0, 0);
             public PageSetupUIOptions PageSetup = new PageSetupUIOptions();
-            public DataValidationUIOptions Validation;
+            public readonly List<(ExcelRange Range, DataValidationUIOptions Rule)> Validations = new();
             public readonly Dictionary<(int, int), string> Cells = new();
             public readonly List<(ExcelRange Range, Format Format)> Formats = new();
             public readonly Dictionary<(int, int), (string Author, string Text)> Comments = new();
