@@ -419,7 +419,7 @@ namespace ExcelLibInterop
         public static bool CanApplyCellStyle() => hasDocument;
         public static void ApplyCellStyle(BuiltInStyle style) { }
         public static BuiltInStyle GetActiveCellPredefinedStyleId() => BuiltInStyle.BuiltInStyle_Normal;
-        public static bool IsInFormatPainterMode() => false;
+        public static bool IsInFormatPainterMode() => painterFormat != null;
 
         // ---- previews (the stand-in draws nothing) ----
         public static ImageSource GetPreviewForBuiltinCellStyle(System.Windows.Size size, BuiltInStyle style, double dpiX, double dpiY, bool rtl) => null;
