@@ -184,8 +184,9 @@ namespace ExcelLibInterop
         public void handleRightMouseButtonUp(double x, double y, KeyboardFlags flags)
         {
             var cell = CellFromPoint(x, y);
-            if (!ExcelLib.ActiveRange.Contains(cell.Row, cell.Col)) Select(cell, false);
-            Listener?.showContextControls(new Point((int)x, (int)y), hitTest(new Point((int)x, (int)y)));
+            var kind = hitTest(new Point((int)x, (int)y));
+            if (!ExcelLib.ActiveRange.Contains(cell.Row, cell.Col)) Select(cell, false, kind);
+            Listener?.showContextControls(new Point((int)x, (int)y), kind);
         }
         public void handleTouchDown(Point p) => handleLeftMouseButtonDown(p.X, p.Y, KeyboardFlags.KeyboardFlag_None);
         public void handleTouchMove(Point p) => handleMouseMove(p, KeyboardFlags.KeyboardFlag_None);
