@@ -28,18 +28,20 @@ namespace ExcelLibInterop
     }
     [System.Flags]
     public enum KeyboardFlags { KeyboardFlag_None, KeyboardFlag_Shift = 1, KeyboardFlag_Ctrl = 2, KeyboardFlag_Alt = 4, KeyboardFlag_Win = 8 }
-    public enum ScrollOrientation { SBT_HORZ = 1, SBT_VERT = 2, SBT_BOTH = SBT_HORZ | SBT_VERT }
+    // UpdateScrollBars recomputes the axes whose bits are clear: SBT_BOTH sets none.
+    public enum ScrollOrientation { SBT_BOTH, SBT_HORZ = 1, SBT_VERT = 2 }
     public static class DrawingType { public const int IMAGE = 0, CHART = 1, INVALIDCHART = 2; }
     public enum EMessageBoxResult { OK, Cancel, Yes, No }
     public enum EQuestionButtons { Ok, OkCancel, YesNo, YesNoCancel }
     public enum FuncCategory { FUNCCAT_ALL, FUNCCAT_FINANCIAL, FUNCCAT_DATETIME, FUNCCAT_MATH, FUNCCAT_REFERENCE, FUNCCAT_TEXT, FUNCCAT_LOGICAL }
     public enum RuleType { RT_ColorScale = 12, RT_DataBar, RT_Average, RT_TopN, RT_Expression = 17 }
-    public enum ERuleEntryOpType { BetweenOp, NotBetweenOp, EqualsOp, NotEqualsOp, GreaterThenOp, LessThenOp, GreaterEqOp, LessEqOp }
+    // Numbered as the front end reads them back: rule kinds as its RuleType, operators as its OperatorType, date tests as its TimePeriodType.
+    public enum ERuleEntryOpType { EqualsOp = 1, NotEqualsOp, LessThenOp, LessEqOp, GreaterEqOp, GreaterThenOp, BetweenOp, NotBetweenOp }
     public enum ERuleEntryType
     {
-        CellIsTest, ContainedInTextTest, NotContainedInTextTest, BeginsWithTest, EndWithTest, SpecificText, DatesOccurring,
-        YesterdayTest, TodayTest, TomorrowTest, LastSevenDaysTest, LastWeekTest, ThisWeekTest, NextWeekTest, LastMonthTest, ThisMonthTest, NextMonthTest,
-        Blanks, NoBlanks, Errors, NoErrors, Duplicate, Unique
+        CellIsTest = 1, ContainedInTextTest, NotContainedInTextTest, BeginsWithTest, EndWithTest, Blanks, NoBlanks, Errors, NoErrors, Unique, Duplicate,
+        DatesOccurring = 16, SpecificText = 18,
+        YesterdayTest = 0, TodayTest, TomorrowTest, LastSevenDaysTest, LastWeekTest, ThisWeekTest, NextWeekTest, LastMonthTest, ThisMonthTest, NextMonthTest
     }
     public enum EFormatCriteriaType { xlColorScaleRule = 12 }
     public enum EFormatCriteriaOperator
@@ -52,7 +54,8 @@ namespace ExcelLibInterop
     public enum SheetProtectionTarget { Worksheet }
     public enum ChartType { ExDefaultChart }
     public enum ESheetViewMode { ESVM_NORMAL, ESVM_LAYOUT }
-    public enum EDocComponent { edcAll, edcFormula, edcValue, edcFormat, edcComment, edcValidationRules, edcColWidth, edcNumberFormat }
+    [System.Flags]
+    public enum EDocComponent { edcAll = 1, edcFormula = 2, edcValue = 4, edcFormat = 8, edcComment = 16, edcValidationRules = 32, edcColWidth = 64, edcNumberFormat = 128 }
     public enum EClipboardFormat { HTML }
     public enum EFileFormats { Native, UNK_TEXT, TXT_OOC, CSV_OOC, CSV_WSU, TAB_OOC, FIXED_LEN_TEXT }
     public enum ClipboardCopyType { anyType, clipText, clipDocx, clipRTF, clipHTML, clipShapes }

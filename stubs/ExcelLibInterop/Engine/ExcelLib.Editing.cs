@@ -9,8 +9,9 @@ namespace ExcelLibInterop
     public static partial class ExcelLib
     {
         static (int, int, int, int) SelKey => (ActiveRange.TopLeft.Row, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Row, ActiveRange.BottomRight.Col);
-        static IEnumerable<(int, int)> SelectedKeys<T>(Dictionary<(int, int), T> map) => map.Keys.Where(k => ActiveRange.Contains(k.Item1, k.Item2)).ToList();
+        static IEnumerable<(int, int)> SelectedKeys<T>(Dictionary<(int, int), T> map, ExcelRange r = null) => map.Keys.Where(k => (r ?? ActiveRange).Contains(k.Item1, k.Item2)).ToList();
         static Format painterFormat;
+        static (Sheet, ExcelRange)? copied;
 
         public static bool CanUndo() => false;
         public static bool CanRedo() => false;
@@ -25,13 +26,21 @@ namespace ExcelLibInterop
             if (merge) Act.Merged.Add(SelKey); else Act.Merged.Remove(SelKey);
             Modified();
         }
-        public static void AutoFitColumns() { }
-        public static void AutoFitRows() { }
+        // Text is not measured: a column fits its longest text in characters, a row takes the one-line default height.
+        public static void AutoFitColumns()
+        {
+            foreach (var col in Act.Cells.Where(kv => ActiveRange.Contains(kv.Key.Item1, kv.Key.Item2)).GroupBy(kv => kv.Key.Item2))
+                Act.ColumnWidths[col.Key] = col.Max(kv => kv.Value.Length) + 1;
+            Modified();
+        }
+        public static void AutoFitRows() => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, null);
         public static void HideRows(bool hide) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, hide ? 0 : (double?)null);
         public static void HideColumns(bool hide) => SetSizes(Act.ColumnWidths, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, hide ? 0 : (double?)null);
-        public static double GetSelectionRowHeight() => Act.RowHeights.TryGetValue(ActiveRange.TopLeft.Row, out var h) ? h : 15;
+        static double RowHeight(int row) => Act.RowHeights.TryGetValue(row, out var h) ? h : 15;
+        static double ColumnWidth(int col) => Act.ColumnWidths.TryGetValue(col, out var w) ? w : 8.43;
+        public static double GetSelectionRowHeight() => RowHeight(ActiveRange.TopLeft.Row);
         public static void SetSelectionRowHeight(double height) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, height);
-        public static double GetSelectionColumnWidth() => Act.ColumnWidths.TryGetValue(ActiveRange.TopLeft.Col, out var w) ? w : 8.43;
+        public static double GetSelectionColumnWidth() => ColumnWidth(ActiveRange.TopLeft.Col);
         public static void SetSelectionColumnWidth(double width) => SetSizes(Act.ColumnWidths, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, width);
         static void SetSizes(Dictionary<int, double> sizes, int from, int to, double? size)
         {
@@ -73,7 +82,37 @@ namespace ExcelLibInterop
         public static void ClearHyperlinks() { foreach (var k in SelectedKeys(Act.Links)) Act.Links.Remove(k); Modified(); }
         public static void ClearComments() { foreach (var k in SelectedKeys(Act.Comments)) Act.Comments.Remove(k); Modified(); }
 
-        public static void Paste(PasteOptions options) { }
+        // Pastes the copied range at the active cell: texts, formats, number formats, comments and column widths as the options ask.
+        public static void Paste(PasteOptions o)
+        {
+            if (copied is not (Sheet from, ExcelRange r)) return;
+            var at = ActiveRange.ActiveCell;
+            CellAddress To(int row, int col) => o.transpose ? new CellAddress(at.Row + col - r.TopLeft.Col, at.Col + row - r.TopLeft.Row) : new CellAddress(at.Row + row - r.TopLeft.Row, at.Col + col - r.TopLeft.Col);
+            var end = To(r.BottomRight.Row, r.BottomRight.Col);
+            var target = new ExcelRange(at.Row, at.Col, end.Row, end.Col);
+            bool all = o.component.HasFlag(EDocComponent.edcAll), formats = all || o.component.HasFlag(EDocComponent.edcFormat);
+            var texts = from.Cells.Where(kv => r.Contains(kv.Key.Item1, kv.Key.Item2)).ToList();
+            var notes = from.Comments.Where(kv => r.Contains(kv.Key.Item1, kv.Key.Item2)).ToList();
+            var fmts = from.Formats.Select(f => (f.Format, Top: Math.Max(f.Range.TopLeft.Row, r.TopLeft.Row), Left: Math.Max(f.Range.TopLeft.Col, r.TopLeft.Col),
+                Bottom: Math.Min(f.Range.BottomRight.Row, r.BottomRight.Row), Right: Math.Min(f.Range.BottomRight.Col, r.BottomRight.Col))).Where(f => f.Top <= f.Bottom && f.Left <= f.Right).ToList();
+            if (all || (o.component & (EDocComponent.edcFormula | EDocComponent.edcValue)) != 0)
+            {
+                if (!o.skipBlanks) foreach (var k in SelectedKeys(Act.Cells, target)) Act.Cells.Remove(k);
+                foreach (var (k, v) in texts) { var t = To(k.Item1, k.Item2); Act.Cells[(t.Row, t.Col)] = v; }
+            }
+            if (formats) Act.Formats.RemoveAll(f => target.Contains(f.Range.TopLeft.Row, f.Range.TopLeft.Col) && target.Contains(f.Range.BottomRight.Row, f.Range.BottomRight.Col));
+            if (formats || o.component.HasFlag(EDocComponent.edcNumberFormat))
+                foreach (var f in fmts.Where(f => formats || f.Format.NumberFormat != null))
+                {
+                    CellAddress a = To(f.Top, f.Left), b = To(f.Bottom, f.Right);
+                    Act.Formats.Add((new ExcelRange(a.Row, a.Col, b.Row, b.Col), formats ? f.Format.Clone() : new Format { NumberFormat = f.Format.NumberFormat.Clone() }));
+                }
+            if (all || o.component.HasFlag(EDocComponent.edcComment))
+                foreach (var (k, v) in notes) { var t = To(k.Item1, k.Item2); Act.Comments[(t.Row, t.Col)] = v; }
+            if (o.component.HasFlag(EDocComponent.edcColWidth))
+                foreach (var (col, w) in from.ColumnWidths.Where(kv => kv.Key >= r.TopLeft.Col && kv.Key <= r.BottomRight.Col).ToList()) Act.ColumnWidths[at.Col + col - r.TopLeft.Col] = w;
+            Modified();
+        }
         // Plain text data is pasted from the active cell on: one row a line, one cell a tab-separated field.
         public static void PasteData(string format, string data)
         {
@@ -119,7 +158,7 @@ namespace ExcelLibInterop
             Modified();
         }
 
-        // Drops the rows of the selection whose texts in the given columns repeat an earlier row's, moving the rest up.
+        // Drops the rows of the selection whose texts in the given columns (positions inside the selection) repeat an earlier row's, moving the rest up.
         public static void RemoveDuplicates(List<int> columns, bool hasHeaders)
         {
             var r = ActiveRange;
@@ -128,7 +167,7 @@ namespace ExcelLibInterop
             for (int row = write; row <= r.BottomRight.Row; row++)
             {
                 var line = Enumerable.Range(r.TopLeft.Col, r.ColumnsCount).Select(c => Act.Cells.GetValueOrDefault((row, c))).ToList();
-                if (!seen.Add(string.Join("\u0001", columns.Select(c => line.ElementAtOrDefault(c - r.TopLeft.Col)))))
+                if (!seen.Add(string.Join("\u0001", columns.Select(c => line.ElementAtOrDefault(c)))))
                     continue;
                 for (int c = 0; c < line.Count; c++)
                     if (line[c] == null) Act.Cells.Remove((write, r.TopLeft.Col + c)); else Act.Cells[(write, r.TopLeft.Col + c)] = line[c];

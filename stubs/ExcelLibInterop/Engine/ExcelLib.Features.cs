@@ -91,30 +91,52 @@ namespace ExcelLibInterop
         {
             var c = d.Clone();
             if (c.RangesToApplyTo.Count == 0) c.RangesToApplyTo.Add(ActiveRange.Address);
-            rules[nextRule++] = c;
+            rules[c.Id = nextRule++] = c;
             modified = true;
             viewer?.cfRulesChanged();
         }
-        public static List<nuint> GetAllConditionalFormatsIds(bool onlySelection) => rules.Keys.ToList();
+        // Ids in ascending order are the rules' priorities; changing a priority swaps two rules between their ids.
+        public static List<nuint> GetAllConditionalFormatsIds(bool onlySelection) => rules.Keys.OrderBy(k => k).ToList();
         public static ConditionalFormatData GetConditionalFormatData(nuint id) => rules.TryGetValue(id, out var d) ? d.Clone() : null;
+        // A rule read from the stand-in carries its id; data the editor built anew for another rule type is matched by its ranges.
         public static void ModifyConditionalFormat(ConditionalFormatData d, ErrorInfo err)
         {
-            var id = rules.FirstOrDefault(kv => kv.Value.RuleType == d.RuleType && kv.Value.RangesToApplyTo.SequenceEqual(d.RangesToApplyTo)).Key;
-            if (id == 0) ApplyConditionalFormatToSelection(d, err);
-            else rules[id] = d.Clone();
+            var id = rules.ContainsKey(d.Id) ? d.Id : GetAllConditionalFormatsIds(false).FirstOrDefault(k => rules[k].RangesToApplyTo.SequenceEqual(d.RangesToApplyTo));
+            if (id == 0) { ApplyConditionalFormatToSelection(d, err); return; }
+            rules[id] = d.Clone();
+            rules[id].Id = id;
+            modified = true;
             viewer?.cfRulesChanged();
         }
         public static void DeleteCFRule(nuint id) { rules.Remove(id); viewer?.cfRulesChanged(); }
         public static void ChangeCFRulePriority(nuint first, nuint second)
         {
             if (!rules.TryGetValue(first, out var a) || !rules.TryGetValue(second, out var b)) return;
-            rules[first] = b;
-            rules[second] = a;
+            (rules[first], rules[second]) = (b, a);
+            (a.Id, b.Id) = (second, first);
+            modified = true;
+            viewer?.cfRulesChanged();
         }
-        public static DataValidationUIOptions GetDataValidation() => Act.Validation?.Clone() ?? new DataValidationUIOptions();
+        // Each validation rule is kept with the range it was set on; over a cell the last one set wins.
+        public static DataValidationUIOptions GetDataValidation()
+        {
+            var r = ActiveRange;
+            var found = Act.Validations.Where(v => v.Range.TopLeft.Row <= r.BottomRight.Row && r.TopLeft.Row <= v.Range.BottomRight.Row
+                && v.Range.TopLeft.Col <= r.BottomRight.Col && r.TopLeft.Col <= v.Range.BottomRight.Col).ToList();
+            var d = found.LastOrDefault().Rule?.Clone() ?? new DataValidationUIOptions();
+            d.IsMultipleRules = found.Count > 1;
+            return d;
+        }
         public static DataValidationUIOptions GetDataValidation(ulong formulaId) => GetDataValidation();
-        public static DataValidationUIOptions GetDataValidation(CellAddress cell) => Act.Validation?.Clone();
-        public static void SetDataValidation(DataValidationUIOptions d) { Act.Validation = d?.Clone(); viewer?.addedDataValidation(); }
+        public static DataValidationUIOptions GetDataValidation(CellAddress cell) => Act.Validations.LastOrDefault(v => v.Range.Contains(cell.Row, cell.Col)).Rule?.Clone();
+        public static void SetDataValidation(DataValidationUIOptions d)
+        {
+            var r = ActiveRange;
+            Act.Validations.RemoveAll(v => r.Contains(v.Range.TopLeft.Row, v.Range.TopLeft.Col) && r.Contains(v.Range.BottomRight.Row, v.Range.BottomRight.Col));
+            if (d != null) Act.Validations.Add((new ExcelRange(r.TopLeft.Row, r.TopLeft.Col, r.BottomRight.Row, r.BottomRight.Col), d.Clone()));
+            modified = true;
+            viewer?.addedDataValidation();
+        }
         public static bool IsCircleInvalidDataOn() => circleInvalid;
         public static bool CanSetCircleInvalidData() => hasDocument;
         public static void SetCircleInvalidDataOn(bool on) => circleInvalid = on;
@@ -329,8 +351,9 @@ namespace ExcelLibInterop
         // ---- clipboard ----
         public static bool isActiveCopy(ClipboardCopyType t) => activeCopies.Contains(t);
         public static void setActiveCopy(ClipboardCopyType t, bool on) { if (on) activeCopies.Add(t); else activeCopies.Remove(t); }
-        public static void setCopyCutRange(bool cut) => copyCut = true;
-        public static bool hasCopyCutRange(bool any) => copyCut;
+        // The selection becomes the copied range, or clear drops it.
+        public static void setCopyCutRange(bool clear) => copied = clear ? null : (Act, new ExcelRange(ActiveRange.TopLeft.Row, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Row, ActiveRange.BottomRight.Col));
+        public static bool hasCopyCutRange(bool any) => copied != null;
         public static SelectionPosAndVisibility getCopyCutRect() => new SelectionPosAndVisibility();
         public static List<string> getCopyFormats() => new List<string>();
         public static string getCopyCutData(string format, bool cut, int dpi, bool skipLarge) => null;

@@ -30,7 +30,7 @@ namespace ExcelLibInterop
             public ESheetViewMode ViewMode;
             public ExcelRange Selection = new ExcelRange(0, 0, 0, 0);
             public PageSetupUIOptions PageSetup = new PageSetupUIOptions();
-            public DataValidationUIOptions Validation;
+            public readonly List<(ExcelRange Range, DataValidationUIOptions Rule)> Validations = new();
             public readonly Dictionary<(int, int), string> Cells = new();
             public readonly List<(ExcelRange Range, Format Format)> Formats = new();
             public readonly Dictionary<(int, int), (string Author, string Text)> Comments = new();
@@ -51,7 +51,7 @@ namespace ExcelLibInterop
         static readonly HashSet<ClipboardCopyType> activeCopies = new();
         static int active;
         static nuint nextRule = 1;
-        static bool modified, hasDocument, copyCut;
+        static bool modified, hasDocument;
         static string docId = Guid.NewGuid().ToString();
         static EventsSubscriber subscriber;
         static Viewer viewer;
@@ -149,7 +149,19 @@ namespace ExcelLibInterop
             _ => EFileFormats.Native,
         };
         public static EFileFormats GetFileFormat(string path, bool checkContent) => RecognizeFormat(path);
-        public static TextImportOptions RecognizeFile(string path) => new TextImportOptions { SplitByCommas = RecognizeFormat(path) == EFileFormats.CSV_OOC };
+        // A text file's encoding is read from its byte order mark (UTF-8 without one); an unreadable file is not recognized.
+        public static TextImportOptions RecognizeFile(string path)
+        {
+            var bom = new byte[2];
+            try { using var f = File.OpenRead(path); f.Read(bom, 0, 2); }
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException or ArgumentException) { return null; }
+            bool csv = RecognizeFormat(path) == EFileFormats.CSV_OOC;
+            return new TextImportOptions
+            {
+                Encoding = bom[0] == 0xFF && bom[1] == 0xFE ? "utf-16le" : bom[0] == 0xFE && bom[1] == 0xFF ? "utf-16be" : "utf-8",
+                SplitByCommas = csv, SplitByTabs = !csv,
+            };
+        }
         public static bool SupportsEncoding(string name) => true;
         public static void GetPreviewData(string path, int start, int count, TextImportOptions options) => options.DelimitedPreview = new List<List<string>>();
         public static void GetPreviewData(int start, int count, TextExportOptions options) => options.ExportPreview = new List<string>();
@@ -174,11 +186,24 @@ namespace ExcelLibInterop
         public static int GetSheetIndexInDocument(int visualIndex) => Visible().ElementAtOrDefault(visualIndex);
         public static int GetVisualIndexForSheet(int index) => Visible().IndexOf(index);
         static List<int> Visible() => Enumerable.Range(0, sheets.Count).Where(i => !sheets[i].Hidden).ToList();
-        public static void ChangeActiveSheet(int i)
+        // The front end names sheets by their tab among the visible ones.
+        public static void ChangeActiveSheet(int tab)
+        {
+            var v = Visible();
+            if (tab >= 0 && tab < v.Count) Activate(v[tab]);
+        }
+        static void Activate(int i)
         {
             if (i < 0 || i >= sheets.Count || i == active) return;
+            bool rtl = Act.Rtl;
             active = i;
+            Activated(rtl);
+        }
+        // The view mirrors itself only on EvtRtlViewChanged, so a new active sheet of the other direction posts it too.
+        static void Activated(bool wasRtl)
+        {
             Post(EvtActiveSheet);
+            if (Act.Rtl != wasRtl) Post(EvtRtlViewChanged);
         }
         public static bool CanPerformSheetAction(bool select, int index) => index >= 0 && index < sheets.Count;
         public static bool CanInsertSheet() => hasDocument;
@@ -186,17 +211,20 @@ namespace ExcelLibInterop
         {
             int n = 1;
             while (sheets.Any(s => s.Name == "Sheet" + n)) n++;
+            bool wasRtl = Act.Rtl;
             sheets.Insert(active + 1, new Sheet { Name = "Sheet" + n, Rtl = rtl });
             active++;
             modified = true;
             Post(EvtSheetInserted, active);
-            Post(EvtActiveSheet);
+            Activated(wasRtl);
         }
         public static bool CanDuplicateSheet() => hasDocument;
         public static void DuplicateSheet(int i)
         {
             var src = sheets[i];
-            var copy = new Sheet { Name = src.Name + " (2)", Rtl = src.Rtl, TabColor = src.TabColor, Gridlines = src.Gridlines, Headings = src.Headings, PageSetup = src.PageSetup.Clone() };
+            int n = 2;
+            while (sheets.Any(s => string.Equals(s.Name, src.Name + " (" + n + ")", StringComparison.OrdinalIgnoreCase))) n++;
+            var copy = new Sheet { Name = src.Name + " (" + n + ")", Rtl = src.Rtl, TabColor = src.TabColor, Gridlines = src.Gridlines, Headings = src.Headings, PageSetup = src.PageSetup.Clone() };
             foreach (var kv in src.Cells) copy.Cells[kv.Key] = kv.Value;
             copy.Formats.AddRange(src.Formats);
             sheets.Insert(i + 1, copy);
@@ -208,11 +236,13 @@ namespace ExcelLibInterop
         {
             if (!CanDeleteActiveSheet()) return;
             int i = active;
+            bool rtl = Act.Rtl;
             sheets.RemoveAt(i);
-            active = Math.Min(i, sheets.Count - 1);
+            var v = Visible();
+            active = v.FirstOrDefault(x => x >= i, v[^1]);
             modified = true;
             Post(EvtSheetDeleted, i);
-            Post(EvtActiveSheet);
+            Activated(rtl);
         }
         public static bool CanRenameSheet() => hasDocument && Act.Protection == null;
         public static bool RenameActiveSheet(string name)
@@ -224,26 +254,30 @@ namespace ExcelLibInterop
             return true;
         }
         public static bool CanHideSheet() => Visible().Count > 1;
-        public static void HideSheet(int i)
+        public static void HideSheet(int tab)
         {
-            if (Visible().Count < 2) return;
-            sheets[i].Hidden = true;
-            if (i == active) ChangeActiveSheet(Visible()[0]);
+            var v = Visible();
+            if (v.Count < 2 || tab < 0 || tab >= v.Count) return;
+            sheets[v[tab]].Hidden = true;
+            if (v[tab] == active) Activate(Visible()[0]);
             Post(EvtSheetVisibilityChanged);
         }
         public static bool CanUnHideSheets() => sheets.Any(s => s.Hidden);
+        // The front end names hidden sheets by their place among the hidden ones.
         public static void UnHideSheets(List<int> list)
         {
-            foreach (var i in list) sheets[i].Hidden = false;
+            var hidden = Enumerable.Range(0, sheets.Count).Where(i => sheets[i].Hidden).ToList();
+            foreach (var i in list.Where(i => i >= 0 && i < hidden.Count)) sheets[hidden[i]].Hidden = false;
             Post(EvtSheetVisibilityChanged);
         }
+        // The position is the tab, among the sheets left once the moved ones are out, that they go before; past the last tab they go last.
         public static void MoveSheets(int position, List<string> sheetNames)
         {
             var moved = sheets.Where(s => sheetNames.Contains(s.Name)).ToList();
             var act = Act;
-            int before = sheets.Take(Math.Min(position, sheets.Count)).Count(s => moved.Contains(s));
             sheets.RemoveAll(moved.Contains);
-            sheets.InsertRange(Math.Clamp(position - before, 0, sheets.Count), moved);
+            var v = Visible();
+            sheets.InsertRange(position >= 0 && position < v.Count ? v[position] : sheets.Count, moved);
             active = sheets.IndexOf(act);
             Post(EvtSheetVisibilityChanged);
         }
@@ -281,7 +315,7 @@ namespace ExcelLibInterop
             viewer?.activeSheetProtectionChanged();
             return true;
         }
-        public static bool ProtectionForbidsSetActiveCellText() => Act.Protection?.Contents == true;
+        public static bool ProtectionForbidsSetActiveCellText() => Act.Protection?.Contents == true && CellFormat(ActiveRange.ActiveCell).Protection.Locked != false;
         public static bool PivotTableForbidsSetActiveCellText() => false;
 
         // ---- selection ----
@@ -308,7 +342,7 @@ namespace ExcelLibInterop
             r = new ExcelRange(name?.Range ?? reference);
             int i = r.Sheet == null ? active : sheets.FindIndex(s => s.Name == r.Sheet);
             if (i < 0) return false;
-            ChangeActiveSheet(i);
+            Activate(i);
             ActiveRange = r;
             baseView?.makeSelectionVisible();
             return true;
@@ -318,9 +352,10 @@ namespace ExcelLibInterop
         public static bool StartAutoFill() => false;
         public static void AutoFill(FillOptions options) { }
         public static void StopAutoFill() { }
-        public static bool CanResizeRowColumn() => false;
-        public static void ResizeRow(int row, double height) { }
-        public static void ResizeColumn(int col, double width) { }
+        public static bool CanResizeRowColumn() => hasDocument && (Act.Protection == null || Act.Protection.FormatRows && Act.Protection.FormatColumns);
+        // The callers pass the distance dragged in unzoomed pixels: 4 pixels make 3 points of height, 7 pixels one character of width.
+        public static void ResizeRow(int row, double height) => SetSizes(Act.RowHeights, row, row, Math.Max(0, RowHeight(row) + height * 0.75));
+        public static void ResizeColumn(int col, double width) => SetSizes(Act.ColumnWidths, col, col, Math.Max(0, ColumnWidth(col) + width / 7));
 
         // ---- cells ----
         public static string FormulaText => Act.Cells.TryGetValue((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col), out var t) ? t : "";
@@ -353,7 +388,7 @@ namespace ExcelLibInterop
         // ---- formats: each applied format is kept with its range, a cell's format is all of them applied in order ----
         static Format CellFormat(CellAddress c)
         {
-            var f = new Format { NumberFormat = NumberFormat.General() };
+            var f = new Format { NumberFormat = NumberFormat.General(), Protection = new Protection { Locked = true, FormulaHidden = false } };
             foreach (var (r, rf) in Act.Formats) if (r.Contains(c.Row, c.Col)) f.Apply(rf);
             return f;
         }
@@ -384,7 +419,7 @@ namespace ExcelLibInterop
         public static bool CanApplyCellStyle() => hasDocument;
         public static void ApplyCellStyle(BuiltInStyle style) { }
         public static BuiltInStyle GetActiveCellPredefinedStyleId() => BuiltInStyle.BuiltInStyle_Normal;
-        public static bool IsInFormatPainterMode() => false;
+        public static bool IsInFormatPainterMode() => painterFormat != null;
 
         // ---- previews (the stand-in draws nothing) ----
         public static ImageSource GetPreviewForBuiltinCellStyle(System.Windows.Size size, BuiltInStyle style, double dpiX, double dpiY, bool rtl) => null;
