@@ -9,6 +9,10 @@ namespace ExcelLibInterop
     public static partial class ExcelLib
     {
         static (int, int, int, int) SelKey => (ActiveRange.TopLeft.Row, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Row, ActiveRange.BottomRight.Col);
+        // Whole rows, columns or the sheet reach only as far as the used cells.
+        static ExcelRange Used(ExcelRange r) => new ExcelRange(r.TopLeft.Row, r.TopLeft.Col,
+            r.IsEntireColumn ? Math.Max(r.TopLeft.Row, Act.Cells.Keys.Select(k => k.Item1).DefaultIfEmpty(0).Max()) : r.BottomRight.Row,
+            r.IsEntireRow ? Math.Max(r.TopLeft.Col, Act.Cells.Keys.Select(k => k.Item2).DefaultIfEmpty(0).Max()) : r.BottomRight.Col);
         static IEnumerable<(int, int)> SelectedKeys<T>(Dictionary<(int, int), T> map, ExcelRange r = null) => map.Keys.Where(k => (r ?? ActiveRange).Contains(k.Item1, k.Item2)).ToList();
         static Format painterFormat;
         static (Sheet, ExcelRange)? copied;
@@ -131,7 +135,7 @@ namespace ExcelLibInterop
         // Sorts the rows (or columns) of the selection by the text of the criteria's columns (or rows); numbers compare as numbers.
         public static void Sort(SortStoreOptionsNET options)
         {
-            var r = options.Selection ?? ActiveRange;
+            var r = Used(options.Selection ?? ActiveRange);
             bool byRows = options.IsRow;
             int first = (byRows ? r.TopLeft.Col : r.TopLeft.Row) + (options.HasHeaders ? 1 : 0), last = byRows ? r.BottomRight.Col : r.BottomRight.Row;
             int from = byRows ? r.TopLeft.Row : r.TopLeft.Col, to = byRows ? r.BottomRight.Row : r.BottomRight.Col;
@@ -161,7 +165,7 @@ namespace ExcelLibInterop
         // Drops the rows of the selection whose texts in the given columns (positions inside the selection) repeat an earlier row's, moving the rest up.
         public static void RemoveDuplicates(List<int> columns, bool hasHeaders)
         {
-            var r = ActiveRange;
+            var r = Used(ActiveRange);
             var seen = new HashSet<string>();
             int write = r.TopLeft.Row + (hasHeaders ? 1 : 0);
             for (int row = write; row <= r.BottomRight.Row; row++)

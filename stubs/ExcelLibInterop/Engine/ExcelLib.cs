@@ -374,7 +374,7 @@ namespace ExcelLibInterop
         public static void SetActiveCellText(string text) => SetCellText(ActiveRange.ActiveCell, text);
         public static void SetRangeText(string text, List<FontRun> runs)
         {
-            var r = ActiveRange;
+            var r = Used(ActiveRange);
             for (int row = r.TopLeft.Row; row <= r.BottomRight.Row; row++)
                 for (int col = r.TopLeft.Col; col <= r.BottomRight.Col; col++)
                     SetCellText(new CellAddress(row, col), text, runs);
