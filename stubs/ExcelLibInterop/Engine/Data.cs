@@ -11,7 +11,9 @@ namespace ExcelLibInterop
     public enum ErrorStyleValues { }
     public enum ComparisonOperatorType { None, Equal, LessThan, LessOrEqual, NotEqual, GreaterOrEqual, GreaterThan }
     public enum FilterType { None, MultiChoice, Comparison, CTXT, Top, Average, PredefinedDate }
-    public enum Operators { xlFilterNoFilter, xlEqual, xlLess = 2, xlNotEqual = 4, xlGreater = 6 }
+    // Numbered as the custom filter dialog's operator codes; its only caller opens Between as xlNotEqual with
+    // xlTop10Items, which that dialog must read as 'greater or equal' (5) and 'less or equal' (3).
+    public enum Operators { xlFilterNoFilter, xlEqual, xlLess = 2, xlNotEqual = 5, xlGreater = 6 }
     public enum Filter10Type { xlTop10Items = 3 }
     public enum PredefinedDateFilterType
     {
