@@ -206,7 +206,7 @@ namespace ExcelLibInterop
         public static bool FindAndSelect(uint index) => false;
 
         // ---- tables ----
-        public static bool CanInsertTable() => hasDocument;
+        public static bool CanInsertTable() => false;
         public static void InsertTable(string range, bool hasHeaders) { }
         public static StTableProperties GetTablePropsAndIndex() => new StTableProperties();
         public static bool CanSetRangeToTable(int index, string range) => false;
@@ -214,7 +214,7 @@ namespace ExcelLibInterop
         public static void deleteTable(int index) { }
 
         // ---- pivot tables (none exist) ----
-        public static bool CanInsertPivotTable() => hasDocument;
+        public static bool CanInsertPivotTable() => false;
         public static bool CanInsertPivotOnRange(string range) => new ExcelRange().IsValidAddress(range);
         public static bool IsValidPivotDataRange(string range) => new ExcelRange().IsValidAddress(range);
         public static bool IsValidPivotDestRange(string range) => new ExcelRange().IsValidAddress(range);
@@ -256,7 +256,7 @@ namespace ExcelLibInterop
         public static void RefreshExternalLinks(AsyncTaskCallback cb) => Run(cb, false);
 
         // ---- charts, images and shapes (none exist) ----
-        public static bool CanInsertChart() => hasDocument;
+        public static bool CanInsertChart() => false;
         public static void InsertChart(ChartType type, bool newSheet, bool defaultChart) { }
         public static bool InsertChart(InsertType type, bool newSheet) => false;
         public static string GetChartDataRange() => "";
@@ -270,7 +270,7 @@ namespace ExcelLibInterop
         public static bool IsValidSeriesRange(string s) => new ExcelRange().IsValidAddress(s);
         public static bool IsValidChartHorizontalLabels(string s) => string.IsNullOrEmpty(s) || new ExcelRange().IsValidAddress(s);
         public static bool IsValidChartTitle(string s) => true;
-        public static bool CanInsertImage() => hasDocument;
+        public static bool CanInsertImage() => false;
         public static bool InsertImage(string path) => false;
         public static bool InsertImageAtCell(CellAddress cell, string path) => false;
         public static bool InsertFilesAtCell(CellAddress cell, List<string> files, bool horizontal) => false;
@@ -291,7 +291,7 @@ namespace ExcelLibInterop
         public static void DeleteSelectedDrawing() { }
         public static void LockSelectedObject(bool locked) { }
         public static void SetObjectRotation(int index, int angle) { }
-        public static bool CanInsertShape() => hasDocument;
+        public static bool CanInsertShape() => false;
         public static bool InsertShapeBegin(System.Windows.Point p, int type, int head, int tail) => false;
         public static void InsertShapeResize(System.Windows.Point p, bool keepRatio) { }
         public static void InsertShapeEnd() { }
