@@ -13,6 +13,8 @@ namespace ExcelLibInterop
         static ExcelRange Used(ExcelRange r) => new ExcelRange(r.TopLeft.Row, r.TopLeft.Col,
             r.IsEntireColumn ? Math.Max(r.TopLeft.Row, Act.Cells.Keys.Select(k => k.Item1).DefaultIfEmpty(0).Max()) : r.BottomRight.Row,
             r.IsEntireRow ? Math.Max(r.TopLeft.Col, Act.Cells.Keys.Select(k => k.Item2).DefaultIfEmpty(0).Max()) : r.BottomRight.Col);
+        // A single cell stands for its current region, as the engine takes it for sorting and filtering.
+        static ExcelRange DataRange(ExcelRange r) => r.RowsCount * r.ColumnsCount == 1 ? CurrentRegion(r.TopLeft) : Used(r);
         static IEnumerable<(int, int)> SelectedKeys<T>(Dictionary<(int, int), T> map, ExcelRange r = null) => map.Keys.Where(k => (r ?? ActiveRange).Contains(k.Item1, k.Item2)).ToList();
         static Format painterFormat;
         static (Sheet, ExcelRange)? copied;
@@ -132,27 +134,28 @@ namespace ExcelLibInterop
 
         public static void ToggleAutoFilter() { Act.AutoFilter = !Act.AutoFilter; Modified(); }
 
-        // Sorts the rows (or columns) of the selection by the text of the criteria's columns (or rows); numbers compare as numbers.
+        // Sorts the rows (or columns) of the selection by the text of the criteria's columns (or rows) in the culture's order, keeping
+        // the order of ties; numbers compare as numbers, blank cells go last either way.
         public static void Sort(SortStoreOptionsNET options)
         {
-            var r = Used(options.Selection ?? ActiveRange);
+            var r = DataRange(options.Selection ?? ActiveRange);
             bool byRows = options.IsRow;
             int first = (byRows ? r.TopLeft.Col : r.TopLeft.Row) + (options.HasHeaders ? 1 : 0), last = byRows ? r.BottomRight.Col : r.BottomRight.Row;
             int from = byRows ? r.TopLeft.Row : r.TopLeft.Col, to = byRows ? r.BottomRight.Row : r.BottomRight.Col;
             string Get(int line, int key) => Act.Cells.TryGetValue(byRows ? (key, line) : (line, key), out var t) ? t : null;
             var lines = Enumerable.Range(first, Math.Max(0, last - first + 1)).Select(l => Enumerable.Range(from, to - from + 1).ToDictionary(k => k, k => Get(l, k))).ToList();
-            var cmp = options.CaseSensitive ? StringComparer.Ordinal : StringComparer.OrdinalIgnoreCase;
-            int Compare(string a, string b) => a == null ? (b == null ? 0 : 1) : b == null ? -1
-                : double.TryParse(a, out var x) && double.TryParse(b, out var y) ? x.CompareTo(y) : cmp.Compare(a, b);
-            lines.Sort((a, b) =>
+            var cmp = options.CaseSensitive ? StringComparer.CurrentCulture : StringComparer.CurrentCultureIgnoreCase;
+            int Compare(string a, string b, bool ascending) => a == null ? (b == null ? 0 : 1) : b == null ? -1
+                : (ascending ? 1 : -1) * (double.TryParse(a, out var x) && double.TryParse(b, out var y) ? x.CompareTo(y) : cmp.Compare(a, b));
+            lines = lines.OrderBy(l => l, Comparer<Dictionary<int, string>>.Create((a, b) =>
             {
                 foreach (var c in options.criteria)
                 {
-                    int d = Compare(a.GetValueOrDefault(c.Index), b.GetValueOrDefault(c.Index));
-                    if (d != 0) return c.IsAscending ? d : -d;
+                    int d = Compare(a.GetValueOrDefault(c.Index), b.GetValueOrDefault(c.Index), c.IsAscending);
+                    if (d != 0) return d;
                 }
                 return 0;
-            });
+            })).ToList();
             for (int i = 0; i < lines.Count; i++)
                 foreach (var (key, text) in lines[i])
                 {
@@ -162,11 +165,11 @@ namespace ExcelLibInterop
             Modified();
         }
 
-        // Drops the rows of the selection whose texts in the given columns (positions inside the selection) repeat an earlier row's, moving the rest up.
+        // Drops the rows of the selection whose texts in the given columns (positions inside the selection) repeat an earlier row's, case aside, moving the rest up.
         public static void RemoveDuplicates(List<int> columns, bool hasHeaders)
         {
             var r = Used(ActiveRange);
-            var seen = new HashSet<string>();
+            var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             int write = r.TopLeft.Row + (hasHeaders ? 1 : 0);
             for (int row = write; row <= r.BottomRight.Row; row++)
             {
@@ -209,6 +212,12 @@ namespace ExcelLibInterop
         public static void SelectCurrentRegion()
         {
             var at = ActiveRange.ActiveCell;
+            var region = CurrentRegion(at);
+            region.ActiveCell = at.Copy();
+            ActiveRange = region;
+        }
+        static ExcelRange CurrentRegion(CellAddress at)
+        {
             int top = at.Row, left = at.Col, bottom = at.Row, right = at.Col;
             bool grown = true;
             while (grown)
@@ -221,7 +230,7 @@ namespace ExcelLibInterop
                         grown = true;
                     }
             }
-            ActiveRange = new ExcelRange(top, left, bottom, right) { ActiveCell = at.Copy() };
+            return new ExcelRange(top, left, bottom, right);
         }
     }
 }
