@@ -132,7 +132,8 @@ namespace ExcelLibInterop
             }
         }
 
-        public static void ToggleAutoFilter() { Act.AutoFilter = !Act.AutoFilter; Modified(); }
+        // The filter range is the selection, or a single cell's current region; toggling again drops it.
+        public static void ToggleAutoFilter() { Act.AutoFilter = Act.AutoFilter == null ? DataRange(ActiveRange) : null; Modified(); }
 
         // Sorts the rows (or columns) of the selection by the text of the criteria's columns (or rows) in the culture's order, keeping
         // the order of ties; numbers compare as numbers, blank cells go last either way.

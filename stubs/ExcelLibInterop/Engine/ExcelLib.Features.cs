@@ -142,14 +142,21 @@ namespace ExcelLibInterop
         public static void SetCircleInvalidDataOn(bool on) => circleInvalid = on;
         static bool circleInvalid;
 
-        // ---- filters, sort, outline, subtotals (no table data is kept, so there is nothing to filter) ----
-        public static FilterUIData FilterForCell(CellAddress cell) => new FilterUIData();
+        // ---- filters, sort, outline, subtotals (no filter value lists are built, so there is nothing to filter) ----
+        // Only the header row of the sheet's filter range has filters: the filter index 0, the column as its id.
+        public static FilterUIData FilterForCell(CellAddress cell) => Act.AutoFilter is ExcelRange f && cell.Row == f.TopLeft.Row && f.Contains(cell.Row, cell.Col)
+            ? new FilterUIData { Id = cell.Col, ColumnName = GetCellFormulaValue(cell) } : new FilterUIData { FilterIndex = -1 };
         public static FilterUIData BuildMultiChoiceFilter(CellAddress cell) => new FilterUIData { Type = FilterType.MultiChoice };
         public static FilterUIData BuildMultiChoiceFilterNew(CellAddress cell) => BuildMultiChoiceFilter(cell);
         public static MultiChoiceNodeNet expandMultiChoiceFilter(int filter, int level, string date) => new MultiChoiceNodeNet();
         public static void SetFilter(int filterIndex, FilterUIData data) => viewer?.analyticsLogFilterAction(true);
         public static void ClearFilter(int filterIndex, int id) => viewer?.analyticsLogFilterAction(false);
-        public static void SortFilter(int filterIndex, int id, bool ascending) { }
+        // Sorts the filter range below its header by the filter's column.
+        public static void SortFilter(int filterIndex, int id, bool ascending)
+        {
+            if (Act.AutoFilter is ExcelRange f)
+                Sort(new WpfPort.SortStoreOptionsNET { Selection = f, HasHeaders = true, criteria = { new WpfPort.SortCriteria { Index = id, IsAscending = ascending } } });
+        }
         public static bool CanReapplyFilters() => false;
         public static void ReapplyFilters() { }
         public static string GetSortHeading(int index, bool hasHeaders, bool byRows) =>

@@ -37,7 +37,7 @@ namespace ExcelLibInterop
             public readonly Dictionary<(int, int), HyperlinkProperties> Links = new();
             public readonly HashSet<(int, int, int, int)> Merged = new();
             public readonly Dictionary<int, double> RowHeights = new(), ColumnWidths = new();
-            public bool AutoFilter;
+            public ExcelRange AutoFilter;
         }
 
         // Event codes of the document events the front end listens to.
