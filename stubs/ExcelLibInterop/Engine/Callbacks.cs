@@ -1,4 +1,5 @@
 // Stand-in for the spreadsheet engine interop (ExcelLibInterop): the callback types through which the engine reports back to the front end.
+using System;
 using System.Collections.Generic;
 
 namespace ExcelLibInterop
@@ -31,9 +32,12 @@ namespace ExcelLibInterop
         public abstract bool Finish(bool succeeded);
     }
 
+    // Hands the front end's answer to the engine's continuation.
     public class NBBoolAsyncResult
     {
-        public void SetResult(bool value) { }
+        readonly Action<bool> done;
+        internal NBBoolAsyncResult(Action<bool> done) => this.done = done;
+        public void SetResult(bool value) => done(value);
     }
 
     public class NBIntAsyncResult

@@ -1,6 +1,7 @@
 // Stand-in for the spreadsheet engine interop (ExcelLibInterop): names, rules, validation and page setup are kept and read back; other collections stay empty.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -136,6 +137,48 @@ namespace ExcelLibInterop
             if (d != null) Act.Validations.Add((new ExcelRange(r.TopLeft.Row, r.TopLeft.Col, r.BottomRight.Row, r.BottomRight.Col), d.Clone()));
             modified = true;
             viewer?.addedDataValidation();
+        }
+        // A committed text that breaks the rule over its cell raises the rule's error alert (when it shows one); the answer keeps
+        // the text (false) or drops it (true). Without an alert the text is kept.
+        static void Validated(CellAddress c, string text, Action store)
+        {
+            var rule = GetDataValidation(c);
+            if (rule?.IsErrorMessageVisible == true && Breaks(rule, text))
+                viewer?.showValidationError((int)rule.ErrorStyle, rule.ErrorMessageTitle, rule.ErrorMessageBody, text, new NBBoolAsyncResult(cancel => { if (!cancel) store(); }));
+            else store();
+        }
+        // Formulas, which are not evaluated, and blank texts pass; so does a bound that is a formula.
+        static bool Breaks(DataValidationUIOptions v, string text)
+        {
+            if (string.IsNullOrEmpty(text) || text[0] == '=') return false;
+            if (v.ValidationType == DVType.List) return !ListItems(v.Value1).Contains(text, StringComparer.CurrentCultureIgnoreCase);
+            if (v.ValidationType is not (DVType.Whole or DVType.Decimal or DVType.Date or DVType.Time or DVType.TextLength)) return false;
+            double? Read(string s) => double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out var x) ? x
+                : v.ValidationType is DVType.Date or DVType.Time && DateTime.TryParse(s, CultureInfo.CurrentCulture, DateTimeStyles.None, out var d)
+                    ? (v.ValidationType == DVType.Date ? d.ToOADate() : d.TimeOfDay.TotalDays) : null;
+            if ((v.ValidationType == DVType.TextLength ? text.Length : Read(text)) is not double n || v.ValidationType == DVType.Whole && n != Math.Floor(n)) return true;
+            bool Pass(string bound, Func<double, bool> test) => Read(bound) is not double b || test(b);
+            return !(v.Operator switch
+            {
+                OperatorType.Between => Pass(v.Value1, b => n >= b) && Pass(v.Value2, b => n <= b),
+                OperatorType.NotBetween => Pass(v.Value1, b => n < b) || Pass(v.Value2, b => n > b),
+                OperatorType.Equal => Pass(v.Value1, b => n == b),
+                OperatorType.NotEqual => Pass(v.Value1, b => n != b),
+                OperatorType.GreaterThan => Pass(v.Value1, b => n > b),
+                OperatorType.GreaterOrEqual => Pass(v.Value1, b => n >= b),
+                OperatorType.LessThan => Pass(v.Value2, b => n < b),
+                _ => Pass(v.Value2, b => n <= b),
+            });
+        }
+        // A list source is quoted items ("a,b,c") or a reference whose cells give the items.
+        static List<string> ListItems(string source)
+        {
+            source = (source ?? "").Trim().TrimStart('=');
+            if (source.Length > 1 && source[0] == '"' && source[^1] == '"') source = source[1..^1];
+            else if (ExcelRange.Data(source) is ExcelRangeData r)
+                return (from row in Enumerable.Range(r.StartRow, r.EndRow - r.StartRow + 1) from col in Enumerable.Range(r.StartCol, r.EndCol - r.StartCol + 1)
+                        select GetCellFormulaValue(new CellAddress(row, col))).ToList();
+            return source.Split(',').Select(s => s.Trim()).ToList();
         }
         public static bool IsCircleInvalidDataOn() => circleInvalid;
         public static bool CanSetCircleInvalidData() => hasDocument;

@@ -364,20 +364,28 @@ namespace ExcelLibInterop
         public static string GetCellTextDisplayValue(CellAddress c) => GetCellFormulaValue(c);
         public static List<FontRun> GetActiveCellTextFormatting() => new List<FontRun> { new FontRun { Font = CellFormat(ActiveRange.ActiveCell).Font ?? new Font() } };
         public static bool CanEditCell() => hasDocument && !ProtectionForbidsSetActiveCellText();
-        public static void SetCellText(CellAddress c, string text) => SetCellText(c, text, null);
-        public static void SetCellText(CellAddress c, string text, List<FontRun> runs)
+        public static void SetCellText(CellAddress c, string text)
         {
             if (string.IsNullOrEmpty(text)) Act.Cells.Remove((c.Row, c.Col));
             else Act.Cells[(c.Row, c.Col)] = text;
             Modified();
         }
+        public static void SetCellText(CellAddress c, string text, List<FontRun> runs)
+        {
+            var at = c.Copy();
+            Validated(at, text, () => SetCellText(at, text));
+        }
         public static void SetActiveCellText(string text) => SetCellText(ActiveRange.ActiveCell, text);
+        // The text entered into the whole selection is validated once, against the active cell's rule.
         public static void SetRangeText(string text, List<FontRun> runs)
         {
             var r = Used(ActiveRange);
-            for (int row = r.TopLeft.Row; row <= r.BottomRight.Row; row++)
-                for (int col = r.TopLeft.Col; col <= r.BottomRight.Col; col++)
-                    SetCellText(new CellAddress(row, col), text, runs);
+            Validated(ActiveRange.ActiveCell.Copy(), text, () =>
+            {
+                for (int row = r.TopLeft.Row; row <= r.BottomRight.Row; row++)
+                    for (int col = r.TopLeft.Col; col <= r.BottomRight.Col; col++)
+                        SetCellText(new CellAddress(row, col), text);
+            });
         }
         public static void EnterArrayFormula(string text) => SetRangeText(text, null);
         public static void AutoSum(string function) { }
