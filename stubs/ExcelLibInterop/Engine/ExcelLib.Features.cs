@@ -88,32 +88,49 @@ namespace ExcelLibInterop
         public static void InFormulaFixMode(bool on) { }
 
         // ---- conditional formats and validation ----
-        public static void ApplyConditionalFormatToSelection(ConditionalFormatData d, ErrorInfo err)
+        // Each sheet keeps its rules; a rule is kept with its ranges as given less a leading "=", and with a format (an empty one when none was set).
+        static ConditionalFormatData Kept(ConditionalFormatData d)
         {
             var c = d.Clone();
+            c.RangesToApplyTo = c.RangesToApplyTo.Select(s => s.TrimStart('=')).Where(s => s.Length > 0).ToList();
+            c.Format ??= new Format();
+            return c;
+        }
+        public static void ApplyConditionalFormatToSelection(ConditionalFormatData d, ErrorInfo err)
+        {
+            var c = Kept(d);
             if (c.RangesToApplyTo.Count == 0) c.RangesToApplyTo.Add(ActiveRange.Address);
-            rules[c.Id = nextRule++] = c;
+            Act.Rules[c.Id = nextRule++] = c;
             modified = true;
             viewer?.cfRulesChanged();
         }
         // Ids in ascending order are the rules' priorities; changing a priority swaps two rules between their ids.
-        public static List<nuint> GetAllConditionalFormatsIds(bool onlySelection) => rules.Keys.OrderBy(k => k).ToList();
-        public static ConditionalFormatData GetConditionalFormatData(nuint id) => rules.TryGetValue(id, out var d) ? d.Clone() : null;
+        // With onlySelection, only the rules whose ranges meet the selection.
+        public static List<nuint> GetAllConditionalFormatsIds(bool onlySelection) =>
+            Act.Rules.Where(kv => !onlySelection || kv.Value.RangesToApplyTo.Any(MeetsSelection)).Select(kv => kv.Key).OrderBy(k => k).ToList();
+        static bool MeetsSelection(string address)
+        {
+            var r = ExcelRange.Data(address);
+            var s = ActiveRange;
+            return r != null && r.StartRow <= s.BottomRight.Row && s.TopLeft.Row <= r.EndRow && r.StartCol <= s.BottomRight.Col && s.TopLeft.Col <= r.EndCol;
+        }
+        public static ConditionalFormatData GetConditionalFormatData(nuint id) => Act.Rules.TryGetValue(id, out var d) ? d.Clone() : null;
         // A rule read from the stand-in carries its id; data the editor built anew for another rule type is matched by its ranges.
         public static void ModifyConditionalFormat(ConditionalFormatData d, ErrorInfo err)
         {
-            var id = rules.ContainsKey(d.Id) ? d.Id : GetAllConditionalFormatsIds(false).FirstOrDefault(k => rules[k].RangesToApplyTo.SequenceEqual(d.RangesToApplyTo));
+            var c = Kept(d);
+            var id = Act.Rules.ContainsKey(d.Id) ? d.Id : GetAllConditionalFormatsIds(false).FirstOrDefault(k => Act.Rules[k].RangesToApplyTo.SequenceEqual(c.RangesToApplyTo));
             if (id == 0) { ApplyConditionalFormatToSelection(d, err); return; }
-            rules[id] = d.Clone();
-            rules[id].Id = id;
+            Act.Rules[id] = c;
+            c.Id = id;
             modified = true;
             viewer?.cfRulesChanged();
         }
-        public static void DeleteCFRule(nuint id) { rules.Remove(id); viewer?.cfRulesChanged(); }
+        public static void DeleteCFRule(nuint id) { Act.Rules.Remove(id); viewer?.cfRulesChanged(); }
         public static void ChangeCFRulePriority(nuint first, nuint second)
         {
-            if (!rules.TryGetValue(first, out var a) || !rules.TryGetValue(second, out var b)) return;
-            (rules[first], rules[second]) = (b, a);
+            if (!Act.Rules.TryGetValue(first, out var a) || !Act.Rules.TryGetValue(second, out var b)) return;
+            (Act.Rules[first], Act.Rules[second]) = (b, a);
             (a.Id, b.Id) = (second, first);
             modified = true;
             viewer?.cfRulesChanged();

@@ -31,6 +31,7 @@ namespace ExcelLibInterop
             public ExcelRange Selection = new ExcelRange(0, 0, 0, 0);
             public PageSetupUIOptions PageSetup = new PageSetupUIOptions();
             public readonly List<(ExcelRange Range, DataValidationUIOptions Rule)> Validations = new();
+            public readonly Dictionary<nuint, ConditionalFormatData> Rules = new();
             public readonly Dictionary<(int, int), string> Cells = new();
             public readonly List<(ExcelRange Range, Format Format)> Formats = new();
             public readonly Dictionary<(int, int), (string Author, string Text)> Comments = new();
@@ -46,7 +47,6 @@ namespace ExcelLibInterop
 
         static readonly List<Sheet> sheets = new();
         static readonly List<NameData> names = new();
-        static readonly Dictionary<nuint, ConditionalFormatData> rules = new();
         static readonly List<LogWriter> logs = new();
         static readonly HashSet<ClipboardCopyType> activeCopies = new();
         static int active;
@@ -101,7 +101,6 @@ namespace ExcelLibInterop
         {
             sheets.Clear();
             names.Clear();
-            rules.Clear();
             sheets.Add(new Sheet { Name = "Sheet1" });
             active = 0;
             modified = false;
