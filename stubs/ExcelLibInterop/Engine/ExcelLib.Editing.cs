@@ -88,7 +88,7 @@ namespace ExcelLibInterop
         public static void ClearHyperlinks() { foreach (var k in SelectedKeys(Act.Links)) Act.Links.Remove(k); Modified(); }
         public static void ClearComments() { foreach (var k in SelectedKeys(Act.Comments)) Act.Comments.Remove(k); Modified(); }
 
-        // Pastes the copied range at the active cell: texts, formats, number formats, comments and column widths as the options ask.
+        // Pastes the copied range at the active cell: texts, formats, number formats, comments, validation rules and column widths as the options ask.
         public static void Paste(PasteOptions o)
         {
             if (copied is not (Sheet from, ExcelRange r)) return;
@@ -101,6 +101,8 @@ namespace ExcelLibInterop
             var notes = from.Comments.Where(kv => r.Contains(kv.Key.Item1, kv.Key.Item2)).ToList();
             var fmts = from.Formats.Select(f => (f.Format, Top: Math.Max(f.Range.TopLeft.Row, r.TopLeft.Row), Left: Math.Max(f.Range.TopLeft.Col, r.TopLeft.Col),
                 Bottom: Math.Min(f.Range.BottomRight.Row, r.BottomRight.Row), Right: Math.Min(f.Range.BottomRight.Col, r.BottomRight.Col))).Where(f => f.Top <= f.Bottom && f.Left <= f.Right).ToList();
+            var checks = from.Validations.Select(v => (v.Rule, Top: Math.Max(v.Range.TopLeft.Row, r.TopLeft.Row), Left: Math.Max(v.Range.TopLeft.Col, r.TopLeft.Col),
+                Bottom: Math.Min(v.Range.BottomRight.Row, r.BottomRight.Row), Right: Math.Min(v.Range.BottomRight.Col, r.BottomRight.Col))).Where(v => v.Top <= v.Bottom && v.Left <= v.Right).ToList();
             if (all || (o.component & (EDocComponent.edcFormula | EDocComponent.edcValue)) != 0)
             {
                 if (!o.skipBlanks) foreach (var k in SelectedKeys(Act.Cells, target)) Act.Cells.Remove(k);
@@ -115,6 +117,15 @@ namespace ExcelLibInterop
                 }
             if (all || o.component.HasFlag(EDocComponent.edcComment))
                 foreach (var (k, v) in notes) { var t = To(k.Item1, k.Item2); Act.Comments[(t.Row, t.Col)] = v; }
+            if (all || o.component.HasFlag(EDocComponent.edcValidationRules))
+            {
+                Act.Validations.RemoveAll(v => target.Contains(v.Range.TopLeft.Row, v.Range.TopLeft.Col) && target.Contains(v.Range.BottomRight.Row, v.Range.BottomRight.Col));
+                foreach (var v in checks)
+                {
+                    CellAddress a = To(v.Top, v.Left), b = To(v.Bottom, v.Right);
+                    Act.Validations.Add((new ExcelRange(a.Row, a.Col, b.Row, b.Col), v.Rule.Clone()));
+                }
+            }
             if (o.component.HasFlag(EDocComponent.edcColWidth))
                 foreach (var (col, w) in from.ColumnWidths.Where(kv => kv.Key >= r.TopLeft.Col && kv.Key <= r.BottomRight.Col).ToList()) Act.ColumnWidths[at.Col + col - r.TopLeft.Col] = w;
             Modified();
