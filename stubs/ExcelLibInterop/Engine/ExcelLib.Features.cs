@@ -88,12 +88,11 @@ namespace ExcelLibInterop
         public static void InFormulaFixMode(bool on) { }
 
         // ---- conditional formats and validation ----
-        // Each sheet keeps its rules; a rule is kept with its ranges as given less a leading "=", and with a format (an empty one when none was set).
+        // Each sheet keeps its rules; a rule is kept with its ranges as given less a leading "=".
         static ConditionalFormatData Kept(ConditionalFormatData d)
         {
             var c = d.Clone();
             c.RangesToApplyTo = c.RangesToApplyTo.Select(s => s.TrimStart('=')).Where(s => s.Length > 0).ToList();
-            c.Format ??= new Format();
             return c;
         }
         public static void ApplyConditionalFormatToSelection(ConditionalFormatData d, ErrorInfo err)
@@ -114,7 +113,14 @@ namespace ExcelLibInterop
             var s = ActiveRange;
             return r != null && r.StartRow <= s.BottomRight.Row && s.TopLeft.Row <= r.EndRow && r.StartCol <= s.BottomRight.Col && s.TopLeft.Col <= r.EndCol;
         }
-        public static ConditionalFormatData GetConditionalFormatData(nuint id) => Act.Rules.TryGetValue(id, out var d) ? d.Clone() : null;
+        // A rule read back always carries a format: an empty one when none was set.
+        public static ConditionalFormatData GetConditionalFormatData(nuint id)
+        {
+            if (!Act.Rules.TryGetValue(id, out var d)) return null;
+            var c = d.Clone();
+            c.Format ??= new Format();
+            return c;
+        }
         // A rule read from the stand-in carries its id; data the editor built anew for another rule type is matched by its ranges.
         public static void ModifyConditionalFormat(ConditionalFormatData d, ErrorInfo err)
         {
