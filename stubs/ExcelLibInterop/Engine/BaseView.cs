@@ -151,7 +151,12 @@ namespace ExcelLibInterop
             3 => new CellAddress(Math.Min(ExcelRange.MaxRow, c.Row + 1), c.Col),
             _ => c.Copy(),
         };
-        public void moveActiveCell(int direction) => Select(Step(ExcelLib.ActiveRange.ActiveCell, direction), false);
+        // A move keeps the cell it moves to in view.
+        public void moveActiveCell(int direction)
+        {
+            Select(Step(ExcelLib.ActiveRange.ActiveCell, direction), false);
+            makeSelectionVisible();
+        }
         public void moveSelection(int direction, bool expand)
         {
             var r = ExcelLib.ActiveRange;
@@ -165,6 +170,7 @@ namespace ExcelLibInterop
             if (!expand) { moveActiveCell(direction); return; }
             var far = Step(new CellAddress(a.Row == r.TopLeft.Row ? r.BottomRight.Row : r.TopLeft.Row, a.Col == r.TopLeft.Col ? r.BottomRight.Col : r.TopLeft.Col), direction);
             ExcelLib.ActiveRange = new ExcelRange(a.Row, a.Col, far.Row, far.Col) { ActiveCell = a.Copy() };
+            makeSelectionVisible(new TableSelection { Active = far });
         }
         public void moveActiveReference(int direction, bool expand) => moveSelection(direction, expand);
 
@@ -231,11 +237,13 @@ namespace ExcelLibInterop
             var r = CellBoundingBox(sel.Active);
             double x = offset.X, y = offset.Y;
             if (r.Left < Left) x += r.Left - Left;
-            else if (viewWidth > 0 && r.Right > viewWidth) x += r.Right - viewWidth;
+            else if (viewWidth > 0 && r.Right > viewWidth) x = (sel.Active.Col + 1 - Math.Max(1, Math.Floor((viewWidth - Left) / W))) * W;
             if (r.Top < Top) y += r.Top - Top;
-            else if (viewHeight > 0 && r.Bottom > viewHeight) y += r.Bottom - viewHeight;
+            else if (viewHeight > 0 && r.Bottom > viewHeight) y = (sel.Active.Row + 1 - Math.Max(1, Math.Floor((viewHeight - Top) / H))) * H;
             if (x != offset.X || y != offset.Y) ScrollTo(x, y);
         }
+        // Snaps the offsets to whole cells.
+        internal void SnapToCells() => ScrollTo(Math.Round(offset.X / W) * W, Math.Round(offset.Y / H) * H);
         public bool centerActiveCell()
         {
             var r = CellBoundingBox(ExcelLib.ActiveRange.ActiveCell);

@@ -300,7 +300,7 @@ namespace ExcelLibInterop
         public static void ToggleFreeze() => Act.Frozen = !Act.Frozen;
         public static System.Windows.Size GetHeadingsSize() => Act.Headings ? new System.Windows.Size(40, 20) : new System.Windows.Size(0, 0);
         public static System.Windows.Point GetScrollSizes() => new System.Windows.Point((ExcelRange.MaxCol + 1) * 64.0, (ExcelRange.MaxRow + 1) * 20.0);
-        public static void FixScrollPosition() => baseView?.makeSelectionVisible();
+        public static void FixScrollPosition() => baseView?.SnapToCells();
 
         // ---- protection ----
         public static bool IsActiveSheetProtected() => Act.Protection != null;
