@@ -38,10 +38,17 @@ namespace ExcelLibInterop
             Modified();
         }
         public static void AutoFitRows() => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, null);
-        public static void HideRows(bool hide) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, hide ? 0 : (double?)null);
-        public static void HideColumns(bool hide) => SetSizes(Act.ColumnWidths, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, hide ? 0 : (double?)null);
-        static double RowHeight(int row) => Act.RowHeights.TryGetValue(row, out var h) ? h : 15;
-        static double ColumnWidth(int col) => Act.ColumnWidths.TryGetValue(col, out var w) ? w : 8.43;
+        // Hidden rows and columns are kept apart from their sizes, which come back on unhiding.
+        public static void HideRows(bool hide) => Hide(Act.HiddenRows, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, hide);
+        public static void HideColumns(bool hide) => Hide(Act.HiddenColumns, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, hide);
+        static void Hide(HashSet<int> hidden, int from, int to, bool hide)
+        {
+            if (hide) for (int i = from; i <= to; i++) hidden.Add(i);
+            else hidden.RemoveWhere(i => i >= from && i <= to);
+            Modified();
+        }
+        static double RowHeight(int row) => Act.HiddenRows.Contains(row) ? 0 : Act.RowHeights.TryGetValue(row, out var h) ? h : 15;
+        static double ColumnWidth(int col) => Act.HiddenColumns.Contains(col) ? 0 : Act.ColumnWidths.TryGetValue(col, out var w) ? w : 8.43;
         public static double GetSelectionRowHeight() => RowHeight(ActiveRange.TopLeft.Row);
         public static void SetSelectionRowHeight(double height) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, height);
         public static double GetSelectionColumnWidth() => ColumnWidth(ActiveRange.TopLeft.Col);

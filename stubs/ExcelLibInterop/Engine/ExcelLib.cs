@@ -37,6 +37,7 @@ namespace ExcelLibInterop
             public readonly Dictionary<(int, int), HyperlinkProperties> Links = new();
             public readonly HashSet<(int, int, int, int)> Merged = new();
             public readonly Dictionary<int, double> RowHeights = new(), ColumnWidths = new();
+            public readonly HashSet<int> HiddenRows = new(), HiddenColumns = new();
             public bool AutoFilter;
         }
 
