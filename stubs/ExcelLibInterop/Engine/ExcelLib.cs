@@ -201,8 +201,10 @@ namespace ExcelLibInterop
             Activated(rtl);
         }
         // The view mirrors itself only on EvtRtlViewChanged, so a new active sheet of the other direction posts it too.
+        // The tabs follow the viewer's SelectedSheet, a place among the visible tabs.
         static void Activated(bool wasRtl)
         {
+            if (viewer != null && GetVisualIndexForSheet(active) >= 0) viewer.SelectedSheet = GetVisualIndexForSheet(active);
             Post(EvtActiveSheet);
             if (Act.Rtl != wasRtl) Post(EvtRtlViewChanged);
         }
