@@ -9,10 +9,11 @@ namespace ExcelLibInterop
     public enum EFontUnderline { eUnderlineNone, eFontNone = 0, eufuNone = 0, eUnderlineSingle, eUnderlineDouble, eUnderlineSingleAccounting, eUnderlineDoubleAccounting, eMSUnderlineSingle, eMSUnderlineDouble }
     public enum EFontVertAlign { eVertAlignBaseline, VertAlignBaseline = 0, evaNone = 0, eVertAlignSuper, VertAlignSuperscript = 1, eVertAlignSub, VertAlignSubscript = 2 }
     public enum EPatternType { ePatternNone, eNone = 0, ePatternSolid, eSolid = 1, PTSolid = 1 }
+    // A time is a date format whose UI data says time, as the ribbon reads eftTime.
     public enum EFormatTypes
     {
         FMT_GENERAL, NUM_FMT_General = 0, FMT_NUMBER, FMT_CURRENCY, Currency = 2, FormatTypeCurrency = 2, FMT_ACCOUNTING, Accounting = 3, FormatTypeAccounting = 3,
-        FMT_DATE, eftTime, FMT_PERCENTAGE, FORMAT_PERCENT = 6, eftPercent = 6, FMT_FRACTION, FMT_SCIENTIFIC, FMT_TEXT, NUM_FMT_Text = 9, fmtText = 9, FMT_SPECIAL, FMT_CUSTOM, NUM_FMT_Custom = 11
+        FMT_DATE, eftTime = FMT_DATE, FMT_PERCENTAGE = 6, FORMAT_PERCENT = 6, eftPercent = 6, FMT_FRACTION, FMT_SCIENTIFIC, FMT_TEXT, NUM_FMT_Text = 9, fmtText = 9, FMT_SPECIAL, FMT_CUSTOM, NUM_FMT_Custom = 11
     }
     public enum HitTestKind
     {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Windows.Media;
 
 namespace ExcelLibInterop
@@ -182,15 +183,19 @@ namespace ExcelLibInterop
             f.UIData.CurrencyString = sym;
             f.UIData.Locale = lcid;
             f.UIData.IsNegativeInRed = (neg & 1) == 1;
-            if (f.UIData.IsNegativeInRed == true) f.Pattern += ";[Red]" + f.Pattern;
+            f.Pattern = Negative(f.Pattern, neg);
             return f;
         }
+        // The negative-number variants: the odd ones red; by pairs a negative shows as -1234.10 (the red one without its sign),
+        // (1234.10), 1234.10- and - 1234.10.
+        static string Negative(string p, int neg) => neg <= 0 ? p : p + (neg / 2 == 1 ? "_)" : "") + ";" + ((neg & 1) == 1 ? "[Red]" : "")
+            + (neg / 2) switch { 0 => (neg & 1) == 1 ? p : "-" + p, 1 => "(" + p + ")", 2 => p + "-", _ => "- " + p };
 
         public static NumberFormat General() => Make(EFormatTypes.FMT_GENERAL, "General");
         public static NumberFormat Text() => Make(EFormatTypes.FMT_TEXT, "@");
         public static NumberFormat Number(int dec, bool thousands, int neg)
         {
-            var f = Make(EFormatTypes.FMT_NUMBER, (thousands ? "#,##0" : "0") + Digits(dec), dec);
+            var f = Make(EFormatTypes.FMT_NUMBER, Negative((thousands ? "#,##0" : "0") + Digits(dec), neg), dec);
             f.UIData.HasThousandsSeparator = thousands;
             f.UIData.IsNegativeInRed = (neg & 1) == 1;
             return f;
@@ -200,11 +205,11 @@ namespace ExcelLibInterop
         public static NumberFormat Accounting(int lcid, int dec) => Money(EFormatTypes.FMT_ACCOUNTING, Symbol(lcid), lcid, dec, 0);
         public static NumberFormat Accounting(string symbol, int dec) => Money(EFormatTypes.FMT_ACCOUNTING, symbol, 0, dec, 0);
         public static NumberFormat Date() => Date(null);
-        public static NumberFormat Date(string pattern) => Make(EFormatTypes.FMT_DATE, pattern ?? CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern);
+        public static NumberFormat Date(string pattern) => Make(EFormatTypes.FMT_DATE, string.IsNullOrEmpty(pattern) ? CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern : pattern);
         public static NumberFormat Time() => Time(null);
         public static NumberFormat Time(string pattern)
         {
-            var f = Make(EFormatTypes.FMT_DATE, pattern ?? CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern);
+            var f = Make(EFormatTypes.FMT_DATE, pattern ?? CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern.Replace("tt", "AM/PM"));
             f.UIData.IsTime = true;
             return f;
         }
@@ -220,12 +225,13 @@ namespace ExcelLibInterop
             supportsNegativeVariants = t is EFormatTypes.FMT_NUMBER or EFormatTypes.FMT_CURRENCY,
             supportsCurrencySymbol = t is EFormatTypes.FMT_CURRENCY or EFormatTypes.FMT_ACCOUNTING,
             supportsLocales = t is EFormatTypes.FMT_CURRENCY or EFormatTypes.FMT_ACCOUNTING or EFormatTypes.FMT_DATE,
-            supportsVariations = t is EFormatTypes.FMT_DATE or EFormatTypes.FMT_FRACTION or EFormatTypes.FMT_SPECIAL,
+            supportsVariations = t is EFormatTypes.FMT_DATE or EFormatTypes.FMT_FRACTION or EFormatTypes.FMT_SPECIAL or EFormatTypes.FMT_CUSTOM,
         };
 
         static CultureInfo Culture(int lcid) { try { return new CultureInfo(lcid); } catch (CultureNotFoundException) { return CultureInfo.CurrentCulture; } }
         public static string[] PredefinedDateFormats(int lcid) => Culture(lcid).DateTimeFormat.GetAllDateTimePatterns('d');
-        public static string[] PredefinedTimeFormats(int lcid) => Culture(lcid).DateTimeFormat.GetAllDateTimePatterns('t');
+        // .NET's "tt" is the format code's AM/PM.
+        public static string[] PredefinedTimeFormats(int lcid) => Culture(lcid).DateTimeFormat.GetAllDateTimePatterns('t').Select(p => p.Replace("tt", "AM/PM")).ToArray();
         public static string[] PredefinedFractionFormats() => new[] { "# ?/?", "# ??/??", "# ???/???", "# ?/2", "# ?/4", "# ?/8", "# ??/16", "# ?/10", "# ??/100" };
         public static string[] PredefinedSpecialFormats(int lcid) => new[] { "00000", "00000-0000", "[<=9999999]###-####;(###) ###-####", "000-00-0000" };
         public static string[] CustomFormats() => new[]
@@ -235,13 +241,55 @@ namespace ExcelLibInterop
         };
         public List<int> SupportedLocales() => new List<int> { CultureInfo.CurrentCulture.LCID };
 
-        // Formats with .NET's own rules: no Excel format code is interpreted.
+        // Applies the format code: the section by sign (or by a [<=n] condition; a text section is passed over), date and time
+        // letters over the serial date, else digits, decimals, thousands, percent and exponent through .NET's custom numeric
+        // format, which reads them alike. Quoted and escaped text is kept, a colour is dropped, _x leaves a space.
         public static string FormatNumber(double value, NumberFormat f)
         {
-            if (f?.Type == EFormatTypes.FMT_DATE) return DateTime.FromOADate(value).ToString(f.UIData.IsTime == true ? "t" : "d");
-            if (f == null || f.Type is EFormatTypes.FMT_GENERAL or EFormatTypes.FMT_TEXT || f.Pattern == null) return value.ToString(CultureInfo.CurrentCulture);
-            try { return value.ToString(f.Pattern.Split(';')[0].Replace("\"", ""), CultureInfo.CurrentCulture); }
-            catch (FormatException) { return value.ToString(CultureInfo.CurrentCulture); }
+            var sections = Regex.Split(f?.Pattern ?? "", ";(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)").Where(s => !s.Contains('@')).Take(3).ToArray();
+            if (sections.Length == 0 || sections[0] == "" || sections[0].Equals("General", StringComparison.OrdinalIgnoreCase)) return value.ToString(CultureInfo.CurrentCulture);
+            var c = Regex.Match(sections[0], @"\[(<=|>=|<>|<|>|=)(-?[\d.]+)\]");
+            double n = c.Success ? double.Parse(c.Groups[2].Value, CultureInfo.InvariantCulture) : 0;
+            int i = !c.Success ? (value < 0 ? 1 : value == 0 ? 2 : 0)
+                : (c.Groups[1].Value switch { "<=" => value <= n, ">=" => value >= n, "<>" => value != n, "<" => value < n, ">" => value > n, _ => value == n }) ? 0 : 1;
+            if (i >= sections.Length) i = 0;
+            else if (i == 1 && !c.Success) value = -value;
+            var t = Regex.Matches(sections[i], "\"[^\"]*\"|\\\\.|[_*].|\\[[^\\]]*\\]|am/pm|a/p|([ymdhs])\\1*|.", RegexOptions.IgnoreCase).Select(m => m.Value).ToList();
+            bool IsDate(string x) => Regex.IsMatch(x, @"^(\[[hms]+\]|[ymdhs]+)$", RegexOptions.IgnoreCase);
+            string Text(string x) => x[0] == '_' ? " " : x[0] is '*' or '[' ? "" : x;
+            if (!t.Any(IsDate))
+            {
+                try { return value.ToString(string.Concat(t.Select(Text)), CultureInfo.CurrentCulture); }
+                catch (FormatException) { return value.ToString(CultureInfo.CurrentCulture); }
+            }
+            if (value < 0 || value >= 2958466) return new string('#', 8);
+            var d = DateTime.FromOADate(value);
+            var dtf = CultureInfo.CurrentCulture.DateTimeFormat;
+            bool AmPm(string x) => x.Equals("AM/PM", StringComparison.OrdinalIgnoreCase) || x.Equals("A/P", StringComparison.OrdinalIgnoreCase);
+            string Near(int k, int step) { for (; k >= 0 && k < t.Count; k += step) if (IsDate(t[k])) return t[k].ToLowerInvariant().TrimStart('['); return ""; }
+            string Part(string x, int k)
+            {
+                string l = x.ToLowerInvariant(), two = l.Length == 1 ? "0" : "00";
+                if (AmPm(x)) return x.Split('/')[d.Hour < 12 ? 0 : 1];
+                if (!IsDate(x)) return x[0] == '"' ? x.Trim('"') : x[0] == '\\' ? x.Substring(1) : Text(x);
+                if (l[0] == '[') return Math.Floor(value * (l[1] == 'h' ? 24 : l[1] == 'm' ? 1440 : 86400)).ToString(new string('0', l.Length - 2));
+                if (l[0] == 'm' && l.Length < 3 && (Near(k - 1, -1).StartsWith('h') || Near(k + 1, 1).StartsWith('s'))) return d.Minute.ToString(two);
+                return (l[0], l.Length) switch
+                {
+                    ('y', <= 2) => (d.Year % 100).ToString("00"),
+                    ('y', _) => d.Year.ToString(),
+                    ('m', <= 2) => d.Month.ToString(two),
+                    ('m', 3) => dtf.GetAbbreviatedMonthName(d.Month),
+                    ('m', 5) => dtf.GetMonthName(d.Month)[..1],
+                    ('m', _) => dtf.GetMonthName(d.Month),
+                    ('d', <= 2) => d.Day.ToString(two),
+                    ('d', 3) => dtf.GetAbbreviatedDayName(d.DayOfWeek),
+                    ('d', _) => dtf.GetDayName(d.DayOfWeek),
+                    ('h', _) => (t.Any(AmPm) ? (d.Hour + 11) % 12 + 1 : d.Hour).ToString(two),
+                    _ => d.Second.ToString(two),
+                };
+            }
+            return string.Concat(t.Select(Part));
         }
         public static double DateValue(string s) => DateTime.TryParse(s, out var d) ? d.Date.ToOADate() : 0;
         public static double TimeValue(string s) => DateTime.TryParse(s, out var d) ? d.TimeOfDay.TotalDays : 0;
