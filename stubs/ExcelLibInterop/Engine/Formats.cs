@@ -41,6 +41,8 @@ namespace ExcelLibInterop
         {
             if (f == null) return;
             Font = Merge(Font, f.Font);
+            if (f.Font?.Underline == true) Font.DoubleUnderline = false;
+            if (f.Font?.DoubleUnderline == true) Font.Underline = false;
             Alignment = Merge(Alignment, f.Alignment);
             Pattern = Merge(Pattern, f.Pattern);
             Protection = Merge(Protection, f.Protection);
