@@ -24,10 +24,13 @@ namespace ExcelLibInterop
         public static void Repeat() { }
         public static void RemoveSubtotals() { }
 
-        public static bool IsSelectionMerged() => Act.Merged.Contains(SelKey);
+        // A merged area that holds the active cell counts as merged; merging or unmerging first drops the merged areas the selection meets.
+        public static bool IsSelectionMerged() => Act.Merged.Any(m => m.Item1 <= ActiveRange.ActiveCell.Row && ActiveRange.ActiveCell.Row <= m.Item3 && m.Item2 <= ActiveRange.ActiveCell.Col && ActiveRange.ActiveCell.Col <= m.Item4);
         public static void MergeCells(bool merge)
         {
-            if (merge) Act.Merged.Add(SelKey); else Act.Merged.Remove(SelKey);
+            var s = SelKey;
+            Act.Merged.RemoveWhere(m => m.Item1 <= s.Item3 && s.Item1 <= m.Item3 && m.Item2 <= s.Item4 && s.Item2 <= m.Item4);
+            if (merge) Act.Merged.Add(s);
             Modified();
         }
         // Text is not measured: a column fits its longest text in characters, a row takes the one-line default height.

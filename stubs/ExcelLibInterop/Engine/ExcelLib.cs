@@ -396,25 +396,42 @@ namespace ExcelLibInterop
             return f;
         }
         public static bool CanApplyCellFormat() => hasDocument && Act.Protection?.FormatCells != false;
-        public static bool ApplySelectionFormat(Format f)
+        public static bool ApplySelectionFormat(Format f) => ApplySelectionFormat(f, null, null);
+        // Merge goes to the merged areas; the outside borders go to the range's edges and the inside ones between its cells.
+        public static bool ApplySelectionFormat(Format f, Border insideH, Border insideV)
         {
             var r = ActiveRange;
-            Act.Formats.Add((new ExcelRange(r.TopLeft.Row, r.TopLeft.Col, r.BottomRight.Row, r.BottomRight.Col), f.Clone()));
+            int t = r.TopLeft.Row, l = r.TopLeft.Col, b = r.BottomRight.Row, e = r.BottomRight.Col;
+            void Put(int top, int left, int bottom, int right, Format part) { if (top <= bottom && left <= right) Act.Formats.Add((new ExcelRange(top, left, bottom, right), part)); }
+            var c = f.Clone();
+            if (c.Alignment?.Merge is bool merge) { MergeCells(merge); c.Alignment.Merge = null; }
+            var o = c.Borders;
+            if (o != null) c.Borders = new Borders { DiagonalLeft = o.DiagonalLeft, DiagonalRight = o.DiagonalRight };
+            Put(t, l, b, e, c);
+            if (o?.Top != null) Put(t, l, t, e, new Format { Borders = new Borders { Top = o.Top } });
+            if (o?.Bottom != null) Put(b, l, b, e, new Format { Borders = new Borders { Bottom = o.Bottom } });
+            if (o?.Left != null) Put(t, l, b, l, new Format { Borders = new Borders { Left = o.Left } });
+            if (o?.Right != null) Put(t, e, b, e, new Format { Borders = new Borders { Right = o.Right } });
+            if (insideH != null) { Put(t, l, b - 1, e, new Format { Borders = new Borders { Bottom = insideH.Clone() } }); Put(t + 1, l, b, e, new Format { Borders = new Borders { Top = insideH.Clone() } }); }
+            if (insideV != null) { Put(t, l, b, e - 1, new Format { Borders = new Borders { Right = insideV.Clone() } }); Put(t, l + 1, b, e, new Format { Borders = new Borders { Left = insideV.Clone() } }); }
             Modified();
             return true;
         }
-        public static bool ApplySelectionFormat(Format f, Border insideH, Border insideV) => ApplySelectionFormat(f);
         public static bool GetSelectionFormat(out Format f)
         {
             f = CellFormat(ActiveRange.ActiveCell);
+            (f.Alignment ??= new Alignment()).Merge = IsSelectionMerged();
             return true;
         }
         public static void GetSelectionAndMergeFormat(ref Format f) => GetSelectionFormat(out f);
         public static void CollectBorders(ref Borders outside, ref Border insideH, ref Border insideV, ref bool hasInsideH, ref bool hasInsideV)
         {
-            outside = CellFormat(ActiveRange.ActiveCell).Borders ?? new Borders();
+            Borders first = CellFormat(ActiveRange.TopLeft).Borders, last = CellFormat(ActiveRange.BottomRight).Borders;
+            outside = new Borders { Top = first?.Top, Left = first?.Left, Bottom = last?.Bottom, Right = last?.Right, DiagonalLeft = first?.DiagonalLeft, DiagonalRight = first?.DiagonalRight };
             hasInsideH = ActiveRange.RowsCount > 1;
             hasInsideV = ActiveRange.ColumnsCount > 1;
+            insideH = hasInsideH ? first?.Bottom : null;
+            insideV = hasInsideV ? first?.Right : null;
         }
         public static bool ChangeDecimalPlacesOfSelection(int delta) => false;
         public static string GetPreviewForNumberFormatAndActiveCell(NumberFormat f) =>
