@@ -8,7 +8,9 @@ namespace ExcelLibInterop
     public class PageSetupData
     {
         public Orientation Orientation { get; set; }
-        public uint PaperSize { get; set; }
+        // A new page names its paper by kind, as printing counts them (A4 = 9 where the region is metric, else Letter = 1), with no
+        // width and height: those are for a custom size (kind 0), and the paper list gives a named kind's size.
+        public uint PaperSize { get; set; } = System.Globalization.RegionInfo.CurrentRegion.IsMetric ? 9u : 1u;
         public double? PaperWidth { get; set; }
         public double? PaperHeight { get; set; }
         public double Scale { get; set; } = 1;
