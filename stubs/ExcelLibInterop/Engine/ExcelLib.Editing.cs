@@ -26,10 +26,13 @@ namespace ExcelLibInterop
         public static void Repeat() { }
         public static void RemoveSubtotals() { }
 
-        public static bool IsSelectionMerged() => Act.Merged.Contains(SelKey);
+        // A merged area that holds the active cell counts as merged; merging or unmerging first drops the merged areas the selection meets.
+        public static bool IsSelectionMerged() => Act.Merged.Any(m => m.Item1 <= ActiveRange.ActiveCell.Row && ActiveRange.ActiveCell.Row <= m.Item3 && m.Item2 <= ActiveRange.ActiveCell.Col && ActiveRange.ActiveCell.Col <= m.Item4);
         public static void MergeCells(bool merge)
         {
-            if (merge) Act.Merged.Add(SelKey); else Act.Merged.Remove(SelKey);
+            var s = SelKey;
+            Act.Merged.RemoveWhere(m => m.Item1 <= s.Item3 && s.Item1 <= m.Item3 && m.Item2 <= s.Item4 && s.Item2 <= m.Item4);
+            if (merge) Act.Merged.Add(s);
             Modified();
         }
         // Text is not measured: a column fits its longest text in characters, a row takes the one-line default height.
@@ -40,10 +43,17 @@ namespace ExcelLibInterop
             Modified();
         }
         public static void AutoFitRows() => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, null);
-        public static void HideRows(bool hide) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, hide ? 0 : (double?)null);
-        public static void HideColumns(bool hide) => SetSizes(Act.ColumnWidths, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, hide ? 0 : (double?)null);
-        static double RowHeight(int row) => Act.RowHeights.TryGetValue(row, out var h) ? h : 15;
-        static double ColumnWidth(int col) => Act.ColumnWidths.TryGetValue(col, out var w) ? w : 8.43;
+        // Hidden rows and columns are kept apart from their sizes, which come back on unhiding.
+        public static void HideRows(bool hide) => Hide(Act.HiddenRows, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, hide);
+        public static void HideColumns(bool hide) => Hide(Act.HiddenColumns, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, hide);
+        static void Hide(HashSet<int> hidden, int from, int to, bool hide)
+        {
+            if (hide) for (int i = from; i <= to; i++) hidden.Add(i);
+            else hidden.RemoveWhere(i => i >= from && i <= to);
+            Modified();
+        }
+        static double RowHeight(int row) => Act.HiddenRows.Contains(row) ? 0 : Act.RowHeights.TryGetValue(row, out var h) ? h : 15;
+        static double ColumnWidth(int col) => Act.HiddenColumns.Contains(col) ? 0 : Act.ColumnWidths.TryGetValue(col, out var w) ? w : 8.43;
         public static double GetSelectionRowHeight() => RowHeight(ActiveRange.TopLeft.Row);
         public static void SetSelectionRowHeight(double height) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, height);
         public static double GetSelectionColumnWidth() => ColumnWidth(ActiveRange.TopLeft.Col);
