@@ -430,7 +430,7 @@ namespace ExcelLibInterop
         public static ImageSource GetPreviewOfPage(int page, double width, double height, System.Windows.Point topLeft, double scale, int dpiX, int dpiY) => null;
 
         // ---- comments and hyperlinks ----
-        public static bool CanSetComment() => hasDocument;
+        public static bool CanSetComment() => hasDocument && Act.Protection?.Objects != false;
         public static void GetComment(out string text, out string author)
         {
             Act.Comments.TryGetValue((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col), out var c);
@@ -447,7 +447,7 @@ namespace ExcelLibInterop
             else Act.Comments[(cell.Row, cell.Col)] = (author, text);
             Modified();
         }
-        public static bool CanSetHyperlink() => hasDocument;
+        public static bool CanSetHyperlink() => hasDocument && Act.Protection?.InsertHyperlinks != false;
         public static bool CanEditHyperlink() => Act.Links.ContainsKey((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col));
         public static bool ContainsHyperlinks() => Act.Links.Keys.Any(k => ActiveRange.Contains(k.Item1, k.Item2));
         public static bool GetHyperlink(out HyperlinkProperties hp) => GetHyperlink(ActiveRange.ActiveCell, out hp);
