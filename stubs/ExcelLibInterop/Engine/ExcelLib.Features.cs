@@ -56,7 +56,42 @@ namespace ExcelLibInterop
         public static Dictionary<string, bool> GetNamesAndFunctionsSuggestions(string prefix) =>
             names.Where(n => n.Name.StartsWith(prefix ?? "", StringComparison.OrdinalIgnoreCase)).Select(n => n.Name).Distinct().ToDictionary(n => n, n => true);
         public static uint GetCreateNamesFromSelectionFlags() => 0;
-        public static void CreateNamesFromSelection(uint flags, AsyncTaskCallback cb) => Run(cb);
+        // Flags 1 top row, 2 left column, 4 bottom row, 8 right column: each column (row) of the selection is named by its text on that edge
+        // and refers to its cells inside the chosen edges; a text is made a valid name or skipped, and an existing workbook name takes the new range.
+        public static void CreateNamesFromSelection(uint flags, AsyncTaskCallback cb)
+        {
+            var r = ActiveRange;
+            int top = r.TopLeft.Row + (int)(flags & 1), left = r.TopLeft.Col + (int)(flags >> 1 & 1);
+            int bottom = r.BottomRight.Row - (int)(flags >> 2 & 1), right = r.BottomRight.Col - (int)(flags >> 3 & 1);
+            var made = new List<(string Text, ExcelRange Range)>();
+            foreach (var ((row, col), text) in Act.Cells.Where(kv => top <= bottom && left <= right && !string.IsNullOrWhiteSpace(kv.Value)))
+            {
+                if (col >= left && col <= right && ((flags & 1) != 0 && row == r.TopLeft.Row || (flags & 4) != 0 && row == r.BottomRight.Row))
+                    made.Add((text, new ExcelRange(top, col, bottom, col)));
+                if (row >= top && row <= bottom && ((flags & 2) != 0 && col == r.TopLeft.Col || (flags & 8) != 0 && col == r.BottomRight.Col))
+                    made.Add((text, new ExcelRange(row, left, row, right)));
+            }
+            foreach (var (text, range) in made)
+            {
+                var name = Regex.Replace(text.Trim(), @"[^\p{L}\p{N}_.\\]", "_");
+                if (!ValidName(name)) name = "_" + name;
+                if (!ValidName(name)) continue;
+                range.Sheet = Act.Name;
+                names.RemoveAll(n => n.SheetIndex < 0 && string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase));
+                names.Add(new NameData { Name = name, Range = "=" + range.AbsoluteFullAddress });
+                modified = true;
+            }
+            Run(cb);
+        }
+        // A name is looked up among the active sheet's names, then the workbook's; "Sheet2!Local" or "'My sheet'!Local" among that sheet's names.
+        static NameData FindName(string reference)
+        {
+            var m = Regex.Match(reference ?? "", @"^(?:'((?:[^']|'')+)'|([^!':]+))!([^!]+)$");
+            int at = m.Success ? sheets.FindIndex(s => string.Equals(s.Name, m.Groups[1].Success ? m.Groups[1].Value.Replace("''", "'") : m.Groups[2].Value, StringComparison.OrdinalIgnoreCase)) : active;
+            string n = m.Success ? m.Groups[3].Value : reference;
+            return names.Where(x => string.Equals(x.Name, n, StringComparison.OrdinalIgnoreCase) && (m.Success ? at >= 0 && x.SheetIndex == at : x.SheetIndex == at || x.SheetIndex < 0))
+                .OrderByDescending(x => x.SheetIndex).FirstOrDefault();
+        }
 
         // ---- functions and formula editing (no formula is parsed or evaluated) ----
         public static int GetFunctionCategoriesCount() => 0;

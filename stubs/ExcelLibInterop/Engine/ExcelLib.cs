@@ -336,11 +336,11 @@ namespace ExcelLibInterop
         public static bool CanGotoCell() => hasDocument;
         public static bool Goto(string reference)
         {
-            var name = names.FirstOrDefault(n => string.Equals(n.Name, reference, StringComparison.OrdinalIgnoreCase));
+            var name = FindName(reference);
             var r = new ExcelRange();
             if (!r.IsValidAddress(name?.Range ?? reference)) return false;
             r = new ExcelRange(name?.Range ?? reference);
-            int i = r.Sheet == null ? active : sheets.FindIndex(s => s.Name == r.Sheet);
+            int i = r.Sheet == null ? (name?.SheetIndex >= 0 ? name.SheetIndex : active) : sheets.FindIndex(s => s.Name == r.Sheet);
             if (i < 0) return false;
             Activate(i);
             ActiveRange = r;
