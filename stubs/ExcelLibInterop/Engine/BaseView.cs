@@ -88,7 +88,14 @@ namespace ExcelLibInterop
         public HitTestKind hitTest(Point p) =>
             p.X < Left && p.Y < Top ? HitTestKind.HitTestKind_InHeadingCorner :
             p.Y < Top ? (Edge(p.X, false) >= 0 ? HitTestKind.HitTestKind_ColumnHeaderSplitter : HitTestKind.HitTestKind_ColumnHeader) :
-            p.X < Left ? (Edge(p.Y, true) >= 0 ? HitTestKind.HitTestKind_RowHeaderSplitter : HitTestKind.HitTestKind_RowHeader) : HitTestKind.HitTestKind_InDataArea;
+            p.X < Left ? (Edge(p.Y, true) >= 0 ? HitTestKind.HitTestKind_RowHeaderSplitter : HitTestKind.HitTestKind_RowHeader) : InCell(CellFromPoint(p.X, p.Y));
+        // A cell with a hyperlink is hit as the link, else one with a comment as the comment.
+        static HitTestKind InCell(CellAddress c)
+        {
+            string author = null, text = null;
+            ExcelLib.GetComment(c, ref author, ref text);
+            return ExcelLib.GetHyperlink(c, out _) ? HitTestKind.HitTestKind_Hyperlink : text != null ? HitTestKind.HitTestKind_Comment : HitTestKind.HitTestKind_InDataArea;
+        }
         // The row or column whose far edge lies within 3 pixels of a header point, or -1.
         int Edge(double at, bool rows)
         {
@@ -171,7 +178,7 @@ namespace ExcelLibInterop
         public bool handleLeftMouseButtonDown(double x, double y, KeyboardFlags flags)
         {
             dragKind = hitTest(new Point((int)x, (int)y));
-            if (dragKind is not (HitTestKind.HitTestKind_InDataArea or HitTestKind.HitTestKind_RowHeader or HitTestKind.HitTestKind_ColumnHeader or HitTestKind.HitTestKind_InHeadingCorner)) return false;
+            if (dragKind is not (HitTestKind.HitTestKind_InDataArea or HitTestKind.HitTestKind_Hyperlink or HitTestKind.HitTestKind_Comment or HitTestKind.HitTestKind_RowHeader or HitTestKind.HitTestKind_ColumnHeader or HitTestKind.HitTestKind_InHeadingCorner)) return false;
             dragging = true;
             Select(CellFromPoint(x, y), flags.HasFlag(KeyboardFlags.KeyboardFlag_Shift), dragKind);
             return true;
