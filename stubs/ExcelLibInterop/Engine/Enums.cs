@@ -61,7 +61,7 @@ namespace ExcelLibInterop
     public enum ClipboardCopyType { anyType, clipText, clipDocx, clipRTF, clipHTML, clipShapes }
     public enum FillOptions { fillCopyCells, fillSeries, fillFormats, fillNoFormats, fillCopyNoFormats }
     public enum SetPrintAreaResult { OK, InfoSingleCell, InvalidArea }
-    public enum SearchScope { SearchInSheet }
+    public enum SearchScope { SearchInSheet, SearchInWorkbook }
     public enum AsyncOperationType { }
     public enum SCROLLTIP_VIS { }
     public enum BuiltInStyle

@@ -214,14 +214,19 @@ namespace ExcelLibInterop
         static bool Matches(string v, FindReplaceCommandOptions o) => o.IsEntireCells
             ? string.Equals(v, o.SearchText, o.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase)
             : v.IndexOf(o.SearchText ?? "", o.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) >= 0;
+        // The sheets searched: the active one, or within the workbook each visible sheet from the active one on, round to it.
+        static List<int> Searched(FindReplaceCommandOptions o) => o.Scope == SearchScope.SearchInWorkbook
+            ? Enumerable.Range(0, sheets.Count).Select(i => (active + i) % sheets.Count).Where(i => !sheets[i].Hidden).ToList() : new List<int> { active };
         public static void Find(FindReplaceCommandOptions o)
         {
-            var cells = Act.Cells.Where(kv => Matches(kv.Value, o)).Select(kv => kv.Key).OrderBy(k => k.Item1).ThenBy(k => k.Item2).ToList();
+            var order = Searched(o);
+            var cells = order.SelectMany((s, n) => sheets[s].Cells.Where(kv => Matches(kv.Value, o)).Select(kv => (n, kv.Key.Item1, kv.Key.Item2))).OrderBy(k => k).ToList();
             if (!o.IsForward) cells.Reverse();
-            var start = (o.StartRow, o.StartCol);
+            var start = (0, o.StartRow, o.StartCol);
             var hit = cells.FirstOrDefault(k => o.IsForward ? k.CompareTo(start) > 0 : k.CompareTo(start) < 0);
             if (!cells.Contains(hit)) { if (cells.Count == 0) return; hit = cells[0]; }
-            ActiveRange = new ExcelRange(new CellAddress(hit.Item1, hit.Item2));
+            Activate(order[hit.Item1]);
+            ActiveRange = new ExcelRange(new CellAddress(hit.Item2, hit.Item3));
             baseView?.makeSelectionVisible();
         }
         public static void Replace(FindReplaceCommandOptions o)
@@ -230,14 +235,22 @@ namespace ExcelLibInterop
             if (Act.Cells.TryGetValue((c.Row, c.Col), out var v) && Matches(v, o)) ReplaceIn(c.Row, c.Col, v, o);
             Find(o);
         }
+        // Within the workbook a protected sheet is left as it is.
         public static void ReplaceAll(FindReplaceCommandOptions o)
         {
-            var hits = Act.Cells.Where(kv => Matches(kv.Value, o)).ToList();
-            foreach (var kv in hits) ReplaceIn(kv.Key.Item1, kv.Key.Item2, kv.Value, o);
+            var hits = Searched(o).Select(i => sheets[i]).Where(s => s.Protection == null).SelectMany(s => s.Cells.Where(kv => Matches(kv.Value, o)).Select(kv => (s, kv.Key, kv.Value))).ToList();
+            foreach (var (s, key, v) in hits)
+            {
+                var t = Replaced(v, o);
+                if (string.IsNullOrEmpty(t)) s.Cells.Remove(key); else s.Cells[key] = t;
+            }
+            if (hits.Count > 0) Modified();
+            viewer?.updateBarFieldString();
             viewer?.cellsReplaced(hits.Count);
         }
-        static void ReplaceIn(int row, int col, string v, FindReplaceCommandOptions o) =>
-            SetCellText(new CellAddress(row, col), o.IsEntireCells ? o.ReplaceText : Regex.Replace(v, Regex.Escape(o.SearchText), (o.ReplaceText ?? "").Replace("$", "$$"), o.IsCaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase));
+        static string Replaced(string v, FindReplaceCommandOptions o) =>
+            o.IsEntireCells ? o.ReplaceText : Regex.Replace(v, Regex.Escape(o.SearchText), (o.ReplaceText ?? "").Replace("$", "$$"), o.IsCaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase);
+        static void ReplaceIn(int row, int col, string v, FindReplaceCommandOptions o) => SetCellText(new CellAddress(row, col), Replaced(v, o));
         public static bool FindAndSelect(uint index) => false;
 
         // ---- tables ----
