@@ -50,11 +50,13 @@ namespace ExcelLibInterop
     public class BaseView : IDisposable
     {
         const double CellWidth = 64, CellHeight = 20, HeadingWidth = 40;
+        const double Grip = 10; // how near a selection corner a touch takes its handle
         internal ITableViewListener Listener { get; private set; }
         double viewWidth, viewHeight;
         Point offset;
         bool dragging;
         HitTestKind dragKind;
+        (bool Right, bool Bottom)? touchCorner;
 
         public double Zoom { get; set; } = 1;
         public List<Rect> AutoFilterRects => new List<Rect>();
@@ -195,8 +197,24 @@ namespace ExcelLibInterop
             if (!ExcelLib.ActiveRange.Contains(cell.Row, cell.Col)) Select(cell, false, kind);
             Listener?.showContextControls(new Point((int)x, (int)y), kind);
         }
-        public void handleTouchDown(Point p) => handleLeftMouseButtonDown(p.X, p.Y, KeyboardFlags.KeyboardFlag_None);
-        public void handleTouchMove(Point p) => handleMouseMove(p, KeyboardFlags.KeyboardFlag_None);
+        // A touch on a corner of the selection (its handle) keeps the range with the opposite corner as anchor; the touched corner
+        // then follows the finger to the nearest grid line. A touch elsewhere is a click.
+        public void handleTouchDown(Point p)
+        {
+            var r = ExcelLib.ActiveRange;
+            var box = RangeRect(r);
+            bool right = Math.Abs(p.X - box.Right) <= Grip, bottom = Math.Abs(p.Y - box.Bottom) <= Grip;
+            touchCorner = (right || Math.Abs(p.X - box.Left) <= Grip) && (bottom || Math.Abs(p.Y - box.Top) <= Grip) ? (right, bottom) : null;
+            if (touchCorner == null) { handleLeftMouseButtonDown(p.X, p.Y, KeyboardFlags.KeyboardFlag_None); return; }
+            ExcelLib.ActiveRange = new ExcelRange(r.TopLeft.Row, r.TopLeft.Col, r.BottomRight.Row, r.BottomRight.Col)
+                { ActiveCell = new CellAddress(bottom ? r.TopLeft.Row : r.BottomRight.Row, right ? r.TopLeft.Col : r.BottomRight.Col) };
+            dragging = true;
+        }
+        public void handleTouchMove(Point p)
+        {
+            if (dragging && touchCorner is (bool right, bool bottom)) Select(CellFromPoint(p.X + (right ? -W : W) / 2, p.Y + (bottom ? -H : H) / 2), true);
+            else handleMouseMove(p, KeyboardFlags.KeyboardFlag_None);
+        }
         public void handleTouchUp(Point start, Point end, ref bool ignoreHyperlink) => dragging = false;
 
         // On a header edge: the row or column before it, the edge's position and the drag's limits.
