@@ -57,7 +57,42 @@ namespace ExcelLibInterop
         public static Dictionary<string, bool> GetNamesAndFunctionsSuggestions(string prefix) =>
             names.Where(n => n.Name.StartsWith(prefix ?? "", StringComparison.OrdinalIgnoreCase)).Select(n => n.Name).Distinct().ToDictionary(n => n, n => true);
         public static uint GetCreateNamesFromSelectionFlags() => 0;
-        public static void CreateNamesFromSelection(uint flags, AsyncTaskCallback cb) => Run(cb);
+        // Flags 1 top row, 2 left column, 4 bottom row, 8 right column: each column (row) of the selection is named by its text on that edge
+        // and refers to its cells inside the chosen edges; a text is made a valid name or skipped, and an existing workbook name takes the new range.
+        public static void CreateNamesFromSelection(uint flags, AsyncTaskCallback cb)
+        {
+            var r = ActiveRange;
+            int top = r.TopLeft.Row + (int)(flags & 1), left = r.TopLeft.Col + (int)(flags >> 1 & 1);
+            int bottom = r.BottomRight.Row - (int)(flags >> 2 & 1), right = r.BottomRight.Col - (int)(flags >> 3 & 1);
+            var made = new List<(string Text, ExcelRange Range)>();
+            foreach (var ((row, col), text) in Act.Cells.Where(kv => top <= bottom && left <= right && !string.IsNullOrWhiteSpace(kv.Value)))
+            {
+                if (col >= left && col <= right && ((flags & 1) != 0 && row == r.TopLeft.Row || (flags & 4) != 0 && row == r.BottomRight.Row))
+                    made.Add((text, new ExcelRange(top, col, bottom, col)));
+                if (row >= top && row <= bottom && ((flags & 2) != 0 && col == r.TopLeft.Col || (flags & 8) != 0 && col == r.BottomRight.Col))
+                    made.Add((text, new ExcelRange(row, left, row, right)));
+            }
+            foreach (var (text, range) in made)
+            {
+                var name = Regex.Replace(text.Trim(), @"[^\p{L}\p{N}_.\\]", "_");
+                if (!ValidName(name)) name = "_" + name;
+                if (!ValidName(name)) continue;
+                range.Sheet = Act.Name;
+                names.RemoveAll(n => n.SheetIndex < 0 && string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase));
+                names.Add(new NameData { Name = name, Range = "=" + range.AbsoluteFullAddress });
+                modified = true;
+            }
+            Run(cb);
+        }
+        // A name is looked up among the active sheet's names, then the workbook's; "Sheet2!Local" or "'My sheet'!Local" among that sheet's names.
+        static NameData FindName(string reference)
+        {
+            var m = Regex.Match(reference ?? "", @"^(?:'((?:[^']|'')+)'|([^!':]+))!([^!]+)$");
+            int at = m.Success ? sheets.FindIndex(s => string.Equals(s.Name, m.Groups[1].Success ? m.Groups[1].Value.Replace("''", "'") : m.Groups[2].Value, StringComparison.OrdinalIgnoreCase)) : active;
+            string n = m.Success ? m.Groups[3].Value : reference;
+            return names.Where(x => string.Equals(x.Name, n, StringComparison.OrdinalIgnoreCase) && (m.Success ? at >= 0 && x.SheetIndex == at : x.SheetIndex == at || x.SheetIndex < 0))
+                .OrderByDescending(x => x.SheetIndex).FirstOrDefault();
+        }
 
         // ---- functions and formula editing (no formula is parsed or evaluated) ----
         public static int GetFunctionCategoriesCount() => 0;
@@ -252,14 +287,19 @@ namespace ExcelLibInterop
         static bool Matches(string v, FindReplaceCommandOptions o) => o.IsEntireCells
             ? string.Equals(v, o.SearchText, o.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase)
             : v.IndexOf(o.SearchText ?? "", o.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) >= 0;
+        // The sheets searched: the active one, or within the workbook each visible sheet from the active one on, round to it.
+        static List<int> Searched(FindReplaceCommandOptions o) => o.Scope == SearchScope.SearchInWorkbook
+            ? Enumerable.Range(0, sheets.Count).Select(i => (active + i) % sheets.Count).Where(i => !sheets[i].Hidden).ToList() : new List<int> { active };
         public static void Find(FindReplaceCommandOptions o)
         {
-            var cells = Act.Cells.Where(kv => Matches(kv.Value, o)).Select(kv => kv.Key).OrderBy(k => k.Item1).ThenBy(k => k.Item2).ToList();
+            var order = Searched(o);
+            var cells = order.SelectMany((s, n) => sheets[s].Cells.Where(kv => Matches(kv.Value, o)).Select(kv => (n, kv.Key.Item1, kv.Key.Item2))).OrderBy(k => k).ToList();
             if (!o.IsForward) cells.Reverse();
-            var start = (o.StartRow, o.StartCol);
+            var start = (0, o.StartRow, o.StartCol);
             var hit = cells.FirstOrDefault(k => o.IsForward ? k.CompareTo(start) > 0 : k.CompareTo(start) < 0);
             if (!cells.Contains(hit)) { if (cells.Count == 0) return; hit = cells[0]; }
-            ActiveRange = new ExcelRange(new CellAddress(hit.Item1, hit.Item2));
+            Activate(order[hit.Item1]);
+            ActiveRange = new ExcelRange(new CellAddress(hit.Item2, hit.Item3));
             baseView?.makeSelectionVisible();
         }
         public static void Replace(FindReplaceCommandOptions o)
@@ -268,14 +308,22 @@ namespace ExcelLibInterop
             if (Act.Cells.TryGetValue((c.Row, c.Col), out var v) && Matches(v, o)) ReplaceIn(c.Row, c.Col, v, o);
             Find(o);
         }
+        // Within the workbook a protected sheet is left as it is.
         public static void ReplaceAll(FindReplaceCommandOptions o)
         {
-            var hits = Act.Cells.Where(kv => Matches(kv.Value, o)).ToList();
-            foreach (var kv in hits) ReplaceIn(kv.Key.Item1, kv.Key.Item2, kv.Value, o);
+            var hits = Searched(o).Select(i => sheets[i]).Where(s => s.Protection == null).SelectMany(s => s.Cells.Where(kv => Matches(kv.Value, o)).Select(kv => (s, kv.Key, kv.Value))).ToList();
+            foreach (var (s, key, v) in hits)
+            {
+                var t = Replaced(v, o);
+                if (string.IsNullOrEmpty(t)) s.Cells.Remove(key); else s.Cells[key] = t;
+            }
+            if (hits.Count > 0) Modified();
+            viewer?.updateBarFieldString();
             viewer?.cellsReplaced(hits.Count);
         }
-        static void ReplaceIn(int row, int col, string v, FindReplaceCommandOptions o) =>
-            SetCellText(new CellAddress(row, col), o.IsEntireCells ? o.ReplaceText : Regex.Replace(v, Regex.Escape(o.SearchText), (o.ReplaceText ?? "").Replace("$", "$$"), o.IsCaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase));
+        static string Replaced(string v, FindReplaceCommandOptions o) =>
+            o.IsEntireCells ? o.ReplaceText : Regex.Replace(v, Regex.Escape(o.SearchText), (o.ReplaceText ?? "").Replace("$", "$$"), o.IsCaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase);
+        static void ReplaceIn(int row, int col, string v, FindReplaceCommandOptions o) => SetCellText(new CellAddress(row, col), Replaced(v, o));
         public static bool FindAndSelect(uint index) => false;
 
         // ---- tables ----

@@ -338,11 +338,11 @@ namespace ExcelLibInterop
         public static bool CanGotoCell() => hasDocument;
         public static bool Goto(string reference)
         {
-            var name = names.FirstOrDefault(n => string.Equals(n.Name, reference, StringComparison.OrdinalIgnoreCase));
+            var name = FindName(reference);
             var r = new ExcelRange();
             if (!r.IsValidAddress(name?.Range ?? reference)) return false;
             r = new ExcelRange(name?.Range ?? reference);
-            int i = r.Sheet == null ? active : sheets.FindIndex(s => s.Name == r.Sheet);
+            int i = r.Sheet == null ? (name?.SheetIndex >= 0 ? name.SheetIndex : active) : sheets.FindIndex(s => s.Name == r.Sheet);
             if (i < 0) return false;
             Activate(i);
             ActiveRange = r;
@@ -457,7 +457,7 @@ namespace ExcelLibInterop
         public static ImageSource GetPreviewOfPage(int page, double width, double height, System.Windows.Point topLeft, double scale, int dpiX, int dpiY) => null;
 
         // ---- comments and hyperlinks ----
-        public static bool CanSetComment() => hasDocument;
+        public static bool CanSetComment() => hasDocument && Act.Protection?.Objects != false;
         public static void GetComment(out string text, out string author)
         {
             Act.Comments.TryGetValue((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col), out var c);
@@ -474,7 +474,7 @@ namespace ExcelLibInterop
             else Act.Comments[(cell.Row, cell.Col)] = (author, text);
             Modified();
         }
-        public static bool CanSetHyperlink() => hasDocument;
+        public static bool CanSetHyperlink() => hasDocument && Act.Protection?.InsertHyperlinks != false;
         public static bool CanEditHyperlink() => Act.Links.ContainsKey((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col));
         public static bool ContainsHyperlinks() => Act.Links.Keys.Any(k => ActiveRange.Contains(k.Item1, k.Item2));
         public static bool GetHyperlink(out HyperlinkProperties hp) => GetHyperlink(ActiveRange.ActiveCell, out hp);
