@@ -1,4 +1,4 @@
-// Stand-in for the spreadsheet engine interop (ExcelLibInterop): names, rules, validation and page setup are kept and read back; other collections stay empty.
+// Stand-in for the spreadsheet engine interop (ExcelLibInterop): names, rules, validation and page setup are kept and read back; functions come from a small catalogue; other collections stay empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,18 +53,50 @@ namespace ExcelLibInterop
         public static List<NameData> GetNamesForWorkbook() => names.Where(n => n.SheetIndex < 0).Select(n => n.Clone()).ToList();
         public static List<NameData> GetNamesForSheet(string sheet) => names.Where(n => n.SheetIndex >= 0 && n.SheetIndex < sheets.Count && sheets[n.SheetIndex].Name == sheet).Select(n => n.Clone()).ToList();
         public static List<NameData> GetNamesForActiveSheet() => names.Where(n => n.SheetIndex < 0 || n.SheetIndex == active).Select(n => n.Clone()).ToList();
-        public static Dictionary<string, bool> GetNamesAndFunctionsSuggestions(string prefix) =>
-            names.Where(n => n.Name.StartsWith(prefix ?? "", StringComparison.OrdinalIgnoreCase)).Select(n => n.Name).Distinct().ToDictionary(n => n, n => true);
+        // Functions (false) and defined names (true) that start with the prefix.
+        public static Dictionary<string, bool> GetNamesAndFunctionsSuggestions(string prefix)
+        {
+            var found = Functions(null).Select(FunctionName).Where(f => f.StartsWith(prefix ?? "", StringComparison.OrdinalIgnoreCase)).ToDictionary(f => f, f => false);
+            foreach (var n in names.Where(n => n.Name.StartsWith(prefix ?? "", StringComparison.OrdinalIgnoreCase))) found[n.Name] = true;
+            return found;
+        }
         public static uint GetCreateNamesFromSelectionFlags() => 0;
         public static void CreateNamesFromSelection(uint flags, AsyncTaskCallback cb) => Run(cb);
 
         // ---- functions and formula editing (no formula is parsed or evaluated) ----
-        public static int GetFunctionCategoriesCount() => 0;
-        public static string GetFunctionCategoryName(FuncCategory c) => c.ToString();
-        public static int GetFunctionsCount(string category) => 0;
-        public static string GetFunctionName(string category, int i) => "";
-        public static string GetFunctionInvariantName(string category, int i) => "";
-        public static string GetFunctionDescription(string name) => "";
+        // A small catalogue: common functions of each category after the first (all of them), in FuncCategory order, each with its argument list.
+        static ResourceProviderBase resources;
+        static readonly (string Name, string[] Functions)[] catalogue =
+        {
+            ("Financial", new[] { "FV(rate, nper, pmt, [pv], [type])", "IRR(values, [guess])", "NPER(rate, pmt, pv, [fv], [type])", "NPV(rate, value1, [value2], ...)",
+                "PMT(rate, nper, pv, [fv], [type])", "PV(rate, nper, pmt, [fv], [type])", "RATE(nper, pmt, pv, [fv], [type], [guess])" }),
+            ("Date & Time", new[] { "DATE(year, month, day)", "DAY(serial_number)", "EDATE(start_date, months)", "HOUR(serial_number)", "MINUTE(serial_number)", "MONTH(serial_number)",
+                "NETWORKDAYS(start_date, end_date, [holidays])", "NOW()", "TIME(hour, minute, second)", "TODAY()", "WEEKDAY(serial_number, [return_type])", "YEAR(serial_number)" }),
+            ("Math & Trig", new[] { "ABS(number)", "INT(number)", "MOD(number, divisor)", "POWER(number, power)", "PRODUCT(number1, [number2], ...)", "RAND()",
+                "ROUND(number, num_digits)", "ROUNDDOWN(number, num_digits)", "ROUNDUP(number, num_digits)", "SQRT(number)", "SUM(number1, [number2], ...)",
+                "SUMIF(range, criteria, [sum_range])", "SUMPRODUCT(array1, [array2], ...)" }),
+            ("Lookup & Reference", new[] { "CHOOSE(index_num, value1, [value2], ...)", "COLUMN([reference])", "HLOOKUP(lookup_value, table_array, row_index_num, [range_lookup])",
+                "INDEX(array, row_num, [column_num])", "INDIRECT(ref_text, [a1])", "MATCH(lookup_value, lookup_array, [match_type])", "OFFSET(reference, rows, cols, [height], [width])",
+                "ROW([reference])", "VLOOKUP(lookup_value, table_array, col_index_num, [range_lookup])" }),
+            ("Text", new[] { "CONCATENATE(text1, [text2], ...)", "FIND(find_text, within_text, [start_num])", "LEFT(text, [num_chars])", "LEN(text)", "LOWER(text)",
+                "MID(text, start_num, num_chars)", "RIGHT(text, [num_chars])", "SUBSTITUTE(text, old_text, new_text, [instance_num])", "TEXT(value, format_text)", "TRIM(text)", "UPPER(text)" }),
+            ("Logical", new[] { "AND(logical1, [logical2], ...)", "FALSE()", "IF(logical_test, [value_if_true], [value_if_false])", "IFERROR(value, value_if_error)", "NOT(logical)",
+                "OR(logical1, [logical2], ...)", "TRUE()" }),
+            ("Statistical", new[] { "AVERAGE(number1, [number2], ...)", "COUNT(value1, [value2], ...)", "COUNTA(value1, [value2], ...)", "COUNTIF(range, criteria)",
+                "MAX(number1, [number2], ...)", "MEDIAN(number1, [number2], ...)", "MIN(number1, [number2], ...)" }),
+        };
+        // The first category's name is the host's text for "all", which the function lookup finds it by.
+        static string AllCategory => resources?.LoadString("FUNCCAT_AllString") ?? "All";
+        // The functions of the named category; any other name (null too) gives them all.
+        static IEnumerable<string> Functions(string category) =>
+            (IEnumerable<string>)catalogue.FirstOrDefault(c => c.Name == category).Functions ?? catalogue.SelectMany(c => c.Functions).OrderBy(f => f, StringComparer.Ordinal);
+        static string FunctionName(string function) => function.Substring(0, function.IndexOf('('));
+        public static int GetFunctionCategoriesCount() => catalogue.Length + 1;
+        public static string GetFunctionCategoryName(FuncCategory c) => c == FuncCategory.FUNCCAT_ALL ? AllCategory : catalogue[(int)c - 1].Name;
+        public static int GetFunctionsCount(string category) => Functions(category).Count();
+        public static string GetFunctionName(string category, int i) => FunctionName(Functions(category).ElementAt(i));
+        public static string GetFunctionInvariantName(string category, int i) => GetFunctionName(category, i);
+        public static string GetFunctionDescription(string name) => Functions(null).FirstOrDefault(f => string.Equals(FunctionName(f), name, StringComparison.OrdinalIgnoreCase)) ?? "";
         public static bool IsValidFormulaString(string s) => !string.IsNullOrEmpty(s);
         public static string FixFormulaString(string s) => s;
         public static string CycleFormulaAbsRelValues(string s, ref int selStart, ref int selEnd) => s;

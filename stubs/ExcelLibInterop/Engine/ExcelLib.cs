@@ -74,7 +74,11 @@ namespace ExcelLibInterop
         }
 
         // ---- lifetime and document ----
-        public static void Initialize(ResourceProviderBase resources, bool useLocalizedFunctions) => Reset();
+        public static void Initialize(ResourceProviderBase resources, bool useLocalizedFunctions)
+        {
+            ExcelLib.resources = resources;
+            Reset();
+        }
         public static void Shutdown() { subscriber?.Release(); subscriber = null; viewer = null; }
         public static void SetCrashlytics(ICrashlytics crashlytics) { }
         public static void SetClipboardConverter(EClipboardFormat format, HTMLClipboardConverter converter) { }
