@@ -1,8 +1,9 @@
-// Stand-in for the spreadsheet engine interop (ExcelLibInterop): one in-memory workbook, New/Open give one empty sheet, what is set is read back; no file format, no formula evaluation, no drawing.
+// Stand-in for the spreadsheet engine interop (ExcelLibInterop): one in-memory workbook, New/Open give one sheet (empty, or a text file's cells), what is set is read back; text files are read and written, no other file format, no formula evaluation, no drawing.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using ExcelAppCommon.Graphics;
@@ -111,9 +112,10 @@ namespace ExcelLibInterop
             modified = false;
         }
 
-        static void Load(string path, bool isNew)
+        static void Load(string path, bool isNew, string[] lines = null, TextImportOptions text = null)
         {
             Reset();
+            if (lines != null) Fill(Act, lines, text, 0, 0);
             hasDocument = true;
             docId = Guid.NewGuid().ToString();
             viewer?.setPropsForLoadedFile(path, Path.GetFileName(path ?? ""), 0, isNew, 0);
@@ -126,15 +128,21 @@ namespace ExcelLibInterop
             Load(path, true);
             Act.Rtl = rtl;
         }
+        // A text file is read into the one sheet with the given options; any other file gives one empty sheet.
         public static bool Open(string path, string tempDir, bool async, AsyncTaskCallback cb, TextImportOptions textOptions)
         {
-            bool ok = File.Exists(path);
-            if (ok) Load(path, false);
+            var lines = textOptions == null ? null : ReadLines(path, textOptions.Encoding);
+            bool ok = File.Exists(path) && (textOptions == null || lines != null);
+            if (ok) Load(path, false, lines, textOptions);
             return Run(cb, ok);
         }
         public static bool RecoverFile(string path, string tempDir, bool async, AsyncTaskCallback cb) => Open(path, tempDir, async, cb, null);
+        // With text options the active sheet is written as text; the native format is not written.
         public static bool Save(AsyncTaskCallback cb, string path, string type, TextExportOptions textOptions)
         {
+            if (textOptions != null)
+                try { File.WriteAllText(path, string.Concat(TextRows(textOptions).Select(l => l + textOptions.Eol)), TextEncoding(textOptions.Encoding)); }
+                catch (Exception e) when (e is IOException or UnauthorizedAccessException) { return Run(cb, false); }
             viewer?.setPropsForSaveFile(path, 0);
             modified = false;
             Log("Save " + path);
@@ -167,9 +175,87 @@ namespace ExcelLibInterop
             };
         }
         public static bool SupportsEncoding(string name) => true;
-        public static void GetPreviewData(string path, int start, int count, TextImportOptions options) => options.DelimitedPreview = new List<List<string>>();
-        public static void GetPreviewData(int start, int count, TextExportOptions options) => options.ExportPreview = new List<string>();
-        public static void DoImport(string path, TextImportOptions options, AsyncTaskCallback cb) => Run(cb, false);
+        static Encoding TextEncoding(string name) => Encoding.GetEncoding(name ?? "utf-8");
+        static string[] ReadLines(string path, string encoding)
+        {
+            try { return File.ReadAllLines(path, TextEncoding(encoding)); }
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException or ArgumentException) { return null; }
+        }
+        // Fixed width cuts a line at the split positions; delimited splits it at the delimiters outside the text qualifier (doubled inside it).
+        static List<string> SplitLine(string line, TextImportOptions o)
+        {
+            if (!o.SplitByDelimiters)
+            {
+                var at = o.SplitPositions.Where(p => p > 0 && p < line.Length).Prepend(0).Append(line.Length).ToList();
+                return at.Zip(at.Skip(1), (a, b) => line[a..b].Trim()).ToList();
+            }
+            string delimiters = (o.SplitByTabs ? "\t" : "") + (o.SplitByCommas ? "," : "") + (o.SplitByColons ? ":" : "") + (o.SplitBySpaces ? " " : "") + o.CustomDelimiters;
+            char? q = string.IsNullOrEmpty(o.TextQualifier) ? null : o.TextQualifier[0];
+            var cells = new List<string>();
+            var cell = new StringBuilder();
+            bool quoted = false;
+            for (int i = 0; i < line.Length; i++)
+            {
+                char c = line[i];
+                if (c == q && (quoted || cell.Length == 0))
+                {
+                    if (quoted && i + 1 < line.Length && line[i + 1] == q) cell.Append(line[++i]);
+                    else quoted = !quoted;
+                }
+                else if (!quoted && delimiters.Contains(c))
+                {
+                    cells.Add(cell.ToString());
+                    cell.Clear();
+                    while (o.TreatMultipleDelimitersAsOne && i + 1 < line.Length && delimiters.Contains(line[i + 1])) i++;
+                }
+                else cell.Append(c);
+            }
+            cells.Add(cell.ToString());
+            return cells;
+        }
+        // Puts the lines' cells into the sheet from the given cell on, the skipped columns left out.
+        static void Fill(Sheet sheet, string[] lines, TextImportOptions o, int row, int col)
+        {
+            for (int i = 0; i < lines.Length; i++)
+            {
+                var cells = SplitLine(lines[i], o).Where((_, j) => !o.SkippedColumns.Contains(j)).ToList();
+                for (int j = 0; j < cells.Count; j++)
+                    if (cells[j].Length == 0) sheet.Cells.Remove((row + i, col + j)); else sheet.Cells[(row + i, col + j)] = cells[j];
+            }
+        }
+        // The preview keeps every column (the dialog marks the skipped ones), padded to the widest line; for fixed width each whole line is its first cell.
+        public static void GetPreviewData(string path, int start, int count, TextImportOptions options)
+        {
+            var rows = (ReadLines(path, options.Encoding) ?? new string[0]).Skip(start).Take(count)
+                .Select(l => options.SplitByDelimiters ? SplitLine(l, options) : new List<string> { l }).ToList();
+            int width = rows.Select(r => r.Count).DefaultIfEmpty(0).Max();
+            foreach (var r in rows) r.AddRange(Enumerable.Repeat("", width - r.Count));
+            options.DelimitedPreview = rows;
+        }
+        // The active sheet's cells from A1 to the last used row and column, one line a row; a cell holding the separator, the qualifier or a line break is put in the qualifier.
+        static IEnumerable<string> TextRows(TextExportOptions o)
+        {
+            int rows = Act.Cells.Keys.Select(k => k.Item1 + 1).DefaultIfEmpty(0).Max(), cols = Act.Cells.Keys.Select(k => k.Item2 + 1).DefaultIfEmpty(0).Max();
+            string q = o.TextQualifier ?? "", sep = o.ColumnsSeparator ?? "";
+            string Field(string t) => q.Length > 0 && (t.Contains(sep) || t.Contains(q) || t.IndexOfAny(new[] { '\r', '\n' }) >= 0) ? q + t.Replace(q, q + q) + q : t;
+            return Enumerable.Range(0, rows).Select(r => string.Join(sep, Enumerable.Range(0, cols).Select(c => Field(Act.Cells.GetValueOrDefault((r, c), "")))));
+        }
+        // The export dialog counts rows from 1.
+        public static void GetPreviewData(int start, int count, TextExportOptions options) => options.ExportPreview = TextRows(options).Skip(start - 1).Take(count).ToList();
+        // Imports at TableLocation, or at A1 of a new sheet.
+        public static void DoImport(string path, TextImportOptions options, AsyncTaskCallback cb)
+        {
+            var lines = ReadLines(path, options.Encoding);
+            var at = new ExcelRange(0, 0, 0, 0);
+            bool ok = lines != null && (options.TableAsNewSheet || at.IsValidAddress(options.TableLocation));
+            if (ok && !options.TableAsNewSheet) at = new ExcelRange(options.TableLocation);
+            var sheet = ok ? sheets.FirstOrDefault(s => string.Equals(s.Name, at.Sheet ?? Act.Name, StringComparison.OrdinalIgnoreCase)) : null;
+            if (sheet == null) { Run(cb, false); return; }
+            if (options.TableAsNewSheet) { InsertSheet(Act.Rtl); sheet = Act; }
+            Fill(sheet, lines, options, at.TopLeft.Row, at.TopLeft.Col);
+            Modified();
+            Run(cb);
+        }
         public static bool CanImportText() => hasDocument;
         public static bool ImportText(CellAddress cell, string text) => false;
         public static void ExportToXPSFile(string path, PageSetupUIOptions options, AsyncTaskCallback cb) => Run(cb, false);
