@@ -160,7 +160,8 @@ namespace ExcelLibInterop
             ".tab" or ".tsv" => EFileFormats.TAB_OOC,
             _ => EFileFormats.Native,
         };
-        public static EFileFormats GetFileFormat(string path, bool checkContent) => RecognizeFormat(path);
+        // Unless asked to check the content, the stand-in takes a file for the native format: after a save the own code reads a text format here as a file that failed.
+        public static EFileFormats GetFileFormat(string path, bool checkContent) => checkContent ? RecognizeFormat(path) : EFileFormats.Native;
         // A text file's encoding is read from its byte order mark (UTF-8 without one); an unreadable file is not recognized.
         public static TextImportOptions RecognizeFile(string path)
         {
