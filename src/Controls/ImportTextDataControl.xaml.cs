@@ -25,6 +25,16 @@ namespace Spreadsheet.Controls
         }
 
         /// <summary>
+        /// Commits the delimiter and split-position boxes, whose bindings otherwise update only on
+        /// Return, before the dialog loads.
+        /// </summary>
+        internal void UpdateSource()
+        {
+            customDelimiters.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+            splitPositions.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+        }
+
+        /// <summary>
         /// The delimiter binding updates only explicitly: Return commits the typed text and Escape
         /// reverts it to the source value, and both then clear keyboard focus.
         /// </summary>

@@ -1,5 +1,7 @@
 using MobiSystems.Wpf.Dialogs;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Spreadsheet.Dialogs
 {
@@ -16,6 +18,7 @@ namespace Spreadsheet.Dialogs
         private void okButton_Click(object sender, RoutedEventArgs e)
         {
             // Setting DialogResult closes a ShowDialog window and reports true to the caller.
+            (Keyboard.FocusedElement as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             this.DialogResult = true;
         }
     }

@@ -44,6 +44,7 @@ namespace Spreadsheet.Dialogs
         private void LoadButton_Click(object sender, RoutedEventArgs e)
         {
             // Plain load without the destination step.
+            dataControl.UpdateSource();
             this.ImportWithOptions = false;
             this.DialogResult = true;
         }
@@ -52,6 +53,7 @@ namespace Spreadsheet.Dialogs
         {
             // Still a positive result; the caller reads ImportWithOptions to tell the two buttons
             // apart.
+            dataControl.UpdateSource();
             this.ImportWithOptions = true;
             this.DialogResult = true;
         }

@@ -3,6 +3,8 @@ using MobiSystems.Wpf.Dialogs;
 using Spreadsheet.Services;
 using Spreadsheet.ViewModels;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Spreadsheet.Dialogs
 {
@@ -18,6 +20,7 @@ namespace Spreadsheet.Dialogs
 
         private void OkClick(object sender, RoutedEventArgs e)
         {
+            (Keyboard.FocusedElement as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             this.DialogResult = true;
         }
 
@@ -27,6 +30,7 @@ namespace Spreadsheet.Dialogs
         /// </summary>
         private void previewButton_Click(object sender, RoutedEventArgs e)
         {
+            (Keyboard.FocusedElement as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             this.DialogResult = true;
             OfficeCommandsBase.FileMenuPrint.Execute(null, null);
         }

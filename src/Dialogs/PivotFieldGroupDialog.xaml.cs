@@ -2,6 +2,7 @@ using MobiSystems.Wpf.Dialogs;
 using MSAppNS;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Spreadsheet.Dialogs
 {
@@ -19,6 +20,7 @@ namespace Spreadsheet.Dialogs
         {
             // Pushes the group control's edits into its source before the dialog closes with a
             // positive result.
+            (Keyboard.FocusedElement as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             groupControl.UpdateSource();
             (this ?? this.Parent as Window).DialogResult = true;
         }

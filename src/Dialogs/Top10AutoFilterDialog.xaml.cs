@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Spreadsheet.Dialogs
 {
@@ -18,6 +20,7 @@ namespace Spreadsheet.Dialogs
         /// </summary>
         private void okButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            (Keyboard.FocusedElement as TextBox)?.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             base.DialogResult = true;
         }
     }
