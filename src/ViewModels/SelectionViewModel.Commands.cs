@@ -357,6 +357,7 @@ namespace Spreadsheet.ViewModels
             if (ExcelClipboard.setDataObject(data))
                 copy.setClipboardDataObject(data);
             copyObject = copy;
+            copyAddress = ExcelLib.ActiveRange.AbsoluteFullAddress;
         }
 
         internal void CanDoPaste(object sender, CanExecuteRoutedEventArgs e) => Allow(sender, e, () => ExcelLib.CanEditCell() && HasClipboardContent());
@@ -411,11 +412,14 @@ namespace Spreadsheet.ViewModels
         }
 
         /// <summary>
-        /// Cells copied in this document are pasted by the library; anything else comes from the
-        /// system clipboard, as text or as a picture.
+        /// Cells copied in this document are pasted by the library while their data object is still
+        /// on the clipboard; otherwise the copy is dropped and the system clipboard's text or
+        /// picture is pasted.
         /// </summary>
         void Paste(EDocComponent what)
         {
+            if (copyObject?.isCurrent() != true)
+                DoClearClipboardObject();
             if (HasInternalCopy())
                 PasteInternal(new PasteOptions(what));
             else if (ExcelClipboard.containsText(TextDataFormat.UnicodeText))
@@ -426,8 +430,39 @@ namespace Spreadsheet.ViewModels
 
         void PasteInternal(PasteOptions options)
         {
+            var at = ExcelLib.ActiveRange.ActiveCell;
             ExcelLib.Paste(options);
+            if (copyObject?.Cutting == true)
+                ClearCutSource(at, options.transpose);
             Changed();
+        }
+
+        /// <summary>
+        /// A pasted cut clears its cells outside the pasted area (contents, formats and comments)
+        /// and drops the copy, so it pastes once. The cleared parts are the cut's rows above and
+        /// below the pasted area and its columns left and right of it; the selection is restored.
+        /// </summary>
+        void ClearCutSource(CellAddress at, bool transpose)
+        {
+            var back = ExcelLib.ActiveRange.AbsoluteFullAddress;
+            var cut = new ExcelRange(copyAddress);
+            string sheet = copyAddress.Substring(0, copyAddress.LastIndexOf('!') + 1);
+            int top = cut.TopLeft.Row, left = cut.TopLeft.Col, bottom = top + cut.RowsCount - 1, right = left + cut.ColumnsCount - 1;
+            int pTop = at.Row, pLeft = at.Col, pBottom = pTop + (transpose ? cut.ColumnsCount : cut.RowsCount) - 1, pRight = pLeft + (transpose ? cut.RowsCount : cut.ColumnsCount) - 1;
+            if (!back.StartsWith(sheet))
+                pLeft = right + 1; // pasted on another sheet: the whole cut is cleared
+            string Cell(int row, int col) => new ExcelRange(new CellAddress(row, col)).Address;
+            foreach (var (r1, c1, r2, c2) in new[] { (top, left, Math.Min(bottom, pTop - 1), right), (Math.Max(top, pBottom + 1), left, bottom, right),
+                (top, left, bottom, Math.Min(right, pLeft - 1)), (top, Math.Max(left, pRight + 1), bottom, right) })
+            {
+                if (r1 > r2 || c1 > c2 || !ExcelLib.Goto(sheet + Cell(r1, c1) + ":" + Cell(r2, c2)))
+                    continue;
+                ExcelLib.ClearContents();
+                ExcelLib.ClearFormats();
+                ExcelLib.ClearComments();
+            }
+            ExcelLib.Goto(back);
+            DoClearClipboardObject();
         }
 
         void PasteClipboardFormat(string clipboardFormat, string libraryFormat)

@@ -32,6 +32,7 @@ namespace Spreadsheet.ViewModels
         ShapesSheetEditor shapesSheetEditor;
         ExcelShapeEditorViewModel excelShapeEditorViewModel;
         ExcelCopyObject copyObject;
+        string copyAddress;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
