@@ -23,5 +23,15 @@ namespace Spreadsheet.Tests
             Assert.Equal((int)ERuleEntryOpType.BetweenOp, rule.OperatorType);
             Assert.Equal("5", rule.Value2);
         }
+
+        [Fact]
+        public void HighlightSpecificTextKeepsAChangedOperatorAfterThePreviewRead()
+        {
+            var model = new HighlightCellRulesDialogViewModel(new ConditionalFormatData { RuleType = (int)ERuleEntryType.ContainedInTextTest });
+            Assert.Equal((int)ERuleEntryType.ContainedInTextTest, model.CFData.RuleType);
+
+            model.SelectedRankItem = model.RankItems[2];
+            Assert.Equal((int)ERuleEntryType.BeginsWithTest, model.CFData.RuleType);
+        }
     }
 }

@@ -240,6 +240,7 @@ internal class FontControlViewModel : INotifyPropertyChanged
 				// in both fonts.
 				_original.DoubleUnderline = null;
 				_modified.DoubleUnderline = null;
+				IsModified = true;
 
 				RaisePropertyChanged("IsUnderline");
 				RaisePropertyChanged("TextDecoration");
@@ -262,6 +263,7 @@ internal class FontControlViewModel : INotifyPropertyChanged
 			{
 				_original.VerticalAlign = value ? EFontVertAlign.VertAlignSuperscript : EFontVertAlign.VertAlignBaseline;
 				_modified.VerticalAlign = _original.VerticalAlign;
+				IsModified = true;
 				RaisePropertyChanged("IsSuperscript");
 				RaisePropertyChanged("IsSubscrtipt");
 				RaisePropertyChanged("FontSizeD");
@@ -282,6 +284,7 @@ internal class FontControlViewModel : INotifyPropertyChanged
 			{
 				_original.VerticalAlign = value ? EFontVertAlign.VertAlignSubscript : EFontVertAlign.VertAlignBaseline;
 				_modified.VerticalAlign = _original.VerticalAlign;
+				IsModified = true;
 				RaisePropertyChanged("IsSuperscript");
 				RaisePropertyChanged("IsSubscrtipt");
 				RaisePropertyChanged("FontSizeD");

@@ -374,10 +374,10 @@ namespace Spreadsheet.ViewModels.Dialogs
         {
             //unele tipe posibile in cf au acelasi enum la engine si la UI 
             //pentru cele cu rules trebuie re mapati
-            if (data.RuleType == (int)ERuleEntryType.SpecificText)
+            if (SelectedRule?.NativeData == (int)ERuleEntryType.SpecificText)
             {
-                // Selecting Specific Text with BeginsWithTest ends with RuleType set to
-                // BeginsWithTest.
+                // Every read takes the selected Specific Text operator, for example BeginsWithTest,
+                // as the RuleType, so an operator changed after a read still counts.
                 data.RuleType = data.OperatorType;
             }      
         }
