@@ -105,6 +105,7 @@ namespace Spreadsheet.Dialogs
             Width = old_state.WindowRect.Width;
             Height = old_state.WindowRect.Height;
             DataContext = old_state.DataContext;
+            (DataContext as EditConditionalRuleDialogViewModel)?.SetupCommandBindings(CommandBindings);
 
             // The field text is set after the new DataContext has taken effect, so bindings from
             // the restored context do not overwrite it.

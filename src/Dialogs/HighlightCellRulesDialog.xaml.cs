@@ -37,6 +37,7 @@ namespace Spreadsheet.Dialogs
                 this.Width = old_state.WindowRect.Width;
                 this.Height = old_state.WindowRect.Height;
                 this.DataContext = old_state.DataContext;
+                (this.DataContext as ViewModels.Dialogs.HighlightCellRulesDialogViewModel)?.SetupCommandBindings(CommandBindings);
                  
                 // Deferred so the field text is written after RestoreState returns. The closure
                 // also clears stored_state once the restore has run.

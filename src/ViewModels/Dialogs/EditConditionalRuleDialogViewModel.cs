@@ -3,6 +3,7 @@ using Spreadsheet.Dialogs;
 using Spreadsheet.Services;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using OfficeSuite.Localization;
@@ -61,6 +62,7 @@ namespace Spreadsheet.ViewModels.Dialogs
                     // on this item, so this assigns the same instance back.
                     selectedRuleItem.vm = DataBarsDialogVM;
                     DataBarsDialogVM.data = this.data;
+                    DataBarsDialogVM.DataItem = DataBarsDialogVM.DataItems.SingleOrDefault(p => p.Data == data.Rank);
                 }
                 break;
 
@@ -70,6 +72,7 @@ namespace Spreadsheet.ViewModels.Dialogs
                     format           = new Format();
                     selectedRuleItem.vm = ColorScalesDialogVM;
                     ColorScalesDialogVM.data = this.data;
+                    ColorScalesDialogVM.DataItem = ColorScalesDialogVM.DataItems.SingleOrDefault(p => p.Data == data.Rank);
                 }
                 break;
 
