@@ -970,6 +970,7 @@ namespace Spreadsheet.ViewModels
             {
                 var dlg = new StandaloneFontFormatDialog();
                 var format = activeFormat.Clone();
+                format.Font ??= new Font(); // the dialog edits this font in place
                 dlg.DataContext = new FontControlViewModel(format, false);
                 if (dlg.ShowDialog() == true)
                 {

@@ -89,7 +89,9 @@ namespace Spreadsheet.ViewModels
             get => options.PageSetup.Orientation == Orientation.Portrait;
             set
             {
-                options.PageSetup.Orientation = value ? Orientation.Portrait : Orientation.Landscape;
+                // The two buttons act as a choice of one: a click on the checked one changes nothing.
+                if (value)
+                    options.PageSetup.Orientation = Orientation.Portrait;
                 RaisePropertyChanged(nameof(IsPortrait));
                 RaisePropertyChanged(nameof(IsLandscape));
             }
@@ -98,7 +100,13 @@ namespace Spreadsheet.ViewModels
         public bool IsLandscape
         {
             get => !IsPortrait;
-            set => IsPortrait = !value;
+            set
+            {
+                if (value)
+                    options.PageSetup.Orientation = Orientation.Landscape;
+                RaisePropertyChanged(nameof(IsPortrait));
+                RaisePropertyChanged(nameof(IsLandscape));
+            }
         }
 
         /// <summary>
