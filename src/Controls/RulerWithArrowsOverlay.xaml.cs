@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Spreadsheet.ViewModels;
 
 namespace Spreadsheet.Controls
 {
@@ -119,6 +120,10 @@ namespace Spreadsheet.Controls
 
             if (Mouse.Captured == this)
             {
+                // The arrow's drop position becomes its break's character position (an arrow just
+                // deleted by a double-click has no break any more).
+                if (this.draggedArrow.DataContext is Column column)
+                    column.EndPos = this.ruler.AsCharPos(Canvas.GetLeft(this.draggedArrow.TemplatedParent as UIElement));
                 var ctnNext = ArrowFromIndex(this.dragIndex - 1);
                 var ctnPrev = ArrowFromIndex(this.dragIndex + 1);
                 if (ctnPrev != null && Canvas.GetLeft(this.draggedArrow.TemplatedParent as UIElement) == Canvas.GetLeft(ctnPrev))
