@@ -84,7 +84,8 @@ namespace Spreadsheet.SideBars
     /// <summary>
     /// Dependency graph of the formulas on the active sheet. A cell is read when it is first asked
     /// about, and the cells its formula refers to are read in turn; a node's dependents are the
-    /// read formulas that refer to it. Reload forgets what was read.
+    /// read formulas that refer to it. Sheet names match in any case. Reload reads every known cell
+    /// again.
     /// </summary>
     public class FormulaGraph
     {
@@ -94,11 +95,13 @@ namespace Spreadsheet.SideBars
         private static readonly Regex References = new Regex(
             @"(?<![\w.$'])(?:(?:'(?<sheet>[^']+)'|(?<sheet>[A-Za-z_][\w.]*))!)?\$?(?<c1>[A-Za-z]{1,3})\$?(?<r1>\d+)(?::\$?(?<c2>[A-Za-z]{1,3})\$?(?<r2>\d+))?(?![\w(])");
 
-        private readonly Dictionary<string, FormulaNode> nodes = new Dictionary<string, FormulaNode>();
+        private readonly Dictionary<string, FormulaNode> nodes = new Dictionary<string, FormulaNode>(StringComparer.OrdinalIgnoreCase);
 
         public void Reload()
         {
+            var known = nodes.Keys.ToList();
             nodes.Clear();
+            known.ForEach(key => Load(key));
         }
 
         public int GetNumberOfFormulas() => nodes.Values.Count(n => !string.IsNullOrEmpty(n.Formula));
@@ -246,7 +249,7 @@ namespace Spreadsheet.SideBars
             var sheet = ActiveSheet();
             int bang = key.LastIndexOf('!');
             string cell = key.Substring(bang + 1);
-            if (key.Substring(0, Math.Max(bang, 0)) != sheet || cell.Contains(':'))
+            if (!string.Equals(key.Substring(0, Math.Max(bang, 0)), sheet, StringComparison.OrdinalIgnoreCase) || cell.Contains(':'))
                 return node;
 
             string text = ExcelLib.GetCellFormulaValue(new ExcelRange(cell).TopLeft);
