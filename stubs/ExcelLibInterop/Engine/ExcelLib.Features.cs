@@ -229,12 +229,13 @@ namespace ExcelLibInterop
             viewer?.addedDataValidation();
         }
         // A committed text that breaks the rule over its cell raises the rule's error alert (when it shows one); the answer keeps
-        // the text (false) or drops it (true). Without an alert the text is kept.
+        // the text (false) or drops it (true), except after a stop alert (style 0), which never lets it in: there is no editor
+        // to retry in. Without an alert the text is kept.
         static void Validated(CellAddress c, string text, Action store)
         {
             var rule = GetDataValidation(c);
             if (rule?.IsErrorMessageVisible == true && Breaks(rule, text))
-                viewer?.showValidationError((int)rule.ErrorStyle, rule.ErrorMessageTitle, rule.ErrorMessageBody, text, new NBBoolAsyncResult(cancel => { if (!cancel) store(); }));
+                viewer?.showValidationError((int)rule.ErrorStyle, rule.ErrorMessageTitle, rule.ErrorMessageBody, text, new NBBoolAsyncResult(cancel => { if (!cancel && (int)rule.ErrorStyle != 0) store(); }));
             else store();
         }
         // Formulas, which are not evaluated, and blank texts pass; so does a bound that is a formula.

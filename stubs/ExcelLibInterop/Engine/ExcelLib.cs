@@ -433,7 +433,7 @@ namespace ExcelLibInterop
             var r = new ExcelRange();
             if (!r.IsValidAddress(name?.Range ?? reference)) return false;
             r = new ExcelRange(name?.Range ?? reference);
-            int i = r.Sheet == null ? (name?.SheetIndex >= 0 ? name.SheetIndex : active) : sheets.FindIndex(s => s.Name == r.Sheet);
+            int i = r.Sheet == null ? (name?.SheetIndex >= 0 ? name.SheetIndex : active) : sheets.FindIndex(s => string.Equals(s.Name, r.Sheet, StringComparison.OrdinalIgnoreCase));
             if (i < 0) return false;
             Activate(i);
             ActiveRange = r;
