@@ -362,7 +362,7 @@ namespace Spreadsheet.ViewModels
 
         internal void CanDoPaste(object sender, CanExecuteRoutedEventArgs e) => Allow(sender, e, () => ExcelLib.CanEditCell() && HasClipboardContent());
 
-        internal void CanPasteSpecial(object sender, CanExecuteRoutedEventArgs e) => Allow(sender, e, () => ExcelLib.CanEditCell() && HasInternalCopy());
+        internal void CanPasteSpecial(object sender, CanExecuteRoutedEventArgs e) => Allow(sender, e, () => ExcelLib.CanEditCell() && copyObject?.isCurrent() == true && HasInternalCopy());
 
         internal void CanDoInsertPaste(object sender, CanExecuteRoutedEventArgs e) => Allow(sender, e, () => ExcelLib.CanEditCell() && HasInternalCopy());
 
@@ -394,6 +394,10 @@ namespace Spreadsheet.ViewModels
 
         internal void DoPasteSpecial(object sender, ExecutedRoutedEventArgs e)
         {
+            if (copyObject?.isCurrent() != true)
+                DoClearClipboardObject();
+            if (!HasInternalCopy())
+                return;
             var model = new PasteSpecialDialogViewModel();
             if (ShowDialog(new PasteSpecialDialog(), model, sender) == true)
                 PasteInternal(model.Options);
@@ -432,13 +436,13 @@ namespace Spreadsheet.ViewModels
         {
             var at = ExcelLib.ActiveRange.ActiveCell;
             ExcelLib.Paste(options);
-            if (copyObject?.Cutting == true)
+            if (copyObject?.Cutting == true && options.component.HasFlag(EDocComponent.edcAll))
                 ClearCutSource(at, options.transpose);
             Changed();
         }
 
         /// <summary>
-        /// A pasted cut clears its cells outside the pasted area (contents, formats and comments)
+        /// A cut pasted whole clears its cells outside the pasted area (contents, formats and comments)
         /// and drops the copy, so it pastes once. The cleared parts are the cut's rows above and
         /// below the pasted area and its columns left and right of it; the selection is restored.
         /// </summary>
@@ -447,22 +451,41 @@ namespace Spreadsheet.ViewModels
             var back = ExcelLib.ActiveRange.AbsoluteFullAddress;
             var cut = new ExcelRange(copyAddress);
             string sheet = copyAddress.Substring(0, copyAddress.LastIndexOf('!') + 1);
-            int top = cut.TopLeft.Row, left = cut.TopLeft.Col, bottom = top + cut.RowsCount - 1, right = left + cut.ColumnsCount - 1;
-            int pTop = at.Row, pLeft = at.Col, pBottom = pTop + (transpose ? cut.ColumnsCount : cut.RowsCount) - 1, pRight = pLeft + (transpose ? cut.RowsCount : cut.ColumnsCount) - 1;
+            int top = cut.TopLeft.Row;
+            int left = cut.TopLeft.Col;
+            int bottom = top + cut.RowsCount - 1;
+            int right = left + cut.ColumnsCount - 1;
+            int pasteTop = at.Row;
+            int pasteLeft = at.Col;
+            int pasteBottom = pasteTop + (transpose ? cut.ColumnsCount : cut.RowsCount) - 1;
+            int pasteRight = pasteLeft + (transpose ? cut.RowsCount : cut.ColumnsCount) - 1;
             if (!back.StartsWith(sheet))
-                pLeft = right + 1; // pasted on another sheet: the whole cut is cleared
-            string Cell(int row, int col) => new ExcelRange(new CellAddress(row, col)).Address;
-            foreach (var (r1, c1, r2, c2) in new[] { (top, left, Math.Min(bottom, pTop - 1), right), (Math.Max(top, pBottom + 1), left, bottom, right),
-                (top, left, bottom, Math.Min(right, pLeft - 1)), (top, Math.Max(left, pRight + 1), bottom, right) })
             {
-                if (r1 > r2 || c1 > c2 || !ExcelLib.Goto(sheet + Cell(r1, c1) + ":" + Cell(r2, c2)))
-                    continue;
+                // Pasted on another sheet: the whole cut is cleared.
+                pasteLeft = right + 1;
+            }
+            ClearCutPart(sheet, top, left, Math.Min(bottom, pasteTop - 1), right);
+            ClearCutPart(sheet, Math.Max(top, pasteBottom + 1), left, bottom, right);
+            ClearCutPart(sheet, top, left, bottom, Math.Min(right, pasteLeft - 1));
+            ClearCutPart(sheet, top, Math.Max(left, pasteRight + 1), bottom, right);
+            ExcelLib.Goto(back);
+            DoClearClipboardObject();
+        }
+
+        static void ClearCutPart(string sheet, int top, int left, int bottom, int right)
+        {
+            if (top > bottom || left > right)
+            {
+                return;
+            }
+            string from = new ExcelRange(new CellAddress(top, left)).Address;
+            string to = new ExcelRange(new CellAddress(bottom, right)).Address;
+            if (ExcelLib.Goto(sheet + from + ":" + to))
+            {
                 ExcelLib.ClearContents();
                 ExcelLib.ClearFormats();
                 ExcelLib.ClearComments();
             }
-            ExcelLib.Goto(back);
-            DoClearClipboardObject();
         }
 
         void PasteClipboardFormat(string clipboardFormat, string libraryFormat)
