@@ -42,7 +42,7 @@ namespace ExcelLibInterop
                 Act.ColumnWidths[col.Key] = col.Max(kv => kv.Value.Length) + 1;
             Modified();
         }
-        public static void AutoFitRows() => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, null);
+        public static void AutoFitRows() => SetSizes(Act.RowHeights, Act.HiddenRows, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, null);
         // Hidden rows and columns are kept apart from their sizes, which come back on unhiding.
         public static void HideRows(bool hide) => Hide(Act.HiddenRows, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, hide);
         public static void HideColumns(bool hide) => Hide(Act.HiddenColumns, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, hide);
@@ -55,13 +55,17 @@ namespace ExcelLibInterop
         static double RowHeight(int row) => Act.HiddenRows.Contains(row) ? 0 : Act.RowHeights.TryGetValue(row, out var h) ? h : 15;
         static double ColumnWidth(int col) => Act.HiddenColumns.Contains(col) ? 0 : Act.ColumnWidths.TryGetValue(col, out var w) ? w : 8.43;
         public static double GetSelectionRowHeight() => RowHeight(ActiveRange.TopLeft.Row);
-        public static void SetSelectionRowHeight(double height) => SetSizes(Act.RowHeights, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, height);
+        public static void SetSelectionRowHeight(double height) => SetSizes(Act.RowHeights, Act.HiddenRows, ActiveRange.TopLeft.Row, ActiveRange.BottomRight.Row, height);
         public static double GetSelectionColumnWidth() => ColumnWidth(ActiveRange.TopLeft.Col);
-        public static void SetSelectionColumnWidth(double width) => SetSizes(Act.ColumnWidths, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, width);
-        static void SetSizes(Dictionary<int, double> sizes, int from, int to, double? size)
+        public static void SetSelectionColumnWidth(double width) => SetSizes(Act.ColumnWidths, Act.HiddenColumns, ActiveRange.TopLeft.Col, ActiveRange.BottomRight.Col, width);
+        // A size above 0 shows a hidden row or column again.
+        static void SetSizes(Dictionary<int, double> sizes, HashSet<int> hidden, int from, int to, double? size)
         {
             for (int i = from; i <= to; i++)
+            {
                 if (size.HasValue) sizes[i] = size.Value; else sizes.Remove(i);
+                if (size > 0) hidden.Remove(i);
+            }
             Modified();
         }
 
