@@ -121,8 +121,9 @@ namespace ExcelLibInterop
             ("Statistical", new[] { "AVERAGE(number1, [number2], ...)", "COUNT(value1, [value2], ...)", "COUNTA(value1, [value2], ...)", "COUNTIF(range, criteria)",
                 "MAX(number1, [number2], ...)", "MEDIAN(number1, [number2], ...)", "MIN(number1, [number2], ...)" }),
         };
-        // The first category's name is the host's text for "all", which the function lookup finds it by.
-        static string AllCategory => resources?.LoadString("FUNCCAT_AllString") ?? "All";
+        // The first category's name is the host's text for "all", which the function lookup finds it by; asked before
+        // Initialize hands the resources in, it is the key, which the host stand-in's localization gives as the text too.
+        static string AllCategory => resources?.LoadString("FUNCCAT_AllString") ?? "FUNCCAT_AllString";
         // The functions of the named category; any other name (null too) gives them all.
         static IEnumerable<string> Functions(string category) =>
             (IEnumerable<string>)catalogue.FirstOrDefault(c => c.Name == category).Functions ?? catalogue.SelectMany(c => c.Functions).OrderBy(f => f, StringComparer.Ordinal);
