@@ -82,10 +82,9 @@ namespace Spreadsheet.SideBars
     }
 
     /// <summary>
-    /// Dependency graph of the formulas on the active sheet. A cell is read when it is first asked
-    /// about, and the cells its formula refers to are read in turn; a node's dependents are the
-    /// read formulas that refer to it. Sheet names match in any case. Reload reads every known cell
-    /// again.
+    /// Dependency graph of the formulas on the active sheet. Every formula of the sheet's used range
+    /// is read on first use and on Reload, and the cells it refers to are read in turn; a node's
+    /// dependents are the formulas that refer to it. Sheet names match in any case.
     /// </summary>
     public class FormulaGraph
     {
@@ -97,16 +96,44 @@ namespace Spreadsheet.SideBars
 
         private readonly Dictionary<string, FormulaNode> nodes = new Dictionary<string, FormulaNode>(StringComparer.OrdinalIgnoreCase);
 
+        private bool loaded;
+
         public void Reload()
         {
-            var known = nodes.Keys.ToList();
             nodes.Clear();
-            known.ForEach(key => Load(key));
+            loaded = true;
+            var used = ExcelLib.GetUsedRange();
+            if (used == null)
+                return;
+            string sheet = ActiveSheet();
+            for (int row = used.TopLeft.Row; row < used.TopLeft.Row + used.RowsCount; row++)
+            {
+                for (int col = used.TopLeft.Col; col < used.TopLeft.Col + used.ColumnsCount; col++)
+                {
+                    var cell = new CellAddress(row, col);
+                    if (ExcelLib.GetCellFormulaValue(cell).StartsWith("="))
+                        Load(Normalize(new ExcelRange(cell).Address, sheet));
+                }
+            }
         }
 
-        public int GetNumberOfFormulas() => nodes.Values.Count(n => !string.IsNullOrEmpty(n.Formula));
+        public int GetNumberOfFormulas()
+        {
+            EnsureLoaded();
+            return nodes.Values.Count(n => !string.IsNullOrEmpty(n.Formula));
+        }
 
-        public int GetNumberOfDeps() => nodes.Values.Sum(n => n.Precedents.Count);
+        public int GetNumberOfDeps()
+        {
+            EnsureLoaded();
+            return nodes.Values.Sum(n => n.Precedents.Count);
+        }
+
+        private void EnsureLoaded()
+        {
+            if (!loaded)
+                Reload();
+        }
 
         /// <summary>
         /// The node of a sheet-qualified address such as Sheet1!A1, or null when that cell holds
@@ -114,7 +141,7 @@ namespace Spreadsheet.SideBars
         /// </summary>
         public FormulaNode GetFormulaNode(string address)
         {
-            var node = Load(Normalize(address, ActiveSheet()));
+            var node = GetOrCreate(address);
             return node.Formula == null && node.Dependents.Count == 0 ? null : node;
         }
 
@@ -151,6 +178,7 @@ namespace Spreadsheet.SideBars
 
         private FormulaNode GetOrCreate(string address)
         {
+            EnsureLoaded();
             return Load(Normalize(address, ActiveSheet()));
         }
 

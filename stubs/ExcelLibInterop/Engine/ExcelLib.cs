@@ -138,11 +138,12 @@ namespace ExcelLibInterop
         }
         public static bool RecoverFile(string path, string tempDir, bool async, AsyncTaskCallback cb) => Open(path, tempDir, async, cb, null);
         // With text options the active sheet is written as text; the native format is not written.
+        // A failed write is reported through the callback only: the save has started, and the caller's continuation settles it.
         public static bool Save(AsyncTaskCallback cb, string path, string type, TextExportOptions textOptions)
         {
             if (textOptions != null)
                 try { File.WriteAllText(path, string.Concat(TextRows(textOptions).Select(l => l + textOptions.Eol)), TextEncoding(textOptions.Encoding)); }
-                catch (Exception e) when (e is IOException or UnauthorizedAccessException) { return Run(cb, false); }
+                catch (Exception e) when (e is IOException or UnauthorizedAccessException) { Run(cb, false); return cb != null; }
             viewer?.setPropsForSaveFile(path, 0);
             modified = false;
             Log("Save " + path);
@@ -233,10 +234,13 @@ namespace ExcelLibInterop
             foreach (var r in rows) r.AddRange(Enumerable.Repeat("", width - r.Count));
             options.DelimitedPreview = rows;
         }
-        // The active sheet's cells from A1 to the last used row and column, one line a row; a cell holding the separator, the qualifier or a line break is put in the qualifier.
+        // The active sheet's cells from A1 to the last used row and column; null while it has none.
+        public static ExcelRange GetUsedRange() => Act.Cells.Count == 0 ? null : new ExcelRange(0, 0, Act.Cells.Keys.Max(k => k.Item1), Act.Cells.Keys.Max(k => k.Item2));
+        // The used range, one line a row; a cell holding the separator, the qualifier or a line break is put in the qualifier.
         static IEnumerable<string> TextRows(TextExportOptions o)
         {
-            int rows = Act.Cells.Keys.Select(k => k.Item1 + 1).DefaultIfEmpty(0).Max(), cols = Act.Cells.Keys.Select(k => k.Item2 + 1).DefaultIfEmpty(0).Max();
+            var used = GetUsedRange();
+            int rows = used?.RowsCount ?? 0, cols = used?.ColumnsCount ?? 0;
             string q = o.TextQualifier ?? "", sep = o.ColumnsSeparator ?? "";
             string Field(string t) => q.Length > 0 && (t.Contains(sep) || t.Contains(q) || t.IndexOfAny(new[] { '\r', '\n' }) >= 0) ? q + t.Replace(q, q + q) + q : t;
             return Enumerable.Range(0, rows).Select(r => string.Join(sep, Enumerable.Range(0, cols).Select(c => Field(Act.Cells.GetValueOrDefault((r, c), "")))));
@@ -447,8 +451,8 @@ namespace ExcelLibInterop
         public static void StopAutoFill() { }
         public static bool CanResizeRowColumn() => hasDocument && (Act.Protection == null || Act.Protection.FormatRows && Act.Protection.FormatColumns);
         // The callers pass the distance dragged in unzoomed pixels: 4 pixels make 3 points of height, 7 pixels one character of width.
-        public static void ResizeRow(int row, double height) => SetSizes(Act.RowHeights, row, row, Math.Max(0, RowHeight(row) + height * 0.75));
-        public static void ResizeColumn(int col, double width) => SetSizes(Act.ColumnWidths, col, col, Math.Max(0, ColumnWidth(col) + width / 7));
+        public static void ResizeRow(int row, double height) => SetSizes(Act.RowHeights, Act.HiddenRows, row, row, Math.Max(0, RowHeight(row) + height * 0.75));
+        public static void ResizeColumn(int col, double width) => SetSizes(Act.ColumnWidths, Act.HiddenColumns, col, col, Math.Max(0, ColumnWidth(col) + width / 7));
 
         // ---- cells ----
         public static string FormulaText => Act.Cells.TryGetValue((ActiveRange.ActiveCell.Row, ActiveRange.ActiveCell.Col), out var t) ? t : "";
