@@ -394,9 +394,7 @@ namespace Spreadsheet.ViewModels
 
         internal void DoPasteSpecial(object sender, ExecutedRoutedEventArgs e)
         {
-            if (copyObject?.isCurrent() != true)
-                DoClearClipboardObject();
-            if (!HasInternalCopy())
+            if (!HasCurrentInternalCopy())
                 return;
             var model = new PasteSpecialDialogViewModel();
             if (ShowDialog(new PasteSpecialDialog(), model, sender) == true)
@@ -422,14 +420,22 @@ namespace Spreadsheet.ViewModels
         /// </summary>
         void Paste(EDocComponent what)
         {
-            if (copyObject?.isCurrent() != true)
-                DoClearClipboardObject();
-            if (HasInternalCopy())
+            if (HasCurrentInternalCopy())
                 PasteInternal(new PasteOptions(what));
             else if (ExcelClipboard.containsText(TextDataFormat.UnicodeText))
                 PasteClipboardFormat(DataFormats.UnicodeText, "TEXT");
             else if (ExcelClipboard.containsImage())
                 PasteImage(DataFormats.Bitmap, ".png");
+        }
+
+        /// <summary>
+        /// Drops the copy once its data object has left the clipboard, and tells whether one is left.
+        /// </summary>
+        bool HasCurrentInternalCopy()
+        {
+            if (copyObject?.isCurrent() != true)
+                DoClearClipboardObject();
+            return HasInternalCopy();
         }
 
         void PasteInternal(PasteOptions options)
