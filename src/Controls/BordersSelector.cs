@@ -142,9 +142,9 @@ namespace Spreadsheet.Controls
             set { SetValue(BorderToApplyProperty, value); }
         }
 
-        public bool MarkersBrush
+        public Brush MarkersBrush
         {
-            get { return (bool)GetValue(MarkersBrushProperty); }
+            get { return (Brush)GetValue(MarkersBrushProperty); }
             set { SetValue(MarkersBrushProperty, value); }
         }
 
