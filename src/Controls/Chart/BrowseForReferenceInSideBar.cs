@@ -36,9 +36,10 @@ namespace Spreadsheet.Controls.Chart
         }
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Only the MainViewWillTakeFocus subscription is removed on unload; the reference
-            // events are detached in QuitSelectRefMode.
+            // The MainViewWillTakeFocus subscription is removed on unload; any browse in progress
+            // is ended, and QuitSelectRefMode detaches the reference events.
             GlobalControlEvents.MainViewWillTakeFocus -= GlobalControlEvents_MainViewWillTakeFocus;
+            QuitSelectRefMode();
         }
         private void OnBrowseForReference(object sender, ExecutedRoutedEventArgs e)
         {
