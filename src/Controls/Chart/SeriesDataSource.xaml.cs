@@ -30,6 +30,12 @@ namespace Spreadsheet.Controls.Chart
         {
             InitializeComponent();
             GlobalControlEvents.MainViewWillTakeFocus += GlobalControlEvents_MainViewWillTakeFocus;
+            Loaded += (s, args) =>
+            {
+                GlobalControlEvents.MainViewWillTakeFocus -= GlobalControlEvents_MainViewWillTakeFocus;
+                GlobalControlEvents.MainViewWillTakeFocus += GlobalControlEvents_MainViewWillTakeFocus;
+            };
+            Unloaded += (s, args) => GlobalControlEvents.MainViewWillTakeFocus -= GlobalControlEvents_MainViewWillTakeFocus;
         }
         
         /// <summary>
