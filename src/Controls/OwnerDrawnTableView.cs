@@ -82,7 +82,7 @@ namespace Spreadsheet.Controls
             set
             {
                 _owner = value;
-                _owner.InvalidateScrollInfo();
+                _owner?.InvalidateScrollInfo();
             }
         }
 
@@ -447,10 +447,10 @@ namespace Spreadsheet.Controls
             {
                 int new_h = 0;
 
-                foreach (string i in c)
+                foreach (string i in c ?? new System.Collections.Generic.List<string>())
                 {
                     int lines = 1;
-                    foreach (var ch in i)
+                    foreach (var ch in i ?? string.Empty)
                     {
                         if (ch == '\n')
                         {
@@ -493,7 +493,7 @@ namespace Spreadsheet.Controls
                         int col_max_for_cell = 0;
                         int col_len_for_cell = 0;
 
-                        foreach (var ch in row_data[c])
+                        foreach (var ch in row_data[c] ?? string.Empty)
                         {
                             if (ch == '\n')
                             {
@@ -509,7 +509,7 @@ namespace Spreadsheet.Controls
                         // equals the list count.
                         if (data_to_use.Count == c)
                         {
-                            data_to_use.Add(new Tuple<int, int>(0, 0));
+                            data_to_use.Add(new Tuple<int, int>(r, 0));
                         }
 
                         // A strict comparison, so ties keep the earliest row.
@@ -525,7 +525,7 @@ namespace Spreadsheet.Controls
             // count.
             for (int i = 0; i < data_to_use.Count; i++)
             {
-                var t_info = new FormattedText(Cells[data_to_use[i].Item1][i],
+                var t_info = new FormattedText(Cells[data_to_use[i].Item1][i] ?? string.Empty,
                     System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
                     t, FontSize, Foreground, UIHelper.GetCurrentDPI() / 96);
 
