@@ -220,7 +220,7 @@ namespace Spreadsheet.Controls
                     var dataObject = new DataObject();
                     dataObject.SetData(InternalDataFormats.PivotField, dragSource);
                     // The document id travels with the data; DragEnter only accepts drags whose id
-                    // matches the current document.
+                    // matches this control's document.
                     dataObject.SetData(InternalDataFormats.AppId, new SheetsAppId() { Id = _myDocId });
                     var drawing = new Label() { Content = (listBoxItem.DataContext as AxisField).DisplayName };
                     drawing.Style = Resources["DragVisualStyle"] as Style;
@@ -358,7 +358,7 @@ namespace Spreadsheet.Controls
 
         private void FieldsListBox_DragEnter(object sender, DragEventArgs e)
         {
-            if (DragAndDropUtils.GetExternalAppId(e.Data) == ExcelLib.GetDocId() && e.Data.GetDataPresent(InternalDataFormats.PivotField))
+            if (DragAndDropUtils.GetExternalAppId(e.Data) == _myDocId && e.Data.GetDataPresent(InternalDataFormats.PivotField))
             {
                 _ddEffect = DragDropEffects.Move;
             }
