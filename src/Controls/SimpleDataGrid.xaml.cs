@@ -151,6 +151,8 @@ namespace Spreadsheet.Controls
 
         private Border selection_border;
 
+        private int content_generation;
+
         
         public SimpleDataGrid()
         {
@@ -173,9 +175,10 @@ namespace Spreadsheet.Controls
 
             RebuildGrid();
 
-            // The selection overlay is added after the first rebuild because RebuildContent, run
-            // inside RebuildGrid, only re-adds it once it exists.
-            GridBody.Children.Add(selection_border);
+            // The selection overlay is added here unless RebuildContent, run inside RebuildGrid,
+            // has already added it.
+            if (!GridBody.Children.Contains(selection_border))
+                GridBody.Children.Add(selection_border);
         }
 
         void AddHeaderCell(object obj, int index)
@@ -219,10 +222,14 @@ namespace Spreadsheet.Controls
         {
             // Cells are queued on the dispatcher rather than added at once, so they reach GridBody
             // after the synchronous part of RebuildContent, including after selection_border is
-            // added. Rebuilding twice in quick succession can let queued cells from the first pass
-            // arrive after the second pass has cleared the children.
+            // added. Cells queued by an earlier pass are dropped once a later pass has cleared the
+            // children.
+            int generation = content_generation;
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Send, (Action)(() =>
             {
+                if (generation != content_generation)
+                    return;
+
                 ContentPresenter presenter = new ContentPresenter();
 
                 presenter.ContentTemplate = ContentCellTemplate;
@@ -338,6 +345,7 @@ namespace Spreadsheet.Controls
             GridBody.ColumnDefinitions.Clear();
             GridBody.RowDefinitions.Clear();
             GridBody.Children.Clear();
+            content_generation++;
 
             if (ItemsSource == null || ItemsSource.Count == 0)
                 return;
@@ -396,10 +404,13 @@ namespace Spreadsheet.Controls
         {
             if (selection_border != null)
             {
+                if (SelectedColumnFill != null)
+                    selection_border.Background = SelectedColumnFill;
+
                 if (SelectedColumn != -1)
                 {
                     Grid.SetColumn(selection_border, SelectedColumn);
-                    Grid.SetRowSpan(selection_border, ItemsSource.Count);
+                    Grid.SetRowSpan(selection_border, ItemsSource?.Count ?? 1);
                 }
 
                 // Any negative SelectedColumn hides the overlay; only -1 skips repositioning.
