@@ -84,7 +84,7 @@ namespace Spreadsheet.Dialogs
             var dialog_data_context = old_state.PrivateData["SelectedItem"] as CondtionalFormatRule;
             // An id of uint.MaxValue marks the placeholder built by NewRule_ButtonClick. Only
             // rules that already exist get their data and range written back here.
-            if (dialog_data_context.RuleId.ToUInt64() != uint.MaxValue)
+            if (dialog_data_context != null && dialog_data_context.RuleId.ToUInt64() != uint.MaxValue)
             {
                 bool is_editing_context = false;
                 if (
