@@ -164,9 +164,17 @@ namespace Spreadsheet.EventSources
 
         override public void getCurrentFileProps(ref string a_fpath, ref string a_fname)
         {
-            // fpath and fname are set by a queued dispatcher action, so these out values can still
-            // hold earlier results.
-            setCurrentFilename();
+            // On the interface thread fpath and fname are refreshed before they are read. From any
+            // other thread the refresh is only queued, as in reportError, so the out values can
+            // still hold earlier results.
+            if (Thread.CurrentThread == Application.Current.Dispatcher.Thread)
+            {
+                updateCurrentFilename();
+            }
+            else
+            {
+                setCurrentFilename();
+            }
             a_fpath = fpath;
             a_fname = fname;
         }
@@ -289,46 +297,49 @@ namespace Spreadsheet.EventSources
 
         /// <summary>
         /// Runs asynchronously at Background priority, so fpath and fname are not yet updated when
-        /// this method returns. Callers reading them immediately after (getCurrentFileProps) may
-        /// see the values from the previous run.
+        /// this method returns. Callers reading them immediately after may see the values from the
+        /// previous run; getCurrentFileProps refreshes them at once when it runs on the interface
+        /// thread.
         /// </summary>
         void setCurrentFilename()
         {
             Application.Current.Dispatcher.BeginInvoke(
-               DispatcherPriority.Background, new Action(() =>
+               DispatcherPriority.Background, new Action(updateCurrentFilename));
+        }
+
+        private void updateCurrentFilename()
+        {
+            OfficeWindowViewModel mainWin = ((MSApplication)MSAppNS.MSApplication.Current).MainWindow.DataContext as OfficeWindowViewModel;
+            if (mainWin?.Document != null)
             {
-                OfficeWindowViewModel mainWin = ((MSApplication)MSAppNS.MSApplication.Current).MainWindow.DataContext as OfficeWindowViewModel;
-                if (mainWin?.Document != null)
+                fpath = mainWin.Document.CurrentFile.FilePath;
+                fname = mainWin.Document.CurrentFile.FileName;
+                if (!string.IsNullOrEmpty(fpath) && !string.IsNullOrEmpty(fname))
                 {
-                    fpath = mainWin.Document.CurrentFile.FilePath;
-                    fname = mainWin.Document.CurrentFile.FileName;
-                    if (!string.IsNullOrEmpty(fpath) && !string.IsNullOrEmpty(fname))
+                    // Turns the stored path into a folder prefix. "C:\\docs\\a.xlsx" with name
+                    // "a.xlsx" becomes "C:\\docs\\". Otherwise a separator matching the one
+                    // already in the path is appended, checked in the order ">", "\\", "/".
+                    if (fpath.EndsWith(fname))
+                        fpath = fpath.Substring(0, fpath.Length - fname.Length);
+                    else if (fpath.Contains(">"))
                     {
-                        // Turns the stored path into a folder prefix. "C:\\docs\\a.xlsx" with name
-                        // "a.xlsx" becomes "C:\\docs\\". Otherwise a separator matching the one
-                        // already in the path is appended, checked in the order ">", "\\", "/".
-                        if (fpath.EndsWith(fname))
-                            fpath = fpath.Substring(0, fpath.Length - fname.Length);
-                        else if (fpath.Contains(">"))
-                        {
-                            // TrimEnd lets a path already ending in "> " keep its separator
-                            // instead of gaining a second one.
-                            if (!fpath.TrimEnd().EndsWith(">"))
-                                fpath = fpath + " > ";
-                        }
-                        else if (fpath.Contains("\\"))
-                        {
-                            if (!fpath.TrimEnd().EndsWith("\\"))
-                                fpath = fpath + "\\";
-                        }
-                        else if (fpath.Contains("/"))
-                        {
-                            if (!fpath.TrimEnd().EndsWith("/"))
-                                fpath = fpath + "/";
-                        }
+                        // TrimEnd lets a path already ending in "> " keep its separator
+                        // instead of gaining a second one.
+                        if (!fpath.TrimEnd().EndsWith(">"))
+                            fpath = fpath + " > ";
+                    }
+                    else if (fpath.Contains("\\"))
+                    {
+                        if (!fpath.TrimEnd().EndsWith("\\"))
+                            fpath = fpath + "\\";
+                    }
+                    else if (fpath.Contains("/"))
+                    {
+                        if (!fpath.TrimEnd().EndsWith("/"))
+                            fpath = fpath + "/";
                     }
                 }
-            }));
+            }
         }
 
         override public void setPropsForLoadedFile(string path, string displayName, int fileFormat, bool isNewFile, int size)
