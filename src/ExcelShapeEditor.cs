@@ -710,7 +710,7 @@ namespace Spreadsheet
         public void CancelInsertShape()
         {
             // Only a draw in progress has a hover image, capture and pending library insert to
-            // undo; an armed type with no press stays armed here.
+            // undo; an armed type with no press is simply disarmed.
             if (InsertShapeInProgress)
             {
                 _shapeType = ShapeType.INVALID;
@@ -719,6 +719,8 @@ namespace Spreadsheet
                 HoverShape = null;
                 ExcelLib.InsertShapeCancel();
             }
+            _shapeType = ShapeType.INVALID;
+            this.Cursor = Cursors.Arrow;
         }
 
         public bool CanFormatShape()
