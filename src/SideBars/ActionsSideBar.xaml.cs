@@ -59,6 +59,7 @@ namespace Spreadsheet.SideBars
     public partial class ActionsSideBar : UserControl
     {
         JsonExecutor executor = null;
+        DispatcherOperation replayOp = null;
 
         public ActionsSideBar()
         {
@@ -82,7 +83,7 @@ namespace Spreadsheet.SideBars
                 // stays on the last line at the end; with 5 lines, Ip 5 selects index 4.
                 RecordedActions.SelectedItem = RecordedActions.Items[Math.Min((int)executor.Ip(), RecordedActions.Items.Count - 1)];
 
-                Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() =>
+                replayOp = Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() =>
                 {
                     ReplayRecursive();
                 }));
@@ -97,7 +98,7 @@ namespace Spreadsheet.SideBars
                 // the first command.
                 Stop_Click(sender, e);
 
-                Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() =>
+                replayOp = Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() =>
                 {
                     ReplayRecursive();
                 }));
@@ -107,6 +108,8 @@ namespace Spreadsheet.SideBars
         private void Stop_Click(object sender, RoutedEventArgs e)
         {
             // Moves the executor back to the first command and returns every line to black.
+            replayOp?.Abort();
+            replayOp = null;
             executor?.GoTo(0);
             foreach (var cmd in RecordedActions.Items)
             {
@@ -121,7 +124,7 @@ namespace Spreadsheet.SideBars
                 return;
             // Steps from the selected line rather than from where the executor last stopped, so
             // any line can be run on its own.
-            executor?.GoTo((uint)RecordedActions.SelectedIndex);
+            executor?.GoTo((uint)Math.Max(RecordedActions.SelectedIndex, 0));
             uint ip = executor.Ip();
             (RecordedActions.Items[(int)ip] as ActionLine).Failed = !executor.ExecNext();
             (RecordedActions.Items[(int)ip] as ActionLine).Executed = true;
@@ -129,7 +132,10 @@ namespace Spreadsheet.SideBars
         }
         private void Load_Click(object sender, RoutedEventArgs e)
         {
+            replayOp?.Abort();
+            replayOp = null;
             RecordedActions.Items.Clear();
+            executor = null;
             OpenFileDialog open = new OpenFileDialog();
             if (true == open.ShowDialog())
             {
@@ -143,6 +149,10 @@ namespace Spreadsheet.SideBars
                         RecordedActions.Items.Add(new ActionLine() { Code = cmd });
                     }
                 }
+                else
+                {
+                    executor = null;
+                }
             }
         }
 
@@ -150,7 +160,9 @@ namespace Spreadsheet.SideBars
         {
             if (executor == null)
                 return;
-            executor?.GoTo((uint)RecordedActions.SelectedIndex);
+            replayOp?.Abort();
+            replayOp = null;
+            executor?.GoTo((uint)Math.Max(RecordedActions.SelectedIndex, 0));
             // The first command runs synchronously. The rest follow one per idle cycle.
             ReplayRecursive();
         }
