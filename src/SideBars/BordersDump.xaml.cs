@@ -8,7 +8,7 @@ namespace Spreadsheet.SideBars
     /// <summary>
     /// Interaction logic for BordersDump.xaml
     /// </summary>
-    public partial class BordersDump : UserControl
+    public partial class BordersDump : UserControl, INotifyPropertyChanged
     {
 		int m_updatecount = 0;
         public BordersDump()
