@@ -30,15 +30,20 @@ namespace Spreadsheet.SideBars
             OpenFileDialog open = new OpenFileDialog();
             if (true == open.ShowDialog())
             {
-                // The path is given to the constructor. The new executor replaces the previous one
-                // even if Load then fails.
+                // The path is given to the constructor. The new executor replaces the previous one,
+                // and a failed Load leaves none.
                 _executor = new ChartJsonExecutor(open.FileName);
+                RecordedActions.Items.Clear();
                 if (_executor.Load())
                 {
                     foreach (string cmd in _executor.GetCommands())
                     {
                         RecordedActions.Items.Add(new ActionLine() { Code = cmd });
                     }
+                }
+                else
+                {
+                    _executor = null;
                 }
             }
 
