@@ -55,20 +55,24 @@ namespace Spreadsheet.SideBars
         /// </summary>
         private void OnReferenceReplaced(object sender, ReferenceReplacedArgs args)
         {
-            ExcelRange formula = new ExcelRange(args.sel);
-            ExcelRange targetRef = new ExcelRange(this.Range.Text);
-
-            if (formula.TopLeft.Row == targetRef.TopLeft.Row)
+            try
             {
+                ExcelRange formula = new ExcelRange(args.sel);
+                ExcelRange targetRef = new ExcelRange(this.Range.Text);
 
-                this.Range.Text = formula.AbsoluteAddress;
-                this.Range.txtBox.SelectionStart = 0;
-                this.Range.txtBox.SelectionLength = 0;
-                ViewModelsFactory.RefSelectionViewModel.UpdateReferneces();
-                // The binding uses UpdateSourceTrigger=Explicit, so the view model sees the new
-                // range only after this push.
-                this.Range.GetBindingExpression(Controls.EditWithBrowseCells.TextProperty).UpdateSource();
+                if (formula.TopLeft.Row == targetRef.TopLeft.Row)
+                {
+
+                    this.Range.Text = formula.AbsoluteAddress;
+                    this.Range.txtBox.SelectionStart = 0;
+                    this.Range.txtBox.SelectionLength = 0;
+                    ViewModelsFactory.RefSelectionViewModel.UpdateReferneces();
+                    // The binding uses UpdateSourceTrigger=Explicit, so the view model sees the new
+                    // range only after this push.
+                    this.Range.GetBindingExpression(Controls.EditWithBrowseCells.TextProperty).UpdateSource();
+                }
             }
+            catch { }
             ExcelLib.EnterSelectRefMode($"={this.Range.Text}", "", 1, true, true, true, true);
         }
         /// <summary>
@@ -123,12 +127,17 @@ namespace Spreadsheet.SideBars
         }
 
         /// <summary>
-        /// Browsing ended elsewhere; only the flag is reset, and the handlers stay subscribed until
-        /// QuitSelectRefMode runs.
+        /// Browsing ended elsewhere; the flag is reset and the global handlers added when browsing
+        /// started are removed.
         /// </summary>
         private void OnBrowseForArgFinished(object sender, EventArgs e)
         {
             this.in_browse_mode = false;
+            GlobalControlEvents.ActiveSheetChanged -= GlobalControlEvents_ActiveSheetChanged;
+            GlobalControlEvents.BrowseForArgFinished -= OnBrowseForArgFinished;
+            GlobalControlEvents.ReferenceChanged -= OnReferenceChanged;
+            GlobalControlEvents.ReferenceReplaced -= OnReferenceReplaced;
+            GlobalControlEvents.ReferencePicked -= OnReferencePicked;
         }
 
         private void Range_LostFocus(object sender, RoutedEventArgs e)
