@@ -64,6 +64,14 @@ namespace Spreadsheet
 
             if (runs != null && runs.Count > 0 && !string.IsNullOrEmpty(formulaText))
             {
+                if (runs[0].Pos > 0)
+                {
+                    result.Runs.Add(new FormattedTextRun()
+                    {
+                        Format = null,
+                        Text = formulaText.Substring(0, Math.Min(formulaText.Length, runs[0].Pos)),
+                    });
+                }
                 for (int i = 0; i < runs.Count; i++)
                 {
                     // Runs that start at or beyond the end of the text produce no output.
