@@ -121,6 +121,8 @@ namespace Spreadsheet
             // Clearing the data makes the first qualifying delta record a fresh original zoom and
             // origin.
             touchManipulationData = null;
+            touchPredictionParameters.ZoomDirectionDetected = false;
+            touchPredictionParameters.ScaleCumulativeThreshold = 1;
         }
 
         private void OnManipulationDelta(ManipulationDeltaEventArgs e)
