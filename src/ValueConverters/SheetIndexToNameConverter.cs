@@ -16,7 +16,7 @@ class SheetIndexToNameConverter : System.Windows.Data.IValueConverter
         {
             var sheetList = ViewModelsFactory.SheetsViewModel.SheetNames;
             // Indexes past the end give null.
-            if (sheetId < sheetList.Count)
+            if (sheetId >= 0 && sheetId < sheetList.Count)
                 return sheetList[sheetId].Name;
         }
 
