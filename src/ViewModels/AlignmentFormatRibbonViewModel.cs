@@ -119,6 +119,8 @@ namespace Spreadsheet.ViewModels
             // toggle updates immediately.
             InvalidateRibbonProperties();
             ExcelLib.ApplySelectionFormat(format);
+            // Reread the whole alignment so every toggle reflects the selection again.
+            UpdateFromModel();
         }
 
         public void InvalidateRibbonProperties()
