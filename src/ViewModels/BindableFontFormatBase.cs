@@ -48,6 +48,7 @@ namespace Spreadsheet.ViewModels
                     data.Bold = value;
                     OnInternalDataChanged();
                     OnPropertyChanged("Bold");
+                    OnPropertyChanged("CurrentFontStyleIndex");
                 }
             }
         }
@@ -71,7 +72,7 @@ namespace Spreadsheet.ViewModels
             get { return data.Color.Value; }
             set
             {
-                if (data.Color.Value != value)
+                if (data.Color != value)
                 {
                     data.Color = value;
                     OnInternalDataChanged();
@@ -121,10 +122,10 @@ namespace Spreadsheet.ViewModels
         /// </summary>
         public int UnderlineKindIndex
         {
-            get { return (int)data.UnderlineKind; }
+            get { return (int)data.UnderlineKind.GetValueOrDefault(); }
             set
             {
-                if ((int)data.UnderlineKind != value)
+                if (data.UnderlineKind != (EFontUnderline)value)
                 {
                     data.UnderlineKind = (EFontUnderline)value;
                     OnInternalDataChanged();
@@ -310,6 +311,7 @@ namespace Spreadsheet.ViewModels
                     OnInternalDataChanged();
                     OnPropertyChanged("FontSize");
                     OnPropertyChanged("FontSizeD");
+                    OnPropertyChanged("FontSizeRibbon");
                 }
             }
         }
@@ -341,6 +343,7 @@ namespace Spreadsheet.ViewModels
                     data.Italic = value;
                     OnInternalDataChanged();
                     OnPropertyChanged("Italic");
+                    OnPropertyChanged("CurrentFontStyleIndex");
                 }
             }
         }
@@ -477,6 +480,9 @@ namespace Spreadsheet.ViewModels
             changeTracker.Track("Shadow", this.data.Shadow != dataToSet.Shadow);
             changeTracker.Track("VerticalAlign", this.data.VerticalAlign != dataToSet.VerticalAlign);
             changeTracker.Track("UnderlineKind", this.data.UnderlineKind != dataToSet.UnderlineKind);
+            changeTracker.Track("UnderlineKindIndex", this.data.UnderlineKind != dataToSet.UnderlineKind);
+            changeTracker.Track("CurrentFontStyleIndex", this.data.Bold != dataToSet.Bold || this.data.Italic != dataToSet.Italic);
+            changeTracker.Track("FontSizeRibbon", this.data.Size != dataToSet.Size);
             // IndexOf gives -1 when the name is not in FontNames. The index fields are written
             // directly so the setters do not write back into data.
             changeTracker.Track("CurrentFontIndex", (this.CurrentFontIndex != FontNames.IndexOf(dataToSet.Name)));
