@@ -33,7 +33,7 @@ namespace Spreadsheet.ViewModels
             get { return data.BackColor.Value; }
             set
             {
-                if (data.BackColor.Value != value)
+                if (data.BackColor != value)
                 {
                     data.BackColor = value;
                     OnPropertyChanged("BackColor");
