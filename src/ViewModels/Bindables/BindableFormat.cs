@@ -109,12 +109,12 @@ namespace Spreadsheet.ViewModels.Bindables
                 // Each part is compared while the old data is still held, because the comparison
                 // has to run before the replacement.
                 PropertyChangeTracker changeTracker = new PropertyChangeTracker();
-                changeTracker.Track("Alignment", this.data.Alignment == data.Alignment);
-                changeTracker.Track("Borders", this.data.Borders == data.Borders);
-                changeTracker.Track("Font", this.data.Font == data.Font);
-                changeTracker.Track("Pattern", this.data.Pattern == data.Pattern);
-                changeTracker.Track("Protection", this.data.Protection == data.Protection);
-                changeTracker.Track("NumberFormat", this.data.NumberFormat == data.NumberFormat);
+                changeTracker.Track("Alignment", this.data.Alignment != data.Alignment);
+                changeTracker.Track("Borders", this.data.Borders != data.Borders);
+                changeTracker.Track("Font", this.data.Font != data.Font);
+                changeTracker.Track("Pattern", this.data.Pattern != data.Pattern);
+                changeTracker.Track("Protection", this.data.Protection != data.Protection);
+                changeTracker.Track("NumberFormat", this.data.NumberFormat != data.NumberFormat);
 
                 // The data is replaced before notifications are raised, so handlers read the new
                 // values.
