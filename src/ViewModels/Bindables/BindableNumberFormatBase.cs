@@ -1087,9 +1087,9 @@ namespace Spreadsheet.ViewModels.Bindables
                     format = NumberFormat.General();
                     break;
                 case EFormatTypes.FMT_NUMBER:
-                    // The index in the list is the negative-variant number, so the list must have
-                    // been built for this type. A missing selection means variant 0.
-                    int negativeNumberVariant = ( this.NegativeVariant == null ) ? 0 : NegativeVariants.IndexOf(this.NegativeVariant);
+                    // The index in the list is the negative-variant number when the list was built
+                    // for this type. A missing selection or a list of another size means variant 0.
+                    int negativeNumberVariant = ( this.NegativeVariant == null || NegativeVariants.Count != 5 ) ? 0 : NegativeVariants.IndexOf(this.NegativeVariant);
                     format = NumberFormat.Number(DecimalPlaces, UseThousandsSeparator, negativeNumberVariant);
                     break;
                 case EFormatTypes.FMT_CUSTOM:
