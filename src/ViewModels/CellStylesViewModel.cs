@@ -145,7 +145,7 @@ namespace Spreadsheet.ViewModels
             }
             else
             {
-                selected_item = items.Count > 0 ? items[1] : null;
+                selected_item = items.Count > 0 ? items[0] : null;
             }
 
             // SelectedItem is raised even when the entry is unchanged, so the gallery re-reads it
