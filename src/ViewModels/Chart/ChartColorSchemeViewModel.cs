@@ -53,7 +53,7 @@ namespace Spreadsheet.ViewModels.Chart
             // -1 stands for no current palette when nothing is selected.
             int chartColor = (int)(chartEditor()?.getPredefinedColor() ?? (DocumentLibrary.PredefinedColor)(-1));
             // Each preview must hold at least six colours, one per accent.
-            for (int i = 0; i < tmpColors.Count; i++)
+            for (int i = 0; tmpColors != null && i < tmpColors.Count; i++)
             {
                 _colorSchemes.Add(new ColorScheme()
                 {
