@@ -185,6 +185,11 @@ namespace Spreadsheet.ViewModels
 
         private void DoModifySelectedChart(object p)
         {                      
+            var chart_type = p as ChartTypeDescription;
+            if (chart_type != null)
+            {
+                this.SelectedChartTypeItem = chart_type;
+            }
             // On a chart sheet the apply takes the new-sheet path; on any other sheet it takes the
             // in-sheet path.
             this.DoInsertChartImpl(ExcelLib.IsChartSheetActive());
