@@ -557,8 +557,8 @@ namespace Spreadsheet.ViewModels.Dialogs
         internal UIntPtr RuleId { get; private set; }
         internal bool IsModified { get; private set; }
         /// <summary>
-        /// Replacing Data with a different instance marks the rule modified and then calls Reset,
-        /// which clears the cached name, format, range and preview. Assigning the same reference
+        /// Replacing Data with a different instance calls Reset, which clears the cached name,
+        /// format, range and preview, and then marks the rule modified. Assigning the same reference
         /// does nothing.
         /// </summary>
         internal ConditionalFormatData Data
@@ -569,8 +569,8 @@ namespace Spreadsheet.ViewModels.Dialogs
                 if (this.data != value)
                 {
                     this.data = value;
-                    this.IsModified = true;
                     this.Reset();
+                    this.IsModified = true;
                     this.NotifyPropertyChanged("Data");
                 }
             }
@@ -685,8 +685,8 @@ namespace Spreadsheet.ViewModels.Dialogs
 
         /// <summary>
         /// Joins the ranges behind a leading "=" with the culture's list separator. Ranges A1:B2
-        /// and D4 with "," give "=A1:B2,D4", and no ranges give "=". ParseRanges keeps no special
-        /// handling for the "=", so it stays at the front of the first range it parses.
+        /// and D4 with "," give "=A1:B2,D4", and no ranges give "=". ParseRanges drops a leading
+        /// "=" before it splits the text.
         /// </summary>
         private string GenerateRuleRange()
         {
@@ -719,7 +719,7 @@ namespace Spreadsheet.ViewModels.Dialogs
                 return;
 
             var separator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
-            string rest = range;
+            string rest = range.StartsWith("=") ? range.Substring(1) : range;
             int iSep = rest.IndexOf(separator);
             
             // Splits on the current culture's list separator, which is the same separator
