@@ -25,6 +25,25 @@ namespace Spreadsheet.Tests
         }
 
         [Fact]
+        public void RulesManagerMovesFollowTheListShownAfterTheScopeChangesBack()
+        {
+            ExcelLib.New(null, null, false, false);
+            ExcelLib.ActiveRange = new ExcelRange("B2:D5");
+            new HighlightCellRulesDialogViewModel { Value1Text = "1", Value2Text = "5" }.ApplyChanges.Execute(null);
+            ExcelLib.ActiveRange = new ExcelRange("F1:F3");
+            new HighlightCellRulesDialogViewModel { Value1Text = "1", Value2Text = "5" }.ApplyChanges.Execute(null);
+
+            var manager = new ConditionalRulesManagerDialogViewModel(true);
+            manager.RulesInSelectedItem = manager.RulesInItems[1];
+            Assert.Equal(2, manager.ConditionalFormatRules.Count);
+            manager.RulesInSelectedItem = manager.RulesInItems[0];
+
+            // The selection's only rule is second on the worksheet, but first in the list shown.
+            manager.SelectedConditionalFormatRule = Assert.Single(manager.ConditionalFormatRules);
+            Assert.False(manager.IsMoveRuleUpEnabled);
+        }
+
+        [Fact]
         public void HighlightSpecificTextKeepsAChangedOperatorAfterThePreviewRead()
         {
             var model = new HighlightCellRulesDialogViewModel(new ConditionalFormatData { RuleType = (int)ERuleEntryType.ContainedInTextTest });

@@ -109,6 +109,10 @@ namespace Spreadsheet.ViewModels.Dialogs
                 }
                 this.ConditionalFormatRules = this.conditionalFormatRulesInSheet;
             }
+            for (int idx = 0; idx < this.ConditionalFormatRules.Count; idx++)
+            {
+                this.ConditionalFormatRules[idx].IndexInArray = idx;
+            }
         }
 
         /// <summary>
