@@ -6,7 +6,7 @@ namespace Spreadsheet.ViewModels.Dialogs;
 /// <summary>
 /// The grouping flag only chooses the title. IsRow starts as true, so rows are preselected.
 /// </summary>
-class GroupDialogViewModel
+class GroupDialogViewModel : INotifyPropertyChanged
 {
 	private bool _grouping;
 	private bool _isRow = true;
