@@ -10,7 +10,7 @@ namespace Spreadsheet.Tests
         [Fact]
         public void TheSeparatorsReachTheImportOptionsOnlyOnOk()
         {
-            var options = new TextImportOptions { DecimalSeparator = ",.", ThousandsSeparator = " " };
+            var options = new TextImportOptions { DecimalSeparator = ",.", ThousandsSeparator = " ", NegativeInBrackets = true };
             var model = new ImportTextDataAdvancedOptionsViewModel(options);
 
             Assert.Equal(",", model.DecimalSeparator);
@@ -21,7 +21,8 @@ namespace Spreadsheet.Tests
 
             model.ApplyCommand.Execute(null);
 
-            Assert.Equal((".", ",", true), (options.DecimalSeparator, options.ThousandsSeparator, options.TrailingMinus));
+            // The stored brackets-as-negative flag, left alone in the dialog, stays set.
+            Assert.Equal((".", ",", true, true), (options.DecimalSeparator, options.ThousandsSeparator, options.TrailingMinus, options.NegativeInBrackets));
         }
     }
 }

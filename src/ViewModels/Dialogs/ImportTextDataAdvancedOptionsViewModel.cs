@@ -51,6 +51,7 @@ namespace Spreadsheet.ViewModels.Dialogs
                 ThousandSeparator = _data.ThousandsSeparator.Substring(0, 1);
             }
             TrailingMinus = _data.TrailingMinus;
+            NegativeInBrackets = _data.NegativeInBrackets;
         }
 
         private void DoReset()
