@@ -118,7 +118,7 @@ namespace Spreadsheet.ViewModels.Dialogs
                         SelectedRange = SelectedName.Range;
                     }, p =>
                     {
-                        return SelectedRange != SelectedName?.Range;
+                        return SelectedName != null && SelectedRange != SelectedName.Range;
                     }
                    );
                 }
@@ -762,6 +762,8 @@ namespace Spreadsheet.ViewModels.Dialogs
             NameDialog dialog = new NameDialog();
             dialog.DataContext = vm;
             DialogService.ShowDialog(dialog, this);
+
+            UpdateNames();
         }
         /// <summary>
         /// Writes the field directly, so no commit prompt is shown and SelectedRange is left as it
@@ -830,6 +832,7 @@ namespace Spreadsheet.ViewModels.Dialogs
                         // Set through the field to avoid the commit prompt in the setter, which is
                         // why both changes are raised below.
                         selectedName = name;
+                        SelectedRange = name.Range;
                         found = true;
                         break;
                     }
@@ -958,11 +961,13 @@ namespace Spreadsheet.ViewModels.Dialogs
             IsSortedByComment = null;
         }
         /// <summary>
-        /// The flag cycles null, true, false, null, and it is advanced before applySortCriteria
-        /// reads it.
+        /// The flag cycles null, true, false, null, and applySortCriteria reads it before it is
+        /// advanced.
         /// </summary>
         private void SortByName()
         {
+            applySortCriteria(IsSortedByName, "Name");
+
             var oldState = IsSortedByName;
             ClearSorts();
             if (!oldState.HasValue)
@@ -977,8 +982,6 @@ namespace Spreadsheet.ViewModels.Dialogs
             {
                 IsSortedByName = null;
             }
-
-            applySortCriteria(IsSortedByName, "Name");
         }
         private void SortByReference()
         {
@@ -1046,9 +1049,10 @@ namespace Spreadsheet.ViewModels.Dialogs
         }
 
         /// <summary>
-        /// Replaces any earlier sort. null adds an ascending sort on the property, false adds a
-        /// descending one, and true leaves the view with no sort description. For example,
-        /// applySortCriteria(false, "Comment") sorts rows by Comment descending.
+        /// Replaces any earlier sort with the one that follows the given flag, which is read before
+        /// the press advances it: null adds an ascending sort on the property, true a descending
+        /// one, and false leaves the view with no sort description. For example,
+        /// applySortCriteria(true, "Comment") sorts rows by Comment descending.
         /// </summary>
         private void applySortCriteria(bool? sortDirection, string propertyName)
         {
@@ -1063,7 +1067,7 @@ namespace Spreadsheet.ViewModels.Dialogs
                 return;
             }
 
-            if (!sortDirection.Value)
+            if (sortDirection.Value)
             {
                 sorts.Add(new SortDescription() { Direction = ListSortDirection.Descending, PropertyName = propertyName });
                 view.Refresh();
