@@ -1124,8 +1124,8 @@ namespace Spreadsheet.ViewModels.Dialogs
         {
             FilterUIData fuiData = new FilterUIData() { Type = FilterType.MultiChoice, Id = _originalData.Id, FilterIndex = _originalData.FilterIndex };
             
-            var showBlanks = FilteredMultiChoiceEntries.Filter == null;
-            var showAll = FilteredMultiChoiceEntries.Filter == null;
+            var showBlanks = string.IsNullOrEmpty(_filterText);
+            var showAll = string.IsNullOrEmpty(_filterText);
             // This iterates the filtered view, so entries hidden by the search text are left out
             // of the new filter.
             foreach (var item in FilteredMultiChoiceEntries)
