@@ -453,6 +453,14 @@ namespace Spreadsheet.ViewModels
             GlobalControlEvents.BrowseForArgFinished -= new BrowseForArgFinishedEventHandler(OnBrowseForArgFinished);
             GlobalControlEvents.BrowseForArgStarted -= new BrowseForArgStartedEventHandler(OnBrowseForArgStarted);
             GlobalControlEvents.SelectionDidChange -= new SelectionChangedEventHandler(OnSelectionDidChange);
+            GlobalControlEvents.DefinedNamesChanged -= new DefinedNamesChangedEventHandler(OnDefinedNamesChanged);
+            GlobalControlEvents.OutlineGroupButtonPressed -= new OutlineGroupButtonPressed(OnOutlineGroupButtonPressed);
+            GlobalControlEvents.PivotExpandButtonPressed -= new PivotExpandButtonPressed(OnPivotExpandButtonPressed);
+            GlobalControlEvents.OutlineHeaderSelected -= new OutlineHeaderSelected(OnOutlineHeaderSelected);
+            GlobalControlEvents.ActiveSheetRtlChanged -= GlobalControlEvents_ActiveSheetRtlChanged;
+            GlobalControlEvents.StructuredTableChanged -= GlobalControlEvents_StructuredTableChanged;
+            GlobalControlEvents.ObjectSelected -= GlobalControlEvents_ObjectSelected;
+            GlobalControlEvents.ExternalFilesChanged -= OnExternalFilesChanged;
             GlobalControlEvents.RequestCellEditing -= GlobalControlEvents_RequestCellEditing;
             GlobalControlEvents.FormulaBoxEditingStarted -= GlobalControlEvents_FormulaBoxEditingStarted;
             GlobalControlEvents.FinishedCellEditing -= GlobalControlEvents_FinishedCellEditing;
@@ -1210,6 +1218,7 @@ namespace Spreadsheet.ViewModels
 
             if (ExcelLib.CanRefreshExternalLinks())
             {
+                _showUpdateExternalLinksBanderol = true;
                 var banderolVM = (Application.Current.MainWindow as MSWindow)?.ViewModel.BanderolsViewModel;
                 // A missing banner host ends the method. This check comes last, so no earlier step
                 // is skipped.
