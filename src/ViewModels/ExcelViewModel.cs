@@ -127,7 +127,7 @@ namespace Spreadsheet.ViewModels
 
         public bool Busy
         {
-            get => false;
+            get => m_Busy;
 
             set
             {
