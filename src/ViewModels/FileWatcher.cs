@@ -28,9 +28,9 @@ namespace Spreadsheet.ViewModels
                 string directory = Path.GetDirectoryName(localPath);
                 if (Directory.Exists(directory))
                 {
-                    // The filter comes from the original path, so a URI input needs a file name
-                    // that Path.GetFileName reads the same way.
-                    _fileWatcher = new FileSystemWatcher(directory, Path.GetFileName(_fileName));
+                    // The filter comes from the local path, so a URI input is matched by its
+                    // unescaped file name.
+                    _fileWatcher = new FileSystemWatcher(directory, Path.GetFileName(localPath));
                     _fileWatcher.NotifyFilter = NotifyFilters.LastWrite;
                     _fileWatcher.Changed += FileWatcher_Changed;
                     _fileWatcher.EnableRaisingEvents = true;
