@@ -76,6 +76,10 @@ namespace Spreadsheet.ViewModels
 
                         updateTimer.Start();
                     }
+                    else
+                    {
+                        updateTimer.Stop();
+                    }
 
                     OnPropertyChanged("SearchText");
                     OnPropertyChanged("IsFiltered");
