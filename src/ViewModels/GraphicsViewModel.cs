@@ -184,7 +184,7 @@ namespace Spreadsheet.ViewModels
                 GlobalControlEvents.ReferenceReplaced += OnReferenceReplaced;
                 GlobalControlEvents.ReferencePicked += OnReferencePicked;
                 GlobalControlEvents.ReferenceChanged += OnReferenceChanged;
-                GlobalControlEvents.SelectionBeginsToChange -= OnSelectionBeginsToChange;
+                GlobalControlEvents.SelectionBeginsToChange += OnSelectionBeginsToChange;
                 // Set before the library call, so a failed Enter runs the full QuitSelectRefMode
                 // and removes the handlers just added.
                 in_select_ref = true;
