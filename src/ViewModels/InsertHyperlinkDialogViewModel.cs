@@ -108,11 +108,17 @@ namespace Spreadsheet.ViewModels
                     Match match = rx.Match(hyperlink.Location);
                     if (match.Groups.Count > 2)
                     {
+                        // A quoted sheet name loses its quotes, so "'My Sheet'" gives "My Sheet".
+                        string sheetName = match.Groups[1].Value;
+                        if (sheetName.Length > 1 && sheetName.StartsWith("'") && sheetName.EndsWith("'"))
+                        {
+                            sheetName = sheetName.Substring(1, sheetName.Length - 2).Replace("''", "'");
+                        }
                         // A part after "!" that is not a valid range is read as a name scoped to
                         // that sheet.
                         if (!ExcelLibInterop.ExcelLib.IsValidChartDataRange(match.Groups[2].Value))
                         {
-                            this._selectedScope = match.Groups[1].Value;
+                            this._selectedScope = sheetName;
                             this.InitScopeNames();
                             this._selectedScopeName = match.Groups[2].Value;
                             this.RaisePropertyChange("SelectedScopeName");
@@ -121,7 +127,7 @@ namespace Spreadsheet.ViewModels
                         }
                         else
                         {
-							this.selectedSheet = ViewModelsFactory.SheetsViewModel.SheetNameToTabItem(match.Groups[1].Value);
+							this.selectedSheet = ViewModelsFactory.SheetsViewModel.SheetNameToTabItem(sheetName);
                             this.cellReference = match.Groups[2].Value;
                         }
                     }
