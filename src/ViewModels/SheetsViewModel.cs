@@ -208,15 +208,15 @@ namespace Spreadsheet.ViewModels
                             else
                             {
                                 ExcelCommands.CommitEditing.Execute(null, null);
-                                // ChangeActiveSheet is given the tab index here, while the
-                                // select-ref call above converts it to a document index.
-                                ExcelLib.ChangeActiveSheet(this.selectedSheet);
+                                // ChangeActiveSheet is given the document index here, as is the
+                                // select-ref call above.
+                                ExcelLib.ChangeActiveSheet(sheetIndexFromSheetTabIndex(this.selectedSheet));
                             }
                         }
                         else
                         {
                             ExcelCommands.CommitEditing.Execute(null, null);
-                            ExcelLib.ChangeActiveSheet(this.selectedSheet);
+                            ExcelLib.ChangeActiveSheet(sheetIndexFromSheetTabIndex(this.selectedSheet));
                         }
                     }
 
@@ -620,8 +620,8 @@ namespace Spreadsheet.ViewModels
         }
         internal void DoHideSheet(object sender, ExecutedRoutedEventArgs e)
         {
-            // SelectedSheet is a tab index, whereas DoDuplicateSheet passes a document index.
-            ExcelLib.HideSheet(this.SelectedSheet);
+            // The tab index is converted to a document index, as DoDuplicateSheet does.
+            ExcelLib.HideSheet(this.GetSelectedSheet());
             GlobalControlEvents.OnSheetsChanged(this, EventArgs.Empty);
         }
 

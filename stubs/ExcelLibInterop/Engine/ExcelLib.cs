@@ -281,12 +281,8 @@ namespace ExcelLibInterop
         public static int GetSheetIndexInDocument(int visualIndex) => Visible().ElementAtOrDefault(visualIndex);
         public static int GetVisualIndexForSheet(int index) => Visible().IndexOf(index);
         static List<int> Visible() => Enumerable.Range(0, sheets.Count).Where(i => !sheets[i].Hidden).ToList();
-        // The front end names sheets by their tab among the visible ones.
-        public static void ChangeActiveSheet(int tab)
-        {
-            var v = Visible();
-            if (tab >= 0 && tab < v.Count) Activate(v[tab]);
-        }
+        // The front end names the sheet to activate or hide by its index in the document, hidden sheets included.
+        public static void ChangeActiveSheet(int index) => Activate(index);
         static void Activate(int i)
         {
             if (i < 0 || i >= sheets.Count || i == active) return;
@@ -351,12 +347,11 @@ namespace ExcelLibInterop
             return true;
         }
         public static bool CanHideSheet() => Visible().Count > 1;
-        public static void HideSheet(int tab)
+        public static void HideSheet(int index)
         {
-            var v = Visible();
-            if (v.Count < 2 || tab < 0 || tab >= v.Count) return;
-            sheets[v[tab]].Hidden = true;
-            if (v[tab] == active) Activate(Visible()[0]);
+            if (Visible().Count < 2 || index < 0 || index >= sheets.Count) return;
+            sheets[index].Hidden = true;
+            if (index == active) Activate(Visible()[0]);
             Post(EvtSheetVisibilityChanged);
         }
         public static bool CanUnHideSheets() => sheets.Any(s => s.Hidden);
