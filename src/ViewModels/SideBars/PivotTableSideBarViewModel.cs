@@ -313,7 +313,7 @@ namespace Spreadsheet.ViewModels.SideBars
         private bool GetActiveCellPivotSummarizedBy(SubtotalType kind)
         {
             var data = GetActiveCellPivotData();
-            return data != null && data.Index > -1 && fields_vm.ValuesViewModel.Fields != null
+            return data != null && data.Axis == PivotFieldAxis.Value && data.Index > -1 && fields_vm.ValuesViewModel.Fields != null
                 && fields_vm.ValuesViewModel.Fields.Count > data.Index
                 && fields_vm.ValuesViewModel.ActualFields[data.Index].SubtotalKind == kind;
         }
@@ -321,7 +321,7 @@ namespace Spreadsheet.ViewModels.SideBars
         internal void SumbarizePivotValueFieldBy(object sender, ExecutedRoutedEventArgs e, SubtotalType type)
         {
             var data = GetActiveCellPivotData();
-            if (data != null && data.Index > -1 && fields_vm.ValuesViewModel.ActualFields != null
+            if (data != null && data.Axis == PivotFieldAxis.Value && data.Index > -1 && fields_vm.ValuesViewModel.ActualFields != null
                 && fields_vm.ValuesViewModel.ActualFields.Count > data.Index)
             {
                 fields_vm.ValuesViewModel.ActualFields[data.Index].SubtotalKind = type;
@@ -341,6 +341,10 @@ namespace Spreadsheet.ViewModels.SideBars
             GlobalControlEvents.SelectionChanged -= OnSeleectionDidChange;
             GlobalControlEvents.SelectionDidChange -= OnSeleectionDidChange;
             GlobalControlEvents.ActiveSheetChanged -= GlobalControlEvents_ActiveSheetChanged;
+            GlobalControlEvents.SelectionBeginsToChange -= GlobalControlEvents_SelectionBeginsToChange;
+            GlobalControlEvents.UndoRedoEvent -= GlobalControlEvents_UndoRedoEvent;
+            GlobalControlEvents.SideBarClosed -= GlobalControlEvents_SideBarClosed;
+            GlobalControlEvents.SideBarOpen -= GlobalControlEvents_SideBarOpen;
         }
 
         public bool IsEnabled
