@@ -237,7 +237,7 @@ namespace Spreadsheet.ViewModels.SideBars.PivotTables
 
                     if (c.Owner != this)
                     {
-                        c.Owner?.RemoveField(c.Index);
+                        c.Owner?.RemoveField(c);
                         c.Owner = this;
                     }
 
@@ -309,9 +309,9 @@ namespace Spreadsheet.ViewModels.SideBars.PivotTables
         {
             if (is_new && useKindForName) return -1;
 
-            // The position comes from Fields but is removed from ActualFields. This relies on both
-            // lists being in the same order.
-            var pos = Fields.IndexOf(c);
+            // The entry is found in ActualFields by field index and display name, so the position
+            // does not depend on Fields being in step with ActualFields.
+            var pos = ActualFields.FindIndex(v => v.Index == c.Index && v.DisplayName == c.DisplayName);
 
             if (pos > -1)
                 ActualFields.RemoveAt(pos);
@@ -429,7 +429,7 @@ namespace Spreadsheet.ViewModels.SideBars.PivotTables
                             Owner = this,
                             IsValuesField = true
                         });
-                    else if ((int)item >= -1)
+                    else if ((int)item >= 0)
                     {
                         var field = pivotFields.ElementAt((int)item);
                         // Checks the field in the field list, so its box matches its place in an
@@ -513,9 +513,9 @@ namespace Spreadsheet.ViewModels.SideBars.PivotTables
             }
             else // reset data.
             {
-                // Unlike the loader for the other areas, a reset leaves both lists null.
-                Fields = null;
-                ActualFields = null;
+                // As in the loader for the other areas, a reset leaves both lists empty.
+                Fields.Clear();
+                ActualFields = new List<AxisField>();
             }
         }
 
@@ -616,11 +616,13 @@ namespace Spreadsheet.ViewModels.SideBars.PivotTables
         {
             int pos = -1;
 
-            foreach (var axis_field in Fields)
+            for (int i = 0; i < Fields.Count; ++i)
             {
-                pos++;
-                if (axis_field.Index == field.Index.ToString())
+                if (Fields[i].Index == field.Index.ToString())
+                {
+                    pos = i;
                     break;
+                }
             }
 
             if (pos > -1)
