@@ -28,7 +28,7 @@ namespace Spreadsheet.ViewModels.SideBars.PivotTables
             {
                 // Assigning the current name again does nothing. An invalid name leaves the stored
                 // name unchanged.
-                if (value != original_table_data?.Name)
+                if (original_table_data != null && value != original_table_data.Name)
                 {
                     if (ExcelLib.IsValidPivotTableName(value))
                     {
@@ -76,7 +76,7 @@ namespace Spreadsheet.ViewModels.SideBars.PivotTables
 
             set
             {
-                if (value != original_table_data?.SourceDataRange)
+                if (original_table_data != null && value != original_table_data.SourceDataRange)
                 {
                     // The range is checked for labels first, then for validity. Each failure shows
                     // its own message and raises the change so the box shows the stored range
