@@ -1333,11 +1333,11 @@ namespace Spreadsheet.ViewModels
                     _pixelSize = value;
                     if (PreviewHeight > 0 && PreviewWidth > 0)
                     {
-                        double hscale = _pixelSize.Height / PreviewHeight;
-                        double wscale = _pixelSize.Width / PreviewWidth;
+                        double hscale = _pixelSize.Height / previewHeight;
+                        double wscale = _pixelSize.Width / previewWidth;
                         // Fits the preview inside the pixel area while keeping its aspect ratio,
                         // using the smaller of the two ratios. For example, 300x400 px for a
-                        // 600x800 preview gives 0.5. The ratios use the already zoomed preview
+                        // 600x800 preview gives 0.5. The ratios use the unzoomed preview
                         // sizes.
                         Zoom = hscale > wscale ? wscale : hscale;//fit with aspect ratio
                     }
