@@ -75,6 +75,12 @@ namespace Spreadsheet.Views
             // The handler is added before InitializeComponent, so it checks ExcelView for null in
             // case the event arrives before the named element is set.
             EventSources.GlobalControlEvents.OverlayStateChanged += GlobalControlEvents_OverlayStateChanged;
+            Loaded += (s, e) =>
+            {
+                EventSources.GlobalControlEvents.OverlayStateChanged -= GlobalControlEvents_OverlayStateChanged;
+                EventSources.GlobalControlEvents.OverlayStateChanged += GlobalControlEvents_OverlayStateChanged;
+            };
+            Unloaded += (s, e) => EventSources.GlobalControlEvents.OverlayStateChanged -= GlobalControlEvents_OverlayStateChanged;
             InitializeComponent();
         }
 
