@@ -41,7 +41,7 @@ namespace Spreadsheet.Views
                     case Key.Up:
                         // Up passes to the popup only from the first item, letting focus leave the
                         // top of the tree; elsewhere the tree moves the selection.
-                        if (fsc.tv.SelectedItem != fsc.tv.Items[0])
+                        if (fsc.tv.Items.Count > 0 && fsc.tv.SelectedItem != fsc.tv.Items[0])
                         {
                             return;
                         }
