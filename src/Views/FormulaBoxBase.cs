@@ -2093,6 +2093,8 @@ namespace Spreadsheet.Views
                         isfunc = true;
                         break;
                     }
+                    if (!char.IsLetterOrDigit(totalText[endOfFormula]) && totalText[endOfFormula] != '.' && totalText[endOfFormula] != '_')
+                        break;
                 }
                 Select(startOfPrefix, endOfFormula - startOfPrefix + 1 - (isfunc == true ? 0 : 1));
                 var currentItem = ViewModelsFactory.FormulaBoxViewModel.FilteredFunctionNames.View.CurrentItem as FunctionUIData;
@@ -2850,7 +2852,7 @@ namespace Spreadsheet.Views
                     return;
                 }
 
-                if (FontForText != null && String.IsNullOrEmpty(oldSelTrack.TextInside) && oldSelTrack.TextBefore.Length < _selTrack.TextBefore.Length)
+                if (FontForText != null && oldSelTrack != null && String.IsNullOrEmpty(oldSelTrack.TextInside) && oldSelTrack.TextBefore.Length < _selTrack.TextBefore.Length)
                 {
                     TextRange r = Editor.MapStringPosToTextRange(oldSelTrack.TextBefore.Length, _selTrack.TextBefore.Length - oldSelTrack.TextBefore.Length);
                     var f = FontForText;
