@@ -77,6 +77,11 @@ namespace Spreadsheet.Views.FormulaBoxImpl
 
             if (_isEnabled)
             {
+                if (!old)
+                {
+                    _xamlString = DocToString(fb.Document);
+                }
+
                 UpdateSelection(fb);
             }
 
