@@ -203,9 +203,9 @@ namespace Spreadsheet.Views
             if (ViewModelsFactory.SelectionViewModel.SelectionChanging)
                 return;
 
-            ViewModelsFactory.SelectionViewModel.SelectionChanging = true;
             if (!arg.Original.HasValue)
                 return;
+            ViewModelsFactory.SelectionViewModel.SelectionChanging = true;
             if (arg.IsStartEdge)
             {
                 if (MainExcelView != null)
@@ -222,7 +222,10 @@ namespace Spreadsheet.Views
                         Point origin = arg.Original.Value;
                         // A NaN coordinate cannot be hit-tested, so nothing is selected.
                         if (double.IsNaN(origin.X) || double.IsNaN(origin.Y))
+                        {
+                            ViewModelsFactory.SelectionViewModel.SelectionChanging = false;
                             return;
+                        }
                         // Direction is the drag offset. A handle at (100,40) moved by (12,-3)
                         // selects at (112,37). A NaN offset is dropped and the bare handle
                         // position is used.
@@ -245,7 +248,10 @@ namespace Spreadsheet.Views
                     {
                         Point origin = arg.Original.Value;
                         if (double.IsNaN(origin.X) || double.IsNaN(origin.Y))
+                        {
+                            ViewModelsFactory.SelectionViewModel.SelectionChanging = false;
                             return;
+                        }
                         if (!double.IsNaN(arg.Direction.X) && !double.IsNaN(arg.Direction.Y))
                             origin = origin + arg.Direction;
                         MainExcelView.SelectWithTap(origin, false, arg.TextSelectionCompleted);
@@ -265,9 +271,9 @@ namespace Spreadsheet.Views
             if (ViewModelsFactory.SelectionViewModel.SelectionChanging)
                 return;
 
-            ViewModelsFactory.SelectionViewModel.SelectionChanging = true;
             if (!arg.Original.HasValue)
                 return;
+            ViewModelsFactory.SelectionViewModel.SelectionChanging = true;
             if (arg.IsStartEdge)
             {
                 if (MainExcelView != null)
