@@ -68,9 +68,9 @@ namespace Spreadsheet.Views
             }
 
             pen = new Pen(this.BorderBrush, penSize);
-            // row_col starts at 0, so nothing is drawn until a move snaps to a grid line, unless 0
-            // lies within MinRC..MaxRC.
-            row_col = 0;
+            // row_col starts at the start cell's index, so a release without a snapping move
+            // leaves the page break where it was.
+            row_col = isVertical ? a_startCell.Col : a_startCell.Row;
 
             this.startCell = a_startCell;
 
