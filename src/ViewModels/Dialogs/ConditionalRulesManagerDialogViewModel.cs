@@ -93,13 +93,14 @@ namespace Spreadsheet.ViewModels.Dialogs
         /// </summary>
         private void UpdateConditionalFormatRules()
         {
+            List<CondtionalFormatRule> rules;
             if (onlyRulesInSelection)
             {
                 if (this.conditionalFormatRulesInSelection == null)
                 {
                     this.conditionalFormatRulesInSelection = ConvertLibData(ExcelLib.GetAllConditionalFormatsIds(this.onlyRulesInSelection));
                 }
-                this.ConditionalFormatRules = this.conditionalFormatRulesInSelection;
+                rules = this.conditionalFormatRulesInSelection;
             }
             else
             {
@@ -107,18 +108,21 @@ namespace Spreadsheet.ViewModels.Dialogs
                 {
                     this.conditionalFormatRulesInSheet = ConvertLibData(ExcelLib.GetAllConditionalFormatsIds(this.onlyRulesInSelection));
                 }
-                this.ConditionalFormatRules = this.conditionalFormatRulesInSheet;
+                rules = this.conditionalFormatRulesInSheet;
             }
-            for (int idx = 0; idx < this.ConditionalFormatRules.Count; idx++)
+            // Each rule's position in the list goes into IndexInArray before the list is shown,
+            // since the move commands and the up/down enabling rely on it. It is written for every
+            // fetch and every scope change, because a rule object shared by both scopes has another
+            // position in each. For example, rules [7, 3] give rule 7 index 0 and rule 3 index 1.
+            for (int idx = 0; idx < rules.Count; idx++)
             {
-                this.ConditionalFormatRules[idx].IndexInArray = idx;
+                rules[idx].IndexInArray = idx;
             }
+            this.ConditionalFormatRules = rules;
         }
 
         /// <summary>
-        /// Reuses stored rule objects by id and writes each rule's current position into
-        /// IndexInArray, which the move commands and the up/down enabling rely on. For example, ids
-        /// [7, 3] give rule 7 index 0 and rule 3 index 1.
+        /// Reuses stored rule objects by id, so one rule object can stand in both scopes' lists.
         /// </summary>
         private List<CondtionalFormatRule> ConvertLibData(List<nuint> list)
         {
@@ -138,9 +142,6 @@ namespace Spreadsheet.ViewModels.Dialogs
                     rulesStore[ruleId] = c;
                     ret.Add(c);
                 }
-                // Runs for reused objects as well, because a rule's position can change between
-                // fetches.
-                rulesStore[ruleId].IndexInArray = idx;
             }
 
             return ret; 
