@@ -31,14 +31,10 @@ namespace Spreadsheet.SideBars
             {
                 in_browse_mode = false;
                 ExcelLib.QuitSelectRefMode();
-                GlobalControlEvents.ActiveSheetChanged -= GlobalControlEvents_ActiveSheetChanged;
                 // Raised before BrowseForArgFinished is unsubscribed, so OnBrowseForArgFinished
-                // also runs here; that is harmless since the flag is already false.
+                // also runs here and removes the handlers.
                 GlobalControlEvents.OnBrowseForArgFinished(this, EventArgs.Empty);
-                GlobalControlEvents.BrowseForArgFinished -= OnBrowseForArgFinished;
-                GlobalControlEvents.ReferenceChanged -= OnReferenceChanged;
-                GlobalControlEvents.ReferenceReplaced -= OnReferenceReplaced;
-                GlobalControlEvents.ReferencePicked -= OnReferencePicked;
+                RemoveBrowseHandlers();
             }
 
 
@@ -133,6 +129,11 @@ namespace Spreadsheet.SideBars
         private void OnBrowseForArgFinished(object sender, EventArgs e)
         {
             this.in_browse_mode = false;
+            RemoveBrowseHandlers();
+        }
+
+        private void RemoveBrowseHandlers()
+        {
             GlobalControlEvents.ActiveSheetChanged -= GlobalControlEvents_ActiveSheetChanged;
             GlobalControlEvents.BrowseForArgFinished -= OnBrowseForArgFinished;
             GlobalControlEvents.ReferenceChanged -= OnReferenceChanged;
