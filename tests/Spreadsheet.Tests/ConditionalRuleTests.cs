@@ -52,5 +52,16 @@ namespace Spreadsheet.Tests
             model.SelectedRankItem = model.RankItems[2];
             Assert.Equal((int)ERuleEntryType.BeginsWithTest, model.CFData.RuleType);
         }
+
+        [Fact]
+        public void EditingAStoredRuleOpensOnItsOperatorOrPreset()
+        {
+            var highlight = new HighlightCellRulesDialogViewModel(new ConditionalFormatData { RuleType = (int)ERuleEntryType.CellIsTest, OperatorType = (int)ERuleEntryOpType.GreaterThenOp });
+            Assert.Equal((int)ERuleEntryOpType.GreaterThenOp, highlight.CFData.OperatorType);
+
+            // A colour scale that matches no preset keeps its stored rank.
+            var scales = new ColorScalesDialogViewModel(new ConditionalFormatData { Rank = 99 });
+            Assert.Equal(99, scales.CFData.Rank);
+        }
     }
 }

@@ -95,8 +95,7 @@ namespace Spreadsheet.ViewModels.Dialogs
             this.data = data;
 
             category = categories[0];
-            // If Rank matches no preset, DataItem is null and UpdateData would then throw on
-            // rule.Data.
+            // If Rank matches no preset, DataItem is null and UpdateData keeps the stored Rank.
             DataItem = category.Rules.SingleOrDefault(p => p.Data == (int)data.Rank);
         }
 
@@ -133,12 +132,15 @@ namespace Spreadsheet.ViewModels.Dialogs
         }
 
         /// <summary>
-        /// rule must be non-null here.
+        /// With no preset chosen, the stored Rank is kept.
         /// </summary>
         protected override void UpdateData()
         {
             data.RuleType = (int)EFormatCriteriaType.xlColorScaleRule;
-            data.Rank = rule.Data;
+            if (rule != null)
+            {
+                data.Rank = rule.Data;
+            }
         }
 
         protected override void FormatChanged()

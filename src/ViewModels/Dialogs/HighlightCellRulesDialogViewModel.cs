@@ -346,11 +346,11 @@ namespace Spreadsheet.ViewModels.Dialogs
 
             if (r != null)
             {
-                SelectedRule = r;
-
                 // An operator not in the list clears the operator selection, which hides both
-                // value boxes.
+                // value boxes. The lookup must read data.OperatorType before SelectedRule
+                // overwrites it with the first operator.
                 HighlightCellRank rank = r.Ranks?.SingleOrDefault((p) => { return p.NativeData == data.OperatorType;});
+                SelectedRule = r;
                 SelectedRankItem = rank;
             }
             else //we have an rule type 18 (specific text) so set accordingly
