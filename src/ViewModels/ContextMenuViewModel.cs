@@ -344,8 +344,7 @@ namespace Spreadsheet.ViewModels
             {
                 if (!hasAnyHyperlink.HasValue)
                 {
-                    var activeRange = ExcelLib.ActiveRange;
-                    hasAnyHyperlink = activeRange.HasActiveCellHyperlink;
+                    hasAnyHyperlink = ExcelLib.ContainsHyperlinks();
                 }
                 return hasAnyHyperlink.Value;
             }
