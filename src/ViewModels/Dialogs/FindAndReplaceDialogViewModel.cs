@@ -49,10 +49,10 @@ namespace Spreadsheet.ViewModels.Dialogs
                 _searchWithin = new ObservableCollection<string>();
                 _searchWithin.Add(LocalizersRegistry.Localize("SearchWithinCurSheet"));
                 _searchWithin.Add(LocalizersRegistry.Localize("SearchWithinCurWorkbook"));
-
-                _options.Scope = SearchScope.SearchInSheet;
-                _options.StartSheet = ExcelLib.ActiveSheet;
             }
+
+            _options.Scope = SearchScope.SearchInSheet;
+            _options.StartSheet = ExcelLib.ActiveSheet;
             // _selectTabIndex is still 0 here, so this picks the search list; the tabIndex
             // constructor picks again after setting it.
             _lookInItems = _selectTabIndex == 0 ? _lookInItemsForSearch : _lookInItemsForReplace;
