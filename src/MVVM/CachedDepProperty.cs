@@ -54,11 +54,9 @@ namespace Spreadsheet.MVVM
             if (!EqualityComparer<T>.Default.Equals(_cache, value))
             {
                 _cache = value;
-                // Validity is set only when the value differs; an equal value leaves an invalid
-                // cache invalid.
-                _valid = true;
                 raiseEvent = true;
             }
+            _valid = true;
 
             return raiseEvent;
         }
