@@ -69,7 +69,7 @@ namespace Spreadsheet.ViewModels
 
         public Color Color
         {
-            get { return data.Color.Value; }
+            get { return data.Color.GetValueOrDefault(); }
             set
             {
                 if (data.Color != value)
