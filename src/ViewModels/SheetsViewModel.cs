@@ -490,7 +490,7 @@ namespace Spreadsheet.ViewModels
             // then stores it without selecting an item.
             this.SelectedSheet = newSelectedSheet;
 
-            if (SheetNames.Count > 0)
+            if (this.SelectedSheet > -1 && this.SelectedSheet < SheetNames.Count)
             {
                 // Indexes with SelectedSheet, not newSelectedSheet, because the setter can refuse
                 // the change (lock or select-ref guard) and keep the previous index.
