@@ -224,6 +224,7 @@ namespace Spreadsheet.Views
         protected override void OnDrop(DragEventArgs e)
         {
             DoDrop(e, true);
+            current_ddhandler = null;
             DragAndDrop_UpdateStatusText(false);
             StopCellsDragAndDrop(false);
 
@@ -1460,6 +1461,12 @@ namespace Spreadsheet.Views
                         {
                             Dispatcher.Invoke(() =>
                             {
+                                // A second tap may have stopped this timer while the call waited.
+                                if (_timerSingleTap != oT)
+                                {
+                                    return;
+                                }
+
                                 ViewModelsFactory.SelectionViewModel.SelectionByFinger = true;
 
                                 ContextPopupService.ShowPopup(this, new ContextPopupEventArgs
@@ -3167,6 +3174,7 @@ namespace Spreadsheet.Views
             excelViewListener.SelectionWillChange -= BaseViewListener_SelectionWillChange;
             excelViewListener.SelectionUpdated -= BaseViewListener_SelectionUpdated;
             excelViewListener.ScrollOffsetChanged -= BaseViewListener_ScrollOffsetChanged;
+            excelViewListener.FiltersUIRequested -= ExcelViewListener_FiltersUIRequested;
             excelViewListener.PivotPageFiltersUIRequested -= ExcelViewListener_PivotPageFiltersUIRequested;
             excelViewListener.PivotFieldFiltersUIRequested -= ExcelViewListener_PivotFieldFiltersUIRequested;
         }
