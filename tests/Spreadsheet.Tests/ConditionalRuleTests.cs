@@ -59,9 +59,11 @@ namespace Spreadsheet.Tests
             var highlight = new HighlightCellRulesDialogViewModel(new ConditionalFormatData { RuleType = (int)ERuleEntryType.CellIsTest, OperatorType = (int)ERuleEntryOpType.GreaterThenOp });
             Assert.Equal((int)ERuleEntryOpType.GreaterThenOp, highlight.CFData.OperatorType);
 
-            // A colour scale that matches no preset keeps its stored rank.
+            // A colour scale or data bar that matches no preset keeps its stored rank.
             var scales = new ColorScalesDialogViewModel(new ConditionalFormatData { Rank = 99 });
             Assert.Equal(99, scales.CFData.Rank);
+            var bars = new DataBarsDialogViewModel(new ConditionalFormatData { Rank = 99 });
+            Assert.Equal(99, bars.CFData.Rank);
         }
     }
 }

@@ -93,7 +93,7 @@ namespace Spreadsheet.ViewModels.Dialogs
 
             category = categories[0];
             // Finds the colour whose Data equals the stored Rank; DataItem is null if no colour
-            // matches.
+            // matches, and UpdateData then keeps the stored Rank.
             DataItem = category.Rules.SingleOrDefault(p => p.Data == data.Rank);
         }
 
@@ -125,8 +125,10 @@ namespace Spreadsheet.ViewModels.Dialogs
         protected override void UpdateData()
         {
             data.RuleType = 13;
-            // Throws if no colour is selected.
-            data.Rank = rule.Data;
+            if (rule != null)
+            {
+                data.Rank = rule.Data;
+            }
         }
 
         protected override void FormatChanged()
